@@ -1,0 +1,26 @@
+using CodeMasterCli.ComponentUtils;
+using CodeMasterCli.Utils;
+using System;
+using System.Collections.Generic;
+
+namespace CodeMasterCli.Factory
+{
+    /// <summary>
+    /// PlcPackage工厂
+    /// </summary>
+    public class PlcPackageFactory : BaseFactory
+    {
+        /// <summary>
+        /// Both pairs go to component 43001: module enable status, then protocol parameter, in
+        /// matching order.
+        /// </summary>
+        public override void GetConfigList(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList)
+        {
+            GetConfigList.Add(ComponentManager.ComponentSDKManager.GetModuleEnableStatus);
+            GetConfigList.Add(ComponentManager.ComponentSDKManager.GetProtocolParam);
+
+            SetConfigList.Add(ComponentManager.ComponentSDKManager.SetModuleEnableStatus);
+            SetConfigList.Add(ComponentManager.ComponentSDKManager.SetProtocolParam);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using CodeMasterCli.Pages;
+using CodeMasterCli.Utils;
+using CodeMasterCli.ViewModels.MainPageModel.InfoDetailModel;
+
+namespace CodeMasterCli.Model
+{
+    /// <summary>
+    /// One queued package with two renderings: m_strData/m_strJsonData use separators with key
+    /// tokens removed, the split pair keeps them.
+    /// </summary>
+    public class COutputMessage
+    {
+        public MainPage.OnePackageInfo m_cOnePackageInfo;
+        public string m_strData;
+        public string m_strJsonData;
+        public string strSplitOutput;
+        public string strSplitJsonData;
+
+        public COutputMessage(MainPage.OnePackageInfo onePackageInfo, string data, string jsonData, string splitData, string splitJsonData)
+        {
+            m_cOnePackageInfo = onePackageInfo;
+            m_strData = data;
+            m_strJsonData = jsonData;
+            strSplitOutput = splitData;
+            strSplitJsonData = splitJsonData;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CodeMasterCli.Model.ComponentMsg
+{
+    /// <summary>
+    /// Reply telling whether a history export succeeded.
+    /// </summary>
+    public class HistoryExportMsg
+    {
+        public bool ExportResult;
+    }
+}

@@ -1,0 +1,9 @@
+namespace CodeMasterCli.Model.Configs
+{
+    public class ImageEnableConfig
+    {
+        public bool saveOriImgStatus;
+        public bool saveCutImgStatus;
+        public bool saveOverImgStatus;
+    }
+}

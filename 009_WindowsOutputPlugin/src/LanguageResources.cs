@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using System.Windows;
+
+namespace WindowsOutputPlugin
+{
+    public class LanguageResources : PriteNex.Common.SingleInstance<LanguageResources>
+    {
+        private string _languageEn = @"pack://application:,,,/WindowsOutputPlugin;component/Languages/StringResource.en_US.xaml";
+        private string _languageZh = @"pack://application:,,,/WindowsOutputPlugin;component/Languages/StringResource.zh_CN.xaml";
+        private string _languageCorean = @"pack://application:,,,/WindowsOutputPlugin;component/Languages/StringResource.corean.xaml";
+        private string _languageTraditional = @"pack://application:,,,/WindowsOutputPlugin;component/Languages/StringResource.traditional.xaml";
+        private string _languageVietnam = @"pack://application:,,,/WindowsOutputPlugin;component/Languages/StringResource.vietnam.xaml";
+
+        private ResourceDictionary _resourceDictionary = new ResourceDictionary();
+
+        public ResourceDictionary ResourceDic
+        {
+            get
+            {
+                return _resourceDictionary;
+            }
+        }
+
+        /// <summary>
+        /// Unlisted language values keep the English resource as default.
+        /// </summary>
+        public void MergeResource(IPluginProtocol.LanguageTypeEnum type)
+        {
+            try
+            {
+                string languageType = _languageEn;
+                switch (type)
+                {
+                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_CHINESE:
+                        languageType = _languageZh;
+                        break;
+                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_ENGLISH:
+                        languageType = _languageEn;
+                        break;
+                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_KOREAN:
+                        languageType = _languageCorean;
+                        break;
+                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_TRADITIONAL:
+                        languageType = _languageTraditional;
+                        break;
+                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_VIETNAMESE:
+                        languageType = _languageVietnam;
+                        break;
+                }
+                // Setting Source reloads the shared dictionary in place, so windows that hold
+                // ResourceDic see the new strings.
+                _resourceDictionary.Source = new Uri(languageType, UriKind.RelativeOrAbsolute);
+            }
+            catch (Exception exp)
+            {
+                PriteNex.Common.SingleInstance<IPluginProtocol.logger>.GetInstance().log("PriteNexWindowsPlugin").Error(exp);
+            }
+        }
+
+        /// <summary>
+        /// Returns the key itself when missing, so a lookup always yields something displayable.
+        /// </summary>
+        public object GetResource(string resourceName)
+        {
+            if (_resourceDictionary.Contains(resourceName))
+            {
+                return _resourceDictionary[resourceName];
+            }
+            else
+            {
+                return resourceName;
+            }
+        }
+    }
+}

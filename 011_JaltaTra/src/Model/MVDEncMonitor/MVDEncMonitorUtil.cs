@@ -1,0 +1,102 @@
+namespace JaltaTra.Model.MVDEncMonitor
+{
+    // 以下枚举对应原始C代码，必须一一对应
+    /// <summary>
+    /// 加密信息类型
+    /// </summary>
+    public enum AUTH_INFO_OCCASION
+    {
+        /// <summary>
+        /// The values must match the native definitions in order and number, because they cross
+        /// into native code.
+        /// </summary>
+        AUTH_OCCASION_UNDEFINE = 0,
+        AUTH_KEY_LIST,             // 查询指定指纹下所有授权硬件加密锁设备信息
+        AUTH_KEY_JUDGY,            // 判断指定的硬件加密锁设备是否与指定的硬件指纹匹配
+        AUTH_COLLECT_OLD_KEY,      // 指定硬件狗时采集
+        AUTH_COLLECT_NEW_KEY       // 不指定硬件狗时采集
+
+    };
+
+    /// <summary>
+    /// 客户信息结构体
+    /// </summary>
+    public struct MVD_ENC_CUSTOMER_INFO
+    {
+        /// <summary>
+        /// Field order and the fixed sizes of the arrays set the native layout. Changing either one
+        /// shifts every later field.
+        /// </summary>
+        public uint nProductID;
+        /// <summary>
+        /// Each ByValArray must hold exactly SizeConst elements when passed to native code. A
+        /// shorter or null array breaks marshalling.
+        /// </summary>
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 64)]
+        public byte[] chFirstName;              // 客户姓名简称
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 64)]
+        public byte[] chLastName;               // 客户姓名简称
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 64)]
+        public byte[] chPhoneNum;               // 客户电话
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 128)]
+        public byte[] chEmail;                  // 客户邮箱
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 256)]
+        public byte[] chAddress;                // 客户地址
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 256)]
+        public byte[] chDescription;
+        /// <summary>
+        /// Sixteen 32-bit values reserved by the native layout.
+        /// </summary>
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 16)]
+        public uint[] nReserved;
+    };
+
+    /// <summary>
+    /// 功能特性许可类型
+    /// </summary>
+    public enum MVD_ENC_FEATURE_LICENSE_TYPE
+    {
+        /// <summary>
+        /// These values are read from native code, so their numbering must stay as it is.
+        /// </summary>
+        MVD_FEATURE_LICENSE_UNDEFINE = 0,
+        MVD_FEATURE_LICENSE_PERPETUAL,          // 永久许可
+        MVD_FEATURE_LICENSE_EXECUTIONS,         // 执行次数许可
+        MVD_FEATURE_LICENSE_EXPIRATION,         // 到期许可
+        MVD_FEATURE_LICENSE_PERIOD
+    };
+
+    /// <summary>
+    /// 功能结构体
+    /// </summary>
+    public struct MVD_ENC_FEATURE_INFO
+    {
+        public uint nFeatureID;                 // 功能ID
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 128)]
+        public byte[] chFeatureName;            // 功能名称
+        /// <summary>
+        /// These flags are 32-bit ints rather than bool, to keep the native field width.
+        /// </summary>
+        public int bUsable;                     // 是否可用， 1：可用 0：禁用
+        public int bExpired;                    // 是否过期，1：表示功能特性已经过期
+
+        public int bDisabled;
+        public MVD_ENC_FEATURE_LICENSE_TYPE enLicenseType;   // 功能对应的许可证类型
+        public uint nAvailableCount;            // 许可证可用的执行次数
+
+        /// <summary>
+        /// Sixteen reserved 32-bit values that complete the native structure size.
+        /// </summary>
+        [System.Runtime.InteropServices.MarshalAs(
+            System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 16)]
+        public uint[] nReserved;
+    };
+}

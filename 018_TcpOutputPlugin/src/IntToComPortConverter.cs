@@ -1,0 +1,50 @@
+using PriteNex.Common;
+using IPluginProtocol;
+using System;
+using System.Windows.Data;
+
+namespace TcpOutputPlugin
+{
+    public class IntToComPortConverter : IValueConverter
+    {
+        /// <summary>
+        /// Strips the first three characters, so "COM12" becomes 12.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string strValue = "";
+            try
+            {
+                string strPathValue = (string)value;
+                // A null value or a name shorter than three characters is caught and logged, but
+                // then int.Parse("") throws FormatException at the return.
+                strValue = strPathValue.Substring(3, strPathValue.Length - 3);
+            }
+            catch (Exception ex)
+            {
+                SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").Error(ex);
+            }
+
+            return int.Parse(strValue);
+        }
+        /// <summary>
+        /// Expects a double, such as a slider value, and rounds it, so 3.6 becomes "COM4".
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            string str = "" ;
+            // Any boxed type other than double throws an invalid cast here, outside the try block.
+            double lValue = (double)value;
+            int strValue = (int)Math.Round(lValue, 0);
+            try
+            {
+                str = "COM" + strValue.ToString();
+            }
+            catch (Exception ex)
+            {
+                SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").Error(ex);
+            }
+            return str;
+        }
+    }
+}
