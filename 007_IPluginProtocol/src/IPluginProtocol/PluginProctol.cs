@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using RawProtocol;
 using PriteNex.Common;
 using log4net;
 using Newtonsoft.Json;

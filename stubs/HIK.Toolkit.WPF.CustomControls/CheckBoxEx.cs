@@ -1,0 +1,9 @@
+// Stand-in for the maker's toolkit control CheckBoxEx: a CheckBox with the toolkit's look, which is not rebuilt.
+using System.Windows.Controls;
+
+namespace HIK.Toolkit.WPF.CustomControls
+{
+    public class CheckBoxEx : CheckBox
+    {
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the maker's toolkit control Numberic: a number box whose Value is edited as text.
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace HIK.Toolkit.WPF.CustomControls
+{
+    public class Numberic : TextBox
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(double), typeof(Numberic),
+            new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((Numberic)d).Text = e.NewValue.ToString()));
+
+        public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
+
+        public Numberic()
+        {
+            Text = "0";
+            TextChanged += (s, e) =>
+            {
+                double value;
+                if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out value) && value != Value)
+                {
+                    Value = value;
+                }
+            };
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the maker's toolkit control ScrollViewerEx: a ScrollViewer with the toolkit's look, which is not rebuilt.
+using System.Windows.Controls;
+
+namespace HIK.Toolkit.WPF.CustomControls
+{
+    public class ScrollViewerEx : ScrollViewer
+    {
+    }
+}
