@@ -35,27 +35,27 @@ namespace UdpOutputPlugin
 
                 switch (type)
                 {
-                    case IPluginProtocol.LanguageTypeEnum.ZH:
+                    case IPluginProtocol.LanguageTypeEnum.zh_CN:
                         {
                             language = _languageZh;
                             break;
                         }
-                    case IPluginProtocol.LanguageTypeEnum.EN:
+                    case IPluginProtocol.LanguageTypeEnum.en_US:
                         {
                             language = _languageEn;
                             break;
                         }
-                    case IPluginProtocol.LanguageTypeEnum.Corean:
+                    case IPluginProtocol.LanguageTypeEnum.corean:
                         {
                             language = _languageCorean;
                             break;
                         }
-                    case IPluginProtocol.LanguageTypeEnum.Trandidtional:
+                    case IPluginProtocol.LanguageTypeEnum.traditional:
                         {
                             language = _languageTraditional;
                             break;
                         }
-                    case IPluginProtocol.LanguageTypeEnum.Vietnam:
+                    case IPluginProtocol.LanguageTypeEnum.vietnam:
                         {
                             language = _languageVietnam;
                             break;

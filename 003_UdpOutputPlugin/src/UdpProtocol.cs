@@ -23,7 +23,7 @@ namespace UdpOutputPlugin
         private bool _exit = false;
         private const int _maxCountMsg = 10000;
 
-        private OutputTypeEnum _outputType = OutputTypeEnum.OutputTypeASync;//同步或异步输出
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;//同步或异步输出
         private UdpOutput _udpOutput = new UdpOutput();
         private ParamModel _bussinessParam = new ParamModel();
         private string _dataTemplate = "";
@@ -32,7 +32,7 @@ namespace UdpOutputPlugin
         private string _middleDelimiter = "";
         private string _customNoread = "";
 
-        private LanguageTypeEnum _language = LanguageTypeEnum.LanguageTypeCNS;
+        private LanguageTypeEnum _language = LanguageTypeEnum.zh_CN;
         private PluginInfoConfig m_cPluginConfig = null;
         /// <summary>
         /// 插件回调函数
@@ -228,6 +228,7 @@ namespace UdpOutputPlugin
                 }
 
                 this.DeinitThread();
+                this._udpOutput.DeInit();
 
                 return 0;
             }
@@ -310,7 +311,7 @@ namespace UdpOutputPlugin
                         this._configWindow.Close();
                         this._configWindow = null;
                     }
-
+                    this._configWindowHandle = handle;
                 }
 
                 if (null == this._configWindow)
@@ -695,7 +696,7 @@ namespace UdpOutputPlugin
             {
                 // The worker thread is started only for async output. _outputType never changes
                 // here, so the thread always exists after init.
-                if (OutputTypeEnum.OutputTypeASync == this._outputType)
+                if (OutputTypeEnum.ASYNC_TYPE == this._outputType)
                 {
                     this._asyncOutputThread = new Thread(this.OutputMsgThread);
                     this._asyncOutputThread.Start();

@@ -1,4 +1,3 @@
-using DORDERIX.Toolkit.Theme;
 using PriteNex.Common;
 using IPluginProtocol;
 using System;

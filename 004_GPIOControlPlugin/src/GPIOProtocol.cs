@@ -10,7 +10,6 @@ using System.Reflection;
 using log4net.Config;
 using ProtocolStruct;
 using PriteNex.Common;
-using Common;
 using System.Windows.Threading;
 using System.Windows;
 
@@ -180,7 +179,7 @@ namespace GPIOControlPlugin
         /// <summary>
         /// 推送消息方式
         /// </summary>
-        private OutputTypeEnum _outputType = OutputTypeEnum.OUTPUTASYNC;
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;
         /// <summary>
         /// 组件消息回调
         /// </summary>
@@ -857,8 +856,8 @@ namespace GPIOControlPlugin
             try
             {
                 // A thread is started only for asynchronous output. _outputType never changes from
-                // OUTPUTASYNC in this class.
-                if (OutputTypeEnum.OUTPUTASYNC == this._outputType)
+                // ASYNC_TYPE in this class.
+                if (OutputTypeEnum.ASYNC_TYPE == this._outputType)
                 {
                     _asyncOutputThread = new Thread(OutputMsgThread);
                     _asyncOutputThread.Start();

@@ -32,19 +32,19 @@ namespace GPIOControlPlugin
                 string uri = _languageEn;
                 switch (type)
                 {
-                    case IPluginProtocol.LanguageTypeEnum.LanguageChinese:
+                    case IPluginProtocol.LanguageTypeEnum.zh_CN:
                         uri = _languageZh;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LanguageEnglish:
+                    case IPluginProtocol.LanguageTypeEnum.en_US:
                         uri = _languageEn;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LanguageCorean:
+                    case IPluginProtocol.LanguageTypeEnum.corean:
                         uri = _languageCorean;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LanguageTraditional:
+                    case IPluginProtocol.LanguageTypeEnum.traditional:
                         uri = _languageTraditional;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LanguageVietnam:
+                    case IPluginProtocol.LanguageTypeEnum.vietnam:
                         uri = _languageVietnam;
                         break;
                 }

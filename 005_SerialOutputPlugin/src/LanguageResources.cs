@@ -31,23 +31,23 @@ namespace SerialOutputPlugin
                 string filePath = _languageEn;
                 switch (type)
                 {
-                    case LanguageTypeEnum.Language_Chinese:
+                    case LanguageTypeEnum.zh_CN:
                         filePath = _languageZh;
                         break;
 
-                    case LanguageTypeEnum.Language_English:
+                    case LanguageTypeEnum.en_US:
                         filePath = _languageEn;
                         break;
 
-                    case LanguageTypeEnum.Language_Corean:
+                    case LanguageTypeEnum.corean:
                         filePath = _languageCorean;
                         break;
 
-                    case LanguageTypeEnum.Language_Traditional:
+                    case LanguageTypeEnum.traditional:
                         filePath = _languageTraditional;
                         break;
 
-                    case LanguageTypeEnum.Language_VietNam:
+                    case LanguageTypeEnum.vietnam:
                         filePath = _languageVietnam;
                         break;
                 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using PriteNex.Common;
+using IPluginProtocol;
 
 namespace SerialOutputPlugin
 {

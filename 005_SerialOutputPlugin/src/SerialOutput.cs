@@ -1,5 +1,6 @@
 using System;
 using PriteNex.Common;
+using IPluginProtocol;
 
 namespace SerialOutputPlugin
 {

@@ -575,7 +575,7 @@ namespace SerialOutputPlugin
             }
             catch (Exception exp)
             {
-                SingleInstance<logger>.GetInstance().log("PriteNexHttpPlugin").Error(exp);
+                SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").Error(exp);
                 throw;
             }
         }
@@ -673,7 +673,7 @@ namespace SerialOutputPlugin
         private void InitThread()
         {
             //开启异步输出线程
-            if (OutputTypeEnum.OUTTPUT_TYPE_Electronic == _outputType)
+            if (OutputTypeEnum.ASYNC_TYPE == _outputType)
             {
                 // Restarting aborts and joins any previous worker, so at most one consumer drains
                 // the queue.
@@ -885,7 +885,7 @@ namespace SerialOutputPlugin
         /// the gateway and the worker thread touch it concurrently.
         /// </summary>
         private List<KeyValuePair<string, OutputMsgAsyncParams>> _listOutput = new List<KeyValuePair<string, OutputMsgAsyncParams>>();
-        private OutputTypeEnum _outputType = OutputTypeEnum.OUTTPUT_TYPE_Electronic;   //输出类型
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;   //输出类型
 
         private SerialOutput _SerialOutput = new SerialOutput();
         private ParamModel _bussinessParam = new ParamModel();

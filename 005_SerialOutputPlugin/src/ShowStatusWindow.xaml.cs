@@ -39,7 +39,7 @@ namespace SerialOutputPlugin
             _mainPtr = new IntPtr(parentHandle);
 
             IPluginProtocol.LPRect rect = new IPluginProtocol.LPRect();
-            IPluginProtocol.Win32Utils.GetWindowRect(_mainPtr, out rect);
+            IPluginProtocol.Win32Utils.GetWindowRect(_mainPtr, ref rect);
 
             System.Windows.Interop.WindowInteropHelper helper = new System.Windows.Interop.WindowInteropHelper(this);
             IPluginProtocol.Win32Utils.SetParent(helper.Handle, this._mainPtr);

@@ -56,7 +56,7 @@ namespace StandardHttpOutputPlugin
         {
             try
             {
-                if (_protocol.Language == IPluginProtocol.LanguageTypeEnum.English)
+                if (_protocol.Language == IPluginProtocol.LanguageTypeEnum.en_US)
                 {
                     btnSave.Content = "Save";
                 }
@@ -162,12 +162,15 @@ namespace StandardHttpOutputPlugin
             }
         }
         /// <summary>
-        /// This is the handler actually attached in the constructor; it calls _activedCallback
-        /// without a null check, so SetActivedCallback must run before the first click.
+        /// This is the handler actually attached in the constructor; the callback may still be
+        /// null when the host never called SetActivedCallback.
         /// </summary>
         private void gridRoot_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            _activedCallback();
+            if (_activedCallback != null)
+            {
+                _activedCallback();
+            }
         }
 
         public void SetActivedCallback(IPluginProtocol.WindowActivedCallback func)

@@ -94,7 +94,7 @@ namespace StandardHttpOutputPlugin
         };
 
         private DebugInfoCallback _debugInfoCallback;
-        private OutputTypeEnum m_outputType = OutputTypeEnum.ASYNCHRONOUS_OUTPUT; //输出类型
+        private OutputTypeEnum m_outputType = OutputTypeEnum.ASYNC_TYPE; //输出类型
         private ParamModel _bussinessParam = new ParamModel();
 
         private componentMsgCallback m_fComMsgCallback;
@@ -332,6 +332,7 @@ namespace StandardHttpOutputPlugin
                     PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref _bussinessParam);
 
                     _configWindow = new ConfigWindow(this, handle, showResult);
+                    _configParentHandle = handle;
                 }
                 _configWindow.SetActivedCallback(_configActivedCallback);
                 _configWindow.Show();
@@ -578,7 +579,7 @@ namespace StandardHttpOutputPlugin
                 msg.packageId = tInfo.PackageId;
                 if (tInfo.CodeInfo != null)
                 {
-                    List<string> codeList = tInfo.CodeInfo.GetAllCodeList();
+                    IList<string> codeList = tInfo.CodeInfo.GetAllCodeList();
                     foreach (string code in codeList)
                     {
                         CodeInfo tCode = new CodeInfo();
@@ -699,7 +700,7 @@ namespace StandardHttpOutputPlugin
         {
             try
             {
-                if (m_outputType == OutputTypeEnum.ASYNCHRONOUS_OUTPUT)
+                if (m_outputType == OutputTypeEnum.ASYNC_TYPE)
                 {
                     //启动回传线程
                     m_threadOutput = new System.Threading.Thread(new ParameterizedThreadStart(OutputMsgThread));

@@ -38,19 +38,19 @@ namespace StandardHttpOutputPlugin
                 string source = _languageEn;
                 switch (type)
                 {
-                    case LanguageTypeEnum.LANGUAGE_ZH:
+                    case LanguageTypeEnum.zh_CN:
                         source = _languageZh;
                         break;
-                    case LanguageTypeEnum.LANGUAGE_EN:
+                    case LanguageTypeEnum.en_US:
                         source = _languageEn;
                         break;
-                    case LanguageTypeEnum.LANGUAGE_THKR:
+                    case LanguageTypeEnum.corean:
                         source = _languageCorean;
                         break;
-                    case LanguageTypeEnum.LANGUAGE_TH:
+                    case LanguageTypeEnum.traditional:
                         source = _languageTraditional;
                         break;
-                    case LanguageTypeEnum.LANGUAGE_VI:
+                    case LanguageTypeEnum.vietnam:
                         source = _languageVietnam;
                         break;
                    

@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using PriteNex.Common;
+using ProtocolStruct;
 
 namespace StandardHttpOutputPlugin
 {

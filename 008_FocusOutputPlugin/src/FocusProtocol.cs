@@ -42,7 +42,7 @@ namespace FocusOutputPlugin
 
         private string m_strConfigXml = "";
 
-        private LanguageTypeEnum _language = LanguageTypeEnum.CHINESE;  
+        private LanguageTypeEnum _language = LanguageTypeEnum.zh_CN;  
 
         // 插件信息
         public ProtocolStruct.PluginInfo m_cPluginInfo = new ProtocolStruct.PluginInfo();
@@ -261,6 +261,7 @@ namespace FocusOutputPlugin
                         _configWindow.Close();
                         _configWindow = null;
                     }
+                    _configWindowHandle = handle;
                 }
 
                 if (null == _configWindow)
@@ -499,7 +500,7 @@ namespace FocusOutputPlugin
             }
             catch (Exception e)
             {
-                SingleInstance<logger>.GetInstance().log("PriteNexHttpPlugin").Error(e);
+                SingleInstance<logger>.GetInstance().log("PriteNexFocusPlugin").Error(e);
                 throw;
             }
         }

@@ -28,19 +28,19 @@ namespace FocusOutputPlugin
                 String source = _languageEn;
                 switch (type)
                 {
-                    case LanguageTypeEnum.CHINESE:
+                    case LanguageTypeEnum.zh_CN:
                         source = _languageZh;
                         break;
-                    case LanguageTypeEnum.ENGLISH:
+                    case LanguageTypeEnum.en_US:
                         source = _languageEn;
                         break;
-                    case LanguageTypeEnum.CANORICA:
+                    case LanguageTypeEnum.corean:
                         source = _languageCorean;
                         break;
-                    case LanguageTypeEnum.TRADITIONAL:
+                    case LanguageTypeEnum.traditional:
                         source = _languageTraditional;
                         break;
-                    case LanguageTypeEnum.VIETNAMESE:
+                    case LanguageTypeEnum.vietnam:
                         source = _languageVietnam;
                         break;
                 }

@@ -32,19 +32,19 @@ namespace WindowsOutputPlugin
                 string languageType = _languageEn;
                 switch (type)
                 {
-                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_CHINESE:
+                    case IPluginProtocol.LanguageTypeEnum.zh_CN:
                         languageType = _languageZh;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_ENGLISH:
+                    case IPluginProtocol.LanguageTypeEnum.en_US:
                         languageType = _languageEn;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_KOREAN:
+                    case IPluginProtocol.LanguageTypeEnum.corean:
                         languageType = _languageCorean;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_TRADITIONAL:
+                    case IPluginProtocol.LanguageTypeEnum.traditional:
                         languageType = _languageTraditional;
                         break;
-                    case IPluginProtocol.LanguageTypeEnum.LANGUAGE_TYPE_VIETNAMESE:
+                    case IPluginProtocol.LanguageTypeEnum.vietnam:
                         languageType = _languageVietnam;
                         break;
                 }

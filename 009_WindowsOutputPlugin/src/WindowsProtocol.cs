@@ -363,7 +363,7 @@ namespace WindowsOutputPlugin
             return _outputType;
         }
 
-        private OutputTypeEnum _outputType = OutputTypeEnum.OUTPUT_TYPE_ASYNC;
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;
 
         /// <summary>
         /// 将结果输出并返回是否成功
@@ -455,7 +455,7 @@ namespace WindowsOutputPlugin
             }
             catch (Exception ex)
             {
-                SingleInstance<logger>.GetInstance().log("PriteNexFocusPlugin")
+                SingleInstance<logger>.GetInstance().log("PriteNexWindowsPlugin")
                     .ErrorFormat("[err={0}] asynchronous output error.", ex.Message);
             }
         }
@@ -563,7 +563,7 @@ namespace WindowsOutputPlugin
 
         private ParamModel _bussinessParam = new ParamModel();
 
-        private string _windowConfigPath = "";
+        private string _windowConfigPath = null;
         private string _frontDelimiter = "";
         private string _backDelimiter = "";
         private string _middleDelimiter = "";
@@ -624,7 +624,7 @@ namespace WindowsOutputPlugin
             }
             catch (Exception ex)
             {
-                SingleInstance<logger>.GetInstance().log("PriteNexHttpPlugin").Error(ex);
+                SingleInstance<logger>.GetInstance().log("PriteNexWindowsPlugin").Error(ex);
                 throw;
             }
         }
@@ -681,7 +681,7 @@ namespace WindowsOutputPlugin
             {
                 // The library is restarted only when the path changes. It runs on a background
                 // thread, so outputs keep waiting on _lockWindows until Init finishes. The first
-                // call always restarts, since the field starts empty.
+                // call always restarts, since the field starts null (even an empty path differs).
                 if (_windowConfigPath != BussinessParam.WindowConfigPath)
                 {
                     _windowConfigPath = BussinessParam.WindowConfigPath;
@@ -762,7 +762,7 @@ namespace WindowsOutputPlugin
             try
             {
                 // The worker thread is only created in async mode; _outputType is fixed to async.
-                if (OutputTypeEnum.OUTPUT_TYPE_ASYNC == _outputType)
+                if (OutputTypeEnum.ASYNC_TYPE == _outputType)
                 {
                     _asyncOutputThread = new Thread(OutputMsgThread);
                     _asyncOutputThread.Start();

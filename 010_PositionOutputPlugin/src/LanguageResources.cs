@@ -20,19 +20,19 @@ namespace PositionOutputPlugin
                 string language = _languageEn;
                 switch (type)
                 {
-                    case LanguageTypeEnum.ENUM_LANGUAGE_CHINESE:
+                    case LanguageTypeEnum.zh_CN:
                         language = _languageZh;
                         break;
-                    case LanguageTypeEnum.ENUM_LANGUAGE_ENGLISH:
+                    case LanguageTypeEnum.en_US:
                         language = _languageEn;
                         break;
-                    case LanguageTypeEnum.ENUM_LANGUAGE_CORREA:
+                    case LanguageTypeEnum.corean:
                         language = _languageCorean;
                         break;
-                    case LanguageTypeEnum.ENUM_LANGUAGE_TRADITIONAL:
+                    case LanguageTypeEnum.traditional:
                         language = _languageTraditional;
                         break;
-                    case LanguageTypeEnum.ENUM_LANGUAGE_VIETNAM:
+                    case LanguageTypeEnum.vietnam:
                         language = _languageVietnam;
                         break;
                     default:

@@ -1,3 +1,4 @@
+using IPluginProtocol;
 using PriteNex.Common;
 using System;
 

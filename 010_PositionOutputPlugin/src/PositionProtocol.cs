@@ -59,7 +59,7 @@ namespace PositionOutputPlugin
 
         public string m_strGuid { get; set; } //插件的GUID
 
-        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC;
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;
 
         private PositionOutput _positionOutput = new PositionOutput();
 
@@ -716,7 +716,7 @@ namespace PositionOutputPlugin
             try
             {
                 //创建异步输出线程
-                if (OutputTypeEnum.ASYNC == _outputType)
+                if (OutputTypeEnum.ASYNC_TYPE == _outputType)
                 {
                     // Only the ASYNC output type gets a worker thread. In SYNC mode messages go
                     // straight through PluginDoOutputSync.

@@ -63,8 +63,8 @@ namespace JaltaTra
             //判断是否有外部传入的信息
             string strExternal = (Application.Current as App).ExternalParameter;
             SingleInstance<Logger>.GetInstance().log.Warn(strExternal);
-            // The external parameter is JSON. A null or empty string gives a null object, which
-            // skips the language and process path setup below.
+            // The external parameter is JSON. App leaves it "" when none is given, which gives a
+            // null object and skips the language and process path setup below.
             CExternalParameter jsonInfo = JsonConvert.DeserializeObject<CExternalParameter>(strExternal) as CExternalParameter;
             int language = 0;
             if (jsonInfo != null)

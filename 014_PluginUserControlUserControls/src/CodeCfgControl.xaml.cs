@@ -158,7 +158,7 @@ namespace PluginUserControl.UserControls
 
             try
             {
-                Regex regex = new Regex(@"{0x[0-9,a-f][0-9,a-f]}", RegexOptions.IgnoreCase);
+                Regex regex = new Regex(@"{0x[0-9a-f][0-9a-f]}", RegexOptions.IgnoreCase);
                 MatchCollection matches = regex.Matches(strValue);
                 // Each escape is 6 characters long but counts as 1, hence 5 subtracted per match.
                 // Example: "{0x0D}AB" has length 8 and one match, giving an effective length of 3.

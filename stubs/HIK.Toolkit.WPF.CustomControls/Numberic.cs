@@ -12,6 +12,11 @@ namespace HIK.Toolkit.WPF.CustomControls
 
         public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
+        /// <summary>
+        /// Raised after the user's typing changed Value (and a two-way binding has passed it on).
+        /// </summary>
+        public event RoutedEventHandler OnValueChanged;
+
         public Numberic()
         {
             Text = "0";
@@ -21,6 +26,7 @@ namespace HIK.Toolkit.WPF.CustomControls
                 if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out value) && value != Value)
                 {
                     Value = value;
+                    OnValueChanged?.Invoke(this, new RoutedEventArgs());
                 }
             };
         }

@@ -1,3 +1,8 @@
+using JaltaTra.Utils;
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
 namespace JaltaTra.Model.MVDEncMonitor
 {
     // 以下枚举对应原始C代码，必须一一对应
@@ -99,4 +104,86 @@ namespace JaltaTra.Model.MVDEncMonitor
             System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 16)]
         public uint[] nReserved;
     };
+
+    /// <summary>
+    /// Reads the licence keys of this computer through the native licence monitor
+    /// (Utils.MVDEncMonitor). Nothing here decides whether a licence is valid: it only passes on
+    /// what the monitor reports.
+    /// </summary>
+    public class MVDEncMonitorUtil
+    {
+        /// <summary>
+        /// Licence information of the local host, valid only when _bHasLicenseInfo is true.
+        /// </summary>
+        private MVD_ENC_LICENSE_INFO _stLicenseInfo;
+        private bool _bHasLicenseInfo = false;
+
+        /// <summary>
+        /// Reads the keys, products and features of the local host. Returns 0 on success, the native
+        /// code on failure, or -1 when the monitor cannot be called (e.g. its DLL is missing).
+        /// </summary>
+        public int GetKeyInfo()
+        {
+            int nRet = -1;
+            _bHasLicenseInfo = false;
+            // The structure is several MB, so it is read from unmanaged memory rather than marshalled
+            // on the stack.
+            IntPtr pLicenseInfo = IntPtr.Zero;
+            try
+            {
+                MVD_ENC_INFO_CUSTOM_CONFIG stConfig = new MVD_ENC_INFO_CUSTOM_CONFIG();
+                stConfig.enScopeType = MVD_ENC_INFO_SCOPE_TYPE.MVD_INFO_SCOPE_LOCALHOST;
+                stConfig.chScopeVal = new byte[64];
+                stConfig.nReserved = new uint[32];
+                pLicenseInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MVD_ENC_LICENSE_INFO)));
+                nRet = Utils.MVDEncMonitor.MVD_GetLicenseInfo(ref stConfig, pLicenseInfo);
+                if (0 == nRet)
+                {
+                    _stLicenseInfo = (MVD_ENC_LICENSE_INFO)Marshal.PtrToStructure(pLicenseInfo, typeof(MVD_ENC_LICENSE_INFO));
+                    _bHasLicenseInfo = true;
+                }
+                else
+                {
+                    SingleInstance<Logger>.GetInstance().log.ErrorFormat("[ret={0}] get key info failed", nRet);
+                }
+            }
+            catch (Exception ex)
+            {
+                SingleInstance<Logger>.GetInstance().log.Error(ex);
+            }
+            finally
+            {
+                if (pLicenseInfo != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(pLicenseInfo);
+                }
+            }
+            return nRet;
+        }
+
+        /// <summary>
+        /// ID of the first soft key on this host that is not activated yet (MVD_IKEY_SL_ADMIN or
+        /// MVD_IKEY_SL_ADMIN_UNLOCK), read by the last GetKeyInfo. "" when there is none.
+        /// </summary>
+        public string GetAdminKey()
+        {
+            if (!_bHasLicenseInfo || _stLicenseInfo.chKeyInfoList == null)
+            {
+                return "";
+            }
+
+            uint nNumOfKeys = Math.Min(_stLicenseInfo.nNumOfKeys, (uint)_stLicenseInfo.chKeyInfoList.Length);
+            for (int i = 0; i < nNumOfKeys; i++)
+            {
+                MVD_ENC_KEY_INFO stKeyInfo = _stLicenseInfo.chKeyInfoList[i];
+                if (stKeyInfo.enKeyType == MVD_ENC_KEY_TYPE.MVD_IKEY_SL_ADMIN || stKeyInfo.enKeyType == MVD_ENC_KEY_TYPE.MVD_IKEY_SL_ADMIN_UNLOCK)
+                {
+                    // The ID is NUL-terminated inside its 32 bytes.
+                    int nLen = Array.IndexOf(stKeyInfo.chKeyID, (byte)0);
+                    return Encoding.ASCII.GetString(stKeyInfo.chKeyID, 0, nLen < 0 ? stKeyInfo.chKeyID.Length : nLen);
+                }
+            }
+            return "";
+        }
+    }
 }
