@@ -9,18 +9,36 @@ namespace Station.Tests.IPluginProtocol
 {
     public class PluginConfigTests
     {
+        private static KeyValueTempleManger Templates(string key)
+        {
+            KeyValueTempleManger templates = new KeyValueTempleManger();
+            templates.ListKeyValueTemple.Add(new KeyValueTemple { ID = "1", Key = key, Value = "{code}", ValueType = "string" });
+            return templates;
+        }
+
         [Fact]
-        public void PluginParamsRoundTripThroughTheConfigFile()
+        public void ParamsAndTheThreeTemplateListsRoundTripThroughTheConfigFile()
         {
             PluginInfo info = new PluginInfo();
             info.PlguinConfig.PluginParams.Add(new PluginParam { ParamKey = "Port", ParamType = "int", ParamMin = "1", ParamMax = "65535", ParamValues = new List<string> { "a", "b" }, ParamValue = "9000" });
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Config.xml");
             try
             {
-                new PluginInfoConfig(info).DoSaveTofile(path);
-                PluginParam read = new PluginInfoConfig(path).CopyToPluginInfo().PlguinConfig.PluginParams[0];
-                Assert.Equal(new[] { "Port", "int", "1", "65535", "9000" }, new[] { read.ParamKey, read.ParamType, read.ParamMin, read.ParamMax, read.ParamValue });
-                Assert.Equal(new[] { "a", "b" }, read.ParamValues);
+                PluginInfoConfig config = new PluginInfoConfig();
+                config.LoadParamsByPluginInfo(info);
+                config.LoadParamsKeyValueTemple(Templates("body"));
+                config.LoadParamsHeaderKeyValueTemple(Templates("header"));
+                config.LoadParamsParamsKeyValueTemple(Templates("query"));
+                config.DoSaveTofile(path);
+
+                PluginInfoConfig read = new PluginInfoConfig(path);
+                PluginParam param = read.CopyToPluginInfo().PlguinConfig.PluginParams[0];
+                Assert.Equal(new[] { "Port", "int", "1", "65535", "9000" }, new[] { param.ParamKey, param.ParamType, param.ParamMin, param.ParamMax, param.ParamValue });
+                Assert.Equal(new[] { "a", "b" }, param.ParamValues);
+                KeyValueTemple body = read.GetKeyValueParamFromXML().ListKeyValueTemple[0];
+                Assert.Equal(new[] { "1", "body", "{code}", "string" }, new[] { body.ID, body.Key, body.Value, body.ValueType });
+                Assert.Equal("header", read.GetHeaderKeyValueParamFromXML().ListKeyValueTemple[0].Key);
+                Assert.Equal("query", read.GetParamsKeyValueParamFromXML().ListKeyValueTemple[0].Key);
             }
             finally
             {
