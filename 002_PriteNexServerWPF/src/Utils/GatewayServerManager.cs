@@ -10,6 +10,7 @@ using System.Windows;
 using PriteNexServerWPF.View;
 using System.IO;
 using IPluginProtocol;
+using ProtocolStruct;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.ComponentModel;
@@ -99,6 +100,10 @@ namespace PriteNexServerWPF.Utils
                 // Configuration must load before the plugin and database steps below, which read
                 // GatewayInfo from it.
                 SingleInstance<CGatewayConfig>.GetInstance().GatewayConfigInit($"{configPath}\\PriteNexCfg.xml");
+
+                // 加载已启用的子项插件
+                SingleInstance<CPluginManger>.GetInstance().LoadPlugins(
+                    SingleInstance<CGatewayConfig>.GetInstance().GatewayInfo.ListEnablePlugins);
 
                 // 设置配置状态插件
                 SingleInstance<CPluginManger>.GetInstance().SetOutputPlugin(
@@ -382,19 +387,19 @@ namespace PriteNexServerWPF.Utils
             {
                 switch (curLang)
                 {
-                    case LanguageTypeEnum.Chinese:
+                    case LanguageTypeEnum.zh_CN:
                         curLangName = plugin.PluginNameCh;
                         break;
-                    case LanguageTypeEnum.English:
+                    case LanguageTypeEnum.en_US:
                         curLangName = plugin.PluginNameEn;
                         break;
-                    case LanguageTypeEnum.Korea:
+                    case LanguageTypeEnum.corean:
                         curLangName = plugin.PluginNameCorean;
                         break;
-                    case LanguageTypeEnum.Traditional:
+                    case LanguageTypeEnum.traditional:
                         curLangName = plugin.PluginNameTraditional;
                         break;
-                    case LanguageTypeEnum.Vietnam:
+                    case LanguageTypeEnum.vietnam:
                         curLangName = plugin.PluginNameVietnam;
                         break;
                 }
@@ -437,7 +442,7 @@ namespace PriteNexServerWPF.Utils
             {
                 UploadStatusMsg msgBody = new UploadStatusMsg();
                 msgBody.FusionResultIndex = entity.GUID;
-                // UploadState 0 maps to 2 (failed), any other value to 1 (succeeded).
+                // UploadState is the plugin's code: 0 (success) maps to 2 (uploaded), any other value to 1 (failed).
                 msgBody.UploadStatus = (0 == entity.UploadState ? 2 : 1);
                 msgBody.UploadDescription = entity.Response;
 
@@ -636,6 +641,28 @@ namespace PriteNexServerWPF.Utils
         /// </summary>
         private void DeInitComponentSDK()
         {
+            try
+            {
+                // The message worker stops first, so no message is handled once the component is
+                // unregistered.
+                _msgUtils.DeInit();
+
+                int ret = CMComponentSDKUtils.CMComponentUnRegister();
+                if (0 != ret)
+                {
+                    SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).ErrorFormat("[ret={0}] UnRegist Component Failed!", ret);
+                }
+
+                ret = CMComponentSDKUtils.CMComponentDeInit();
+                if (0 != ret)
+                {
+                    SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).ErrorFormat("[ret={0}] DeInit Component Failed!", ret);
+                }
+            }
+            catch (Exception ex)
+            {
+                SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).Error(ex);
+            }
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace PriteNexServerWPF.Utils
         public string FusionResultIndex;
 
         /// <summary>
-        /// 上传状态，1:上传成功，2:上传失败
+        /// 上传状态，1:上传失败，2:上传成功
         /// </summary>
         public int UploadStatus;
 
