@@ -20,7 +20,7 @@ namespace HttpOutputPlugin
             int type = (int)value;
             switch (type)
             {
-                case (int)VOLUME_UNIT.MM:
+                case (int)VOLUME_UNIT.VOLUME_MM:
                     return "mm";
                 default:
                     return "cm";
@@ -37,9 +37,9 @@ namespace HttpOutputPlugin
             switch (type)
             {
                 case "mm":
-                    return (int)VOLUME_UNIT.MM;
+                    return (int)VOLUME_UNIT.VOLUME_MM;
                 default:
-                    return (int)VOLUME_UNIT.CM;
+                    return (int)VOLUME_UNIT.VOLUME_CM;
 
             }
         }
@@ -57,7 +57,7 @@ namespace HttpOutputPlugin
             int type = (int)value;
             switch (type)
             {
-                case (int)WEIGHT_UNIT.KG:
+                case (int)WEIGHT_UNIT.WEIGHT_KG:
                     return "kg";
                 default:
                     return "g";
@@ -73,9 +73,9 @@ namespace HttpOutputPlugin
             switch (type)
             {
                 case "kg":
-                    return (int)WEIGHT_UNIT.KG;
+                    return (int)WEIGHT_UNIT.WEIGHT_KG;
                 default:
-                    return (int)WEIGHT_UNIT.G;
+                    return (int)WEIGHT_UNIT.WEIGHT_G;
 
             }
         }
@@ -93,11 +93,11 @@ namespace HttpOutputPlugin
             int type = (int)value;
             switch (type)
             {
-                case (int)ENCRYPT_RESULT_ENCODE.Base64:
+                case (int)ENCRYPT_RESULT_ENCODE.ENCODE_BASE64:
                     return "Base64";
-                case (int)ENCRYPT_RESULT_ENCODE.UpperCase:
+                case (int)ENCRYPT_RESULT_ENCODE.ENCODE_UPPER:
                     return "UpperCase";
-                case (int)ENCRYPT_RESULT_ENCODE.LowerCase:
+                case (int)ENCRYPT_RESULT_ENCODE.ENCODE_LOWER:
                     return "LowerCase";
                 default:
                     return "Base64";
@@ -113,13 +113,13 @@ namespace HttpOutputPlugin
             switch (type)
             {
                 case "Base64":
-                    return (int)ENCRYPT_RESULT_ENCODE.Base64;
+                    return (int)ENCRYPT_RESULT_ENCODE.ENCODE_BASE64;
                 case "UpperCase":
-                    return (int)ENCRYPT_RESULT_ENCODE.UpperCase;
+                    return (int)ENCRYPT_RESULT_ENCODE.ENCODE_UPPER;
                 case "LowerCase":
-                    return (int)ENCRYPT_RESULT_ENCODE.LowerCase;
+                    return (int)ENCRYPT_RESULT_ENCODE.ENCODE_LOWER;
                 default:
-                    return (int)ENCRYPT_RESULT_ENCODE.Base64;
+                    return (int)ENCRYPT_RESULT_ENCODE.ENCODE_BASE64;
 
             }
         }

@@ -4,7 +4,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using static ProtocolStruct;
+using ProtocolStruct;
 
 namespace HttpOutputPlugin
 {

@@ -56,9 +56,8 @@ namespace HttpOutputPlugin
 
                 if (m_nHandle >= 0)
                 {
-                    // The scheme is chosen by substring match, so any URL containing "https"
-                    // anywhere takes the HTTPS call.
-                    if (strUrl.Contains("https"))
+                    // The scheme of the URL chooses the HTTPS call.
+                    if (strUrl.StartsWith("https", StringComparison.OrdinalIgnoreCase))
                     {
                         IntPtr pRes = HttpDLLOutPut.HttpsModulePost(m_nHandle, strUrl, ptrData, arrData.Length, nTimeOut, ptrHeader, nHeaderLen, headerCount);
                         strResp = MarshalNativeToManaged(pRes);

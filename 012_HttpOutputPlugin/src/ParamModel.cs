@@ -6,16 +6,16 @@ namespace HttpOutputPlugin
     /// Bound settings for the HTTP output page; every setter raises PropertyChanged under the
     /// property's own name, so renaming a property means changing its string to match.
     /// </summary>
-    public class ParamModel : ModelBase
+    public partial class ParamModel : ModelBase
     {
 
         private string _url = "http://127.0.0.1";
-        private int _uploadtype = (int)UPLOAD_TYPE.FUSION_CODE;
-        private int _modelselect = (int)UPLOAD_MODEL.HTTPPOST;
-        private int _datatype = (int)UPLOAD_DATA.FORM;
+        private int _uploadtype = (int)UPLOAD_TYPE.POST;
+        private int _modelselect = (int)MODEL_SELECT.BODY;
+        private int _datatype = (int)DATA_TYPE.UNLECODE;
         /// <summary>
-        /// Request timeout passed to the native call, in the unit that module expects; the default
-        /// is 2000.
+        /// Request timeout passed to the transport (012: the native call, in the unit that module
+        /// expects; 013: HttpWebRequest, in ms); the default is 2000.
         /// </summary>
         private int _timeout = 2000;
         /// <summary>
@@ -23,7 +23,7 @@ namespace HttpOutputPlugin
         /// </summary>
         private string _dataTemplate = "{code} {time1}";
         private string _codeTemplate = "";
-        private int _splitType = (int)SPLITTYPE.NOSPLIT;
+        private int _splitType = (int)PluginUserControl.UserControls.CodeSplitType.Middle;
         private string _frontDelimiter = "";
         private string _backDelimiter = "";
         /// <summary>
@@ -31,11 +31,11 @@ namespace HttpOutputPlugin
         /// </summary>
         private string _middleDelimiter = ",";
         private string _customNoread = "NoRead";
-        private int _weightUnit = (int)WEIGHT_UNIT.KG;
+        private int _weightUnit = (int)WEIGHT_UNIT.WEIGHT_KG;
         /// <summary>
         /// Weight defaults to KG and volume to MM, matching the converters' non-default branches.
         /// </summary>
-        private int _volumeUnit = (int)VOLUME_UNIT.MM;
+        private int _volumeUnit = (int)VOLUME_UNIT.VOLUME_MM;
         private int _delayTime = 10;
         private string _headerKeyValue = "";
         private bool _httpResponseEnable = false;
@@ -59,16 +59,16 @@ namespace HttpOutputPlugin
         private string _encryptHeaderFieldHyphen = "&";
         private bool _encryptValueOnlyEnable = false;
         private bool _encryptHeaderASCIISortEnable = false;
-        private int _encryptMethod = (int)ENCRYPT_METHOD_TYPE.MD5;
-        private int _encryptResultEncode = (int)ENCRYPT_RESULT_ENCODE.Base64;
+        private int _encryptMethod = (int)ENCRYPT_METHOD.ENCRYPT_MD5;
+        private int _encryptResultEncode = (int)ENCRYPT_RESULT_ENCODE.ENCODE_BASE64;
         private bool _uploadOverImageEnable = false;
         private int _overImageTimeout = 1000;
 
         private bool _recordResponse = false;
 
         /// <summary>
-        /// The default is plain HTTP on localhost; HttpPostMsg picks the HTTPS call by a substring
-        /// check on this value.
+        /// The default is plain HTTP on localhost; 012's HttpPostMsg picks the HTTPS call by the
+        /// scheme of this value.
         /// </summary>
         public string URL {
             get { return _url; }

@@ -286,12 +286,19 @@ namespace HttpOutputPlugin
                 // Everything not bound to a list binds to BussinessParam. Saving persists whatever
                 // the bindings have written into it.
                 this.DataContext = _protocol.BussinessParam;
-                // The starting layout follows the saved settings. Http upload with Json mode shows
+                // The radios show the saved Params/Body mode and data type; their Click handlers
+                // write them back.
+                RadioParam.IsChecked = _protocol.BussinessParam.ModelSelect == (int)MODEL_SELECT.PARAMS;
+                RadioBody.IsChecked = _protocol.BussinessParam.ModelSelect == (int)MODEL_SELECT.BODY;
+                RadioButtonJson.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.JSON;
+                RadioButtonText2.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.TEXT;
+                RadioButtonurlEncode.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.UNLECODE;
+                // The starting layout follows the saved settings. POST with Params mode shows
                 // only parameters. Otherwise urlEncode and Json data show the key/value list and
                 // any other data type shows the template control.
-                if (_protocol.BussinessParam.UploadType == (int)BussinessParamStruct.UploadTypeEu.Http)
+                if (_protocol.BussinessParam.UploadType == (int)UPLOAD_TYPE.POST)
                 {
-                    if (_protocol.BussinessParam.ModelSelect == (int)BussinessParamStruct.ModelSelectEu.Json)
+                    if (_protocol.BussinessParam.ModelSelect == (int)MODEL_SELECT.PARAMS)
                     {
                         StackPanelKeyValueParams.Visibility = Visibility.Visible;
                         StackPanelKeyValue.Visibility = Visibility.Collapsed;
@@ -301,7 +308,7 @@ namespace HttpOutputPlugin
                     {
                         this.StackPanelKeyValueParams.Visibility = Visibility.Collapsed;
 
-                        if (_protocol.BussinessParam.DataType == (int)BussinessParamStruct.DataTypeEu.urlEncode || _protocol.BussinessParam.DataType == (int)BussinessParamStruct.DataTypeEu.Json)
+                        if (_protocol.BussinessParam.DataType == (int)DATA_TYPE.UNLECODE || _protocol.BussinessParam.DataType == (int)DATA_TYPE.JSON)
                         {
                             StackPanelKeyValue.Visibility = Visibility.Visible;
                             this.GridModelTemple.Visibility = Visibility.Collapsed;
@@ -313,7 +320,7 @@ namespace HttpOutputPlugin
                         }
                     }                                   
                 }
-                else if (_protocol.BussinessParam.UploadType == (int)BussinessParamStruct.UploadTypeEu.Json)
+                else if (_protocol.BussinessParam.UploadType == (int)UPLOAD_TYPE.GET)
                 {
                     this.gridRadiobuttonConfig.Visibility = Visibility.Collapsed;
                     this.StackPanelKeyValue.Visibility = Visibility.Collapsed;
@@ -610,6 +617,7 @@ namespace HttpOutputPlugin
         /// <param name="e"></param>
         private void RadioJsonClick(object sender,RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.JSON;
             this.StackPanelKeyValue.Visibility = Visibility.Visible;
             this.GridModelTemple.Visibility = Visibility.Collapsed;
         }
@@ -621,6 +629,7 @@ namespace HttpOutputPlugin
         /// <param name="e"></param>
         private void RadioButtonText(object sender,RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.TEXT;
             this.StackPanelKeyValue.Visibility = Visibility.Collapsed;
             this.GridModelTemple.Visibility = Visibility.Visible;
         }
@@ -632,6 +641,7 @@ namespace HttpOutputPlugin
         /// <param name="e"></param>
         private void RadiourlEncodeClick(object sender,RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.UNLECODE;
             // This only sets Visible when the list is collapsed. The template grid is always
             // hidden, as with Json.
             if(this.StackPanelKeyValue.Visibility== Visibility.Collapsed)
@@ -650,6 +660,7 @@ namespace HttpOutputPlugin
         /// <param name="e"></param>
         private void RadioParamClick(object sender,RoutedEventArgs e)
         {
+            _protocol.BussinessParam.ModelSelect = (int)MODEL_SELECT.PARAMS;
             this.StackPanelKeyValueParams.Visibility = Visibility.Visible;
             this.StackPanelKeyValue.Visibility = Visibility.Collapsed;
             this.GridModelTemple.Visibility = Visibility.Collapsed;
@@ -662,6 +673,7 @@ namespace HttpOutputPlugin
         /// <param name="e"></param>
         private void RadioBodyClick(object sender,RoutedEventArgs e)
         {
+            _protocol.BussinessParam.ModelSelect = (int)MODEL_SELECT.BODY;
             this.StackPanelKeyValueParams.Visibility = Visibility.Collapsed;
 
             // When switching back to Body, the data-type radio that is already checked decides

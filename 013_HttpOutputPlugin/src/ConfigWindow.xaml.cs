@@ -259,6 +259,14 @@ namespace HttpOutputPlugin
                 // Set after the collections are filled; the XAML bindings such as
                 // ComboBoxHttpModelSelect.SelectedIndex to UploadType resolve against this object.
                 this.DataContext = _protocol.BussinessParam;
+                // The radios show the saved Params/Body mode and data type; their Click handlers
+                // write them back.
+                RadioParam.IsChecked = _protocol.BussinessParam.ModelSelect == (int)MODEL_SELECT.PARAMS;
+                RadioBody.IsChecked = _protocol.BussinessParam.ModelSelect == (int)MODEL_SELECT.BODY;
+                RadioButtonJson.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.JSON;
+                RadioButtonText2.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.TEXT;
+                RadioButtonurlEncode.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.UNLECODE;
+                RadioButtonFormData.IsChecked = _protocol.BussinessParam.DataType == (int)DATA_TYPE.FORM_DATA;
                 // UploadType 0 matches the first combo item (POST) and 1 the second (GET); the
                 // same index mapping is used in httpModelSelectChanged.
                 if (_protocol.BussinessParam.UploadType == 0)
@@ -275,7 +283,7 @@ namespace HttpOutputPlugin
                     else
                     {
                         StackPanelKeyValueParams.Visibility = Visibility.Collapsed;
-                        if (_protocol.BussinessParam.DataType == (int)Http_Data_Type.Http_Data_FormData || _protocol.BussinessParam.DataType == (int)Http_Data_Type.Http_Data_Param || _protocol.BussinessParam.DataType == (int)Http_Data_Type.Http_Data_UrlEncoded)
+                        if (_protocol.BussinessParam.DataType == (int)DATA_TYPE.FORM_DATA || _protocol.BussinessParam.DataType == (int)DATA_TYPE.JSON || _protocol.BussinessParam.DataType == (int)DATA_TYPE.UNLECODE)
                         {
                             this.StackPanelKeyValue.Visibility = Visibility.Visible;
                             this.GridModelTemple.Visibility = Visibility.Collapsed;
@@ -537,6 +545,7 @@ namespace HttpOutputPlugin
 
         private void RadioJsonClick(object sender, RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.JSON;
             // Every body data type except Text uses the key/value table, so these handlers show it
             // and hide the free-text template.
             if (this.StackPanelKeyValue.Visibility == Visibility.Collapsed)
@@ -548,11 +557,13 @@ namespace HttpOutputPlugin
 
         private void RadioButtonText(object sender, RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.TEXT;
             this.StackPanelKeyValue.Visibility = Visibility.Collapsed;
             this.GridModelTemple.Visibility = Visibility.Visible;
         }
         private void RadioFormDataClick(object sender, RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.FORM_DATA;
             if (this.StackPanelKeyValue.Visibility == Visibility.Collapsed)
             {
                 this.StackPanelKeyValue.Visibility = Visibility.Visible;
@@ -562,6 +573,7 @@ namespace HttpOutputPlugin
 
         private void RadiourlEncodeClick(object sender, RoutedEventArgs e)
         {
+            _protocol.BussinessParam.DataType = (int)DATA_TYPE.UNLECODE;
             if (this.StackPanelKeyValue.Visibility == Visibility.Collapsed)
             {
                 this.StackPanelKeyValue.Visibility = Visibility.Visible;
@@ -571,12 +583,14 @@ namespace HttpOutputPlugin
 
         private void RadioParamClick(object sender, RoutedEventArgs e)
         {
+            _protocol.BussinessParam.ModelSelect = (int)MODEL_SELECT.PARAMS;
             this.StackPanelKeyValueParams.Visibility = Visibility.Visible;
             this.StackPanelKeyValue.Visibility = Visibility.Collapsed;
             this.GridModelTemple.Visibility = Visibility.Collapsed;
         }
         private void RadioBodyClick(object sender, RoutedEventArgs e)
         {
+            _protocol.BussinessParam.ModelSelect = (int)MODEL_SELECT.BODY;
             this.StackPanelKeyValueParams.Visibility = Visibility.Collapsed;
             // Restores the body editor that matches the chosen data type: free text for Text, the
             // key/value table otherwise.

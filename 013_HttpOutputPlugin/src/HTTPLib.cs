@@ -52,11 +52,11 @@ namespace HttpOutputPlugin
     /// <summary>
     /// Zero means success; every failure is negative.
     /// </summary>
-    enum HTTP_OUTPUT_ERROR
+    enum HTTP_ERROR
     {
-        HTTP_OK = 0,
-        HTTP_SEND_ERROR = -1,
-        HTTP_TIME_OUT = -2
+        HTTP_SUCCEED = 0,
+        HTTP_FAIL = -1,
+        HTTP_TIMEOUT = -2
     }
     #endregion
 }
