@@ -20,7 +20,7 @@ namespace WebSocketOutputPlugin
             NOT_FIND = 2,
             ERROR = -1
         };
-        private LanguageTypeEnum _language = LanguageTypeEnum.Chinese;
+        private LanguageTypeEnum _language = LanguageTypeEnum.zh_CN;
         /// <summary>
         /// 插件的配置
         /// </summary>
@@ -65,7 +65,7 @@ namespace WebSocketOutputPlugin
         /// <summary>
         /// 输出方式：0-远程-同步，1-远程-异步
         /// </summary>
-        private OutputTypeEnum _outputType = OutputTypeEnum.Remote_Asyn;
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;
 
         /// <summary>
         /// 插件业务参数
@@ -369,6 +369,7 @@ namespace WebSocketOutputPlugin
                     // the stored values and not any unsaved edits.
                     PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref this._bussinessParam);
                     _configWindow = new ConfigWindow(this, handle, showResult);
+                    _configWindowHandle = handle;
                 }
                 _configWindow.SetActivedCallback(this._configActivedCallback);
                 _configWindow.Show();
@@ -440,16 +441,13 @@ namespace WebSocketOutputPlugin
                 // Clears the previous reply before sending, so a stale response from an earlier
                 // parcel cannot be matched against this one.
                 m_cWebSocketManager.WSResponseMsg = string.Empty;
+                // The event is reset before the send, so a fast reply still releases the wait.
+                m_eGetWSResponse.Reset();
 
                 int nRet = m_cWebSocketManager.SendMessage(wsMsg);
 
                 if (BussinessParam.WebSocketResponseEnable)
                 {
-                    // The event is reset only after the message has been sent. A reply that raises
-                    // SetWaitEventFinish between the send and this reset is cleared, and the wait
-                    // then runs the full timeout. The response text itself is still read
-                    // afterwards.
-                    m_eGetWSResponse.Reset();
                     // The return value of the wait is ignored. On timeout the last stored response
                     // is matched, which is empty unless a reply arrived late, and an empty
                     // response gives "No message" and state 3.
@@ -550,7 +548,7 @@ namespace WebSocketOutputPlugin
             _debugInfoCallback = callback;
         }
 
-        public void SendDebugInfo(string msg, DebugInfoTypeEnum infoType = DebugInfoTypeEnum.Debug_Info)
+        public void SendDebugInfo(string msg, DebugInfoTypeEnum infoType = DebugInfoTypeEnum.Normal)
         {
             if (_debugInfoCallback != null)
             {
@@ -766,7 +764,7 @@ namespace WebSocketOutputPlugin
         /// </summary>
         private void InitThread()
         {
-            if (OutputTypeEnum.Remote_Asyn == _outputType)
+            if (OutputTypeEnum.ASYNC_TYPE == _outputType)
             {
                 if (m_ThreadAsyUpload == null)
                 {
@@ -1074,7 +1072,7 @@ namespace WebSocketOutputPlugin
                     if (GetTimeStamp() - m_lGetCarIdTime > BussinessParam.BeforeTriggerTime)
                     {
                         _strCarCode = BussinessParam.DefaultCarCode;
-                        SendDebugInfo(String.Format("recv carcode too early.[before time={0}]", BussinessParam.BeforeTriggerTime), DebugInfoTypeEnum.Log_Info);
+                        SendDebugInfo(String.Format("recv carcode too early.[before time={0}]", BussinessParam.BeforeTriggerTime), DebugInfoTypeEnum.Normal);
                     }
 
                     result = _strCarCode;
@@ -1084,7 +1082,7 @@ namespace WebSocketOutputPlugin
                 // also causes the wait.
                 if (result == BussinessParam.DefaultCarCode)
                 {
-                    SendDebugInfo(String.Format("wait carcode.[after time={0}]", BussinessParam.AfterTriggerTime), DebugInfoTypeEnum.Log_Info);
+                    SendDebugInfo(String.Format("wait carcode.[after time={0}]", BussinessParam.AfterTriggerTime), DebugInfoTypeEnum.Normal);
                     //等待触发信号返回结果
                     m_cCarIdEvent.Reset();
                     m_cCarIdEvent.WaitOne(BussinessParam.AfterTriggerTime);
@@ -1093,7 +1091,7 @@ namespace WebSocketOutputPlugin
                 lock (m_lockCarId)
                 {
                     result = _strCarCode;
-                    SendDebugInfo(String.Format("binding carcode.[carcode={0}]", result), DebugInfoTypeEnum.Debug_Info);
+                    SendDebugInfo(String.Format("binding carcode.[carcode={0}]", result), DebugInfoTypeEnum.Normal);
                     // Consuming the code here keeps the next trigger from inheriting it.
                     _strCarCode = BussinessParam.DefaultCarCode;
                 }
@@ -1132,7 +1130,7 @@ namespace WebSocketOutputPlugin
         }
 
         /// <summary>
-        /// Raised by the server when a client reply arrives, which releases the wait in
+        /// Raised when a reply arrives, in server or client mode, which releases the wait in
         /// PluginDoOutputSync.
         /// </summary>
         public void SetWaitEventFinish()

@@ -464,11 +464,10 @@ namespace WebSocketOutputPlugin
                     case WSDataType.Text://功能测试返回信息
                         {
                             var strReceiveMsg = e.DataFrame.ToText();
-                            // The waiting side is released before WSResponseMsg is assigned, so a
-                            // reader woken here can run before the assignment and see the previous
-                            // or an empty reply.
-                            _protocol.SetWaitEventFinish();
+                            // The reply is stored before the waiting side is released, so the
+                            // reader woken here sees it.
                             this.WSResponseMsg = strReceiveMsg;
+                            _protocol.SetWaitEventFinish();
                             logger.GetInstance().log("PriteNexWebSocketPlugin").Info("[WebSocketServer] ReceiveMsg:" + strReceiveMsg);
                             SendMsgToDebugView(string.Format("[WebSocketServer] Receive from [{1}:{2}]:[{0}]", strReceiveMsg, client.IP, client.Port));
                             break;
@@ -535,9 +534,8 @@ namespace WebSocketOutputPlugin
                     {
                         var revTxt = dataFrame.ToText();
                         SendMsgToDebugView(string.Format("[WebSocketClient] 收到websocket数据包:[{0}]", revTxt));
-                        // The client side stores the reply but never signals the waiting event,
-                        // unlike the server path.
                         this.WSResponseMsg = revTxt;
+                        _protocol.SetWaitEventFinish();
                         break;
                     }
                 case WSDataType.Binary:
