@@ -99,3 +99,16 @@ public class CTcpErrorCode
     }
 
 }
+
+/// <summary>
+/// Language resource keys of the connection states that ConvertWSA2View returns.
+/// </summary>
+public static class CTcpError
+{
+    public const string TCP_CLIENT_ERROR = "tcp_client_error";
+    public const string TCP_SEVER_SORTERROR = "tcp_sever_sorterror";
+    public const string TCP_SEVER_IPERROR = "tcp_sever_iperror";
+    public const string TCP_SEVER_NOCLIENT = "tcp_sever_noclient";
+    public const string TCP_SEVER_DISCONNECT = "tcp_sever_disconnect";
+    public const string TCP_OTHER = "tcp_other";
+}

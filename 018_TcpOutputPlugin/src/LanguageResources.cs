@@ -42,19 +42,19 @@ namespace TcpOutputPlugin
                 // Unknown language types fall back to English.
                 switch (type)
                 {
-                    case LanguageTypeEnum.ZH_CN:
+                    case LanguageTypeEnum.zh_CN:
                         strPath = _languageZh;
                         break;
                     case LanguageTypeEnum.en_US:
                         strPath = _languageEn;
                         break;
-                    case LanguageTypeEnum.CHEN:
+                    case LanguageTypeEnum.corean:
                         strPath = _languageCorean;
                         break;
-                    case LanguageTypeEnum.TRADITIONAL:
+                    case LanguageTypeEnum.traditional:
                         strPath = _languageTraditional;
                         break;
-                    case LanguageTypeEnum.VIETNAM:
+                    case LanguageTypeEnum.vietnam:
                         strPath = _languageVietnam;
                         break;
                     default:

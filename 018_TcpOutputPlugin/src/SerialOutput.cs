@@ -177,7 +177,7 @@ namespace TcpOutputPlugin
                                 buf = new byte[m_Sort.BytesToRead];
                                 len = m_Sort.Read(buf, 0, buf.Length);
 
-                                m_pTCPProtocol.ProcessGalviVoWeightCmd(buf, len);
+                                m_pTCPProtocol.ProcessZhongHangWeightCmd(buf, len);
                             }
 
                         }
@@ -213,7 +213,7 @@ namespace TcpOutputPlugin
                 srPort.Read(recedata, 0, length); //读取数据
 
                 //解析数据
-                m_pTCPProtocol.ProcessGalviVoWeightCmd(recedata, recedata.Length);
+                m_pTCPProtocol.ProcessZhongHangWeightCmd(recedata, recedata.Length);
             }
             catch (Exception ex)
             {

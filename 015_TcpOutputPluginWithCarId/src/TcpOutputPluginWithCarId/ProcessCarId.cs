@@ -183,7 +183,7 @@ namespace TcpOutputPluginWithCarId
                 // across two reads is rebuilt in order.
                 if (m_lReceiveBuffer.Count > 0)
                 {
-                    _protocol.SendDebugInfoToClient(string.Format("ListCount[{0}]",m_lReceiveBuffer.Count), DebugInfoTypeEnum.DebugInfo);
+                    _protocol.SendDebugInfoToClient(string.Format("ListCount[{0}]",m_lReceiveBuffer.Count), DebugInfoTypeEnum.Normal);
                     m_lReceiveBuffer.AddRange(szRecv);
                     szRecv = m_lReceiveBuffer.ToArray();
                     m_lReceiveBuffer.Clear();
@@ -202,11 +202,14 @@ namespace TcpOutputPluginWithCarId
                         nFirstMsgHead = i;
                         bFindHrad = true;
                        
-                        
+                        // A head too close to the end of the buffer to hold a whole frame is kept
+                        // (below the loop) and completed by the next read.
+                        if (i + m_nCarMsgLength > szRecv.Length)
+                        {
+                            break;
+                        }
                         // The tail is checked at the fixed offset head + m_nCarMsgLength - 1; with
-                        // the default length 10, a head at index 3 needs the tail at index 12. A
-                        // head too close to the end of the buffer makes this index run past the
-                        // array, which throws into the catch and drops the read.
+                        // the default length 10, a head at index 3 needs the tail at index 12.
                         if (szRecv[i + m_nCarMsgLength - 1] == m_bCarIdEnd)
                         {
                        
@@ -221,15 +224,19 @@ namespace TcpOutputPluginWithCarId
                         }
                     }
 
-                    // With header and tail checking off, every iteration treats bytes 0 to
-                    // m_nCarMsgLength - 1 as the frame, regardless of i.
+                    // With header and tail checking off, the read is cut into frames of
+                    // m_nCarMsgLength bytes from i on; a shorter rest is kept for the next read.
                     if (!_protocol.BussinessParam.HeaderTailEnable)
                     {
 
                         bFindHrad = true;
+                        nFirstMsgHead = i;
+                        if (i + m_nCarMsgLength > szRecv.Length)
+                        {
+                            break;
+                        }
                         bFindTail = true;
-                        nTailPos = m_nCarMsgLength - 1;
-                        nFirstMsgHead = 0;
+                        nTailPos = i + m_nCarMsgLength - 1;
                     }
                     // A frame is accepted only if the span head to tail can hold the car ID plus
                     // one byte; with the default ID length 4 the tail must be at least 5 past the
@@ -276,7 +283,7 @@ namespace TcpOutputPluginWithCarId
                         {
 
                             _protocol.SetCarCode(szCarCodeValue);
-                            _protocol.SendDebugInfoToClient(string.Format("Recv CarId,CallBack CarId:[{0}]", szCarCodeValue), DebugInfoTypeEnum.DebugInfo);
+                            _protocol.SendDebugInfoToClient(string.Format("Recv CarId,CallBack CarId:[{0}]", szCarCodeValue), DebugInfoTypeEnum.Normal);
                         }
                         SingleInstance<logger>.GetInstance().log("PriteNexTCPWithCarIdPlugin").InfoFormat("Recv CarId,CallBack CarId:[{0}]", szCarCodeValue);
                     }

@@ -13,10 +13,11 @@ using System.Threading.Tasks;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
+using ZalraFen.TcpPlugin.CTcpDefine;
 
 namespace TcpOutputPluginWithCarId
 {
-    public class TcpProtocol : PluginInterface, PluginInterfaceExtend, PluginConfigsInterface, PluginHandleMsgInterface, PluginInterfaceMsg, PluginInterfaceFusionProcess, PluginInterfaceFusionProcessEx
+    public class TcpProtocol : PluginInterface, PluginInterfaceExtend, PluginConfigsInterface, PluginHandleMsgInterface, PluginInterfaceMsg, PluginInterfaceFusionProcess, PluginInterfaceFusionProcessEx, ITcpOutPutOwner
     {
         #region 成员变量
         /// <summary>
@@ -31,7 +32,7 @@ namespace TcpOutputPluginWithCarId
         }
 
         private string m_strConfigXml = "";
-        private LanguageTypeEnum _language = LanguageTypeEnum.CN;
+        private LanguageTypeEnum _language = LanguageTypeEnum.zh_CN;
         public PluginInfo m_cPluginInfo = new PluginInfo();
         private PluginInfoConfig m_cPluginConfig = null;
         private componentMsgCallback m_fComMsgCallback = null;
@@ -52,7 +53,7 @@ namespace TcpOutputPluginWithCarId
         private ConfigWindow _configWindow = null;
         private int _configWindowHandle = 0;
         private WindowActivedCallback _configActivedCallback = null;
-        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC;
+        private OutputTypeEnum _outputType = OutputTypeEnum.ASYNC_TYPE;
         private TcpOutPutManager m_cTcpOutPutManager = new TcpOutPutManager();
         /// <summary>
         /// Second connection used only when DefferentPlc is set. Scan output then goes here, while
@@ -200,11 +201,14 @@ namespace TcpOutputPluginWithCarId
                 {
                     m_cTcpOutPutManager.TCPInit(BussinessParam.TcpType, BussinessParam.Port, BussinessParam.IP, this,TCP_CONNECT_OBJECT_TYPE.TCP_CONNECT_OBJECT_PLC);
                     m_cTcpOutPutManager.TCPSetEventCallback(); //设置接收数据回调           
+                    // TcpType 1 listens as a server; the other TCP mode connects as a client.
                     if (BussinessParam.TcpType == 1)
                     {
-                        // TcpType 1 is the mode that needs TCPBinding; the other TCP mode connects
-                        // without it.
                         m_cTcpOutPutManager.TCPBinding();
+                    }
+                    else
+                    {
+                        m_cTcpOutPutManager.SetReconnect();
                     }
                     if (BussinessParam.DefferentPlc)
                     {
@@ -214,6 +218,10 @@ namespace TcpOutputPluginWithCarId
                         if (BussinessParam.OutputTcpType == 1)
                         {
                             m_cTcpOutPutManagerOutput.TCPBinding();
+                        }
+                        else
+                        {
+                            m_cTcpOutPutManagerOutput.SetReconnect();
                         }
                     }
                     //外部连接是父级命名管道，消息窗口句柄可能还未产生
@@ -231,8 +239,8 @@ namespace TcpOutputPluginWithCarId
                 }
                 else
                 {
+                    // SetIPAndPort starts the receive loop itself.
                     _udpOutput.SetIPAndPort(BussinessParam.IP, BussinessParam.Port);
-                    _udpOutput.ReceiveAsync();
                 }
                 // Start with no car number matched.
                 _strCarCode = BussinessParam.DefaultCarCode;
@@ -377,6 +385,7 @@ namespace TcpOutputPluginWithCarId
                     // discarded.
                     PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref _bussinessParam);
                     _configWindow = new ConfigWindow(this, handle, showResult);
+                    _configWindowHandle = handle;
                 }
                 _configWindow.SetActivedCallback(_configActivedCallback);               
                 _configWindow.Show();
@@ -451,7 +460,7 @@ namespace TcpOutputPluginWithCarId
                 // Optional fixed pause before each send, in milliseconds.
                 Thread.Sleep(_delayTime);
                 byte[] packData = FormatOutputByte(fusionInfo);
-                SendDebugInfoToClient(string.Format("[tcp send] ascii={0}  hex={1}", Encoding.UTF8.GetString(packData), BitConverter.ToString(packData)), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                SendDebugInfoToClient(string.Format("[tcp send] ascii={0}  hex={1}", Encoding.UTF8.GetString(packData), BitConverter.ToString(packData)), DebugInfoTypeEnum.Normal);
                 
                 long ret = -1;
                 // With DefferentPlc set, a missing output connection leaves ret at -1 and the
@@ -609,7 +618,7 @@ namespace TcpOutputPluginWithCarId
             _udpOutput.SetDebugInfoCallback(callback);
         }
 
-        public void SendDebugInfoToClient(string strMsg, DebugInfoTypeEnum infoType = DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW)
+        public void SendDebugInfoToClient(string strMsg, DebugInfoTypeEnum infoType = DebugInfoTypeEnum.Normal)
         {
             if (m_cbDebugClientMsg != null)
             {
@@ -666,7 +675,7 @@ namespace TcpOutputPluginWithCarId
                     //获取tcp工作状态
                     if (isChanged || 0 != m_cTcpOutPutManager.WSACode)
                     {
-                        SendDebugInfoToClient("TCP ERROR CODE" + m_cTcpOutPutManager.WSACode.ToString(), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                        SendDebugInfoToClient("TCP ERROR CODE" + m_cTcpOutPutManager.WSACode.ToString(), DebugInfoTypeEnum.Normal);
                         m_cTcpOutPutManager.TCPDeInit();
                         m_cTcpOutPutManager.TCPInit(BussinessParam.TcpType, BussinessParam.Port, BussinessParam.IP, this,TCP_CONNECT_OBJECT_TYPE.TCP_CONNECT_OBJECT_PLC);
                         m_cTcpOutPutManager.TCPSetEventCallback(); //设置接收数据回调
@@ -684,7 +693,7 @@ namespace TcpOutputPluginWithCarId
                         if (m_cTcpOutPutManagerOutput != null)
                         {
                             isChanged = m_cTcpOutPutManagerOutput.TCPParamIsChanged(BussinessParam.OutputTcpType, BussinessParam.OutputPort, BussinessParam.OutputIP);
-                            SendDebugInfoToClient("TCP ERROR CODE" + m_cTcpOutPutManager.WSACode.ToString(), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                            SendDebugInfoToClient("TCP ERROR CODE" + m_cTcpOutPutManagerOutput.WSACode.ToString(), DebugInfoTypeEnum.Normal);
                             if (isChanged || 0 != m_cTcpOutPutManagerOutput.WSACode)
                             {
                                 m_cTcpOutPutManagerOutput.TCPDeInit();
@@ -711,6 +720,10 @@ namespace TcpOutputPluginWithCarId
                             {
                                 ret = m_cTcpOutPutManagerOutput.TCPBinding();
                             }
+                            else
+                            {
+                                ret = m_cTcpOutPutManagerOutput.SetReconnect();
+                            }
                         }
                     }
                     else
@@ -728,8 +741,7 @@ namespace TcpOutputPluginWithCarId
                 else
                 {
                     _udpOutput.SetIPAndPort(BussinessParam.IP, BussinessParam.Port);
-                    _udpOutput.ReceiveAsync();
-                    SendDebugInfoToClient(string.Format("udp init.{0}  {1}", BussinessParam.IP, BussinessParam.Port), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                    SendDebugInfoToClient(string.Format("udp init.{0}  {1}", BussinessParam.IP, BussinessParam.Port), DebugInfoTypeEnum.Normal);
                 }
 
                 if (_showStatusWindow != null)
@@ -744,8 +756,8 @@ namespace TcpOutputPluginWithCarId
                 }
                 if (null != _heartTimer)
                 {
-                    // Unlike PluginInit, the interval is applied here without the 200 ms floor.
-                    _heartTimer.Change(1000,BussinessParam.HeartInterval);
+                    // The same 200 ms floor as in PluginInit.
+                    _heartTimer.Change(1000, BussinessParam.HeartInterval < 200 ? 2000 : BussinessParam.HeartInterval);
                 }
                 _strCarCode = BussinessParam.DefaultCarCode;
 
@@ -916,7 +928,7 @@ namespace TcpOutputPluginWithCarId
         {
             // The worker thread exists only in ASYNC output mode. A second init replaces the
             // existing thread.
-            if (OutputTypeEnum.ASYNC == _outputType)
+            if (OutputTypeEnum.ASYNC_TYPE == _outputType)
             {
                 if (null == m_ThreadAsyUpload)
                 {
@@ -1173,6 +1185,22 @@ namespace TcpOutputPluginWithCarId
         }
 
 
+        // A TCP link (TcpOutPutManager) hands its reads and its state here. Car ids come from the PLC
+        // link only, as from the UDP receiver.
+        void ITcpOutPutOwner.TCPRecvData(TcpOutPutManager manager, byte[] data, int length)
+        {
+            SendDebugInfoToClient(string.Format("[Tcp msg:{0}]", BitConverter.ToString(data)), DebugInfoTypeEnum.Normal);
+            if ((TCP_CONNECT_OBJECT_TYPE)manager.ObjType == TCP_CONNECT_OBJECT_TYPE.TCP_CONNECT_OBJECT_PLC)
+            {
+                SingleInstance<ProcessCarId>.GetInstance().ProcessCarIdMsg(data);
+            }
+        }
+
+        void ITcpOutPutOwner.TCPStatusChanged(TcpOutPutManager manager, long code)
+        {
+            UpdateTCPStatus(code, (TCP_CONNECT_OBJECT_TYPE)manager.ObjType);
+        }
+
         public void UpdateTCPStatus(long nFlag, TCP_CONNECT_OBJECT_TYPE ObjType)
         {
             CUpdatePreview infoUpdatePreview = new CUpdatePreview();
@@ -1257,7 +1285,7 @@ namespace TcpOutputPluginWithCarId
         public string SetTriggerInfo(string strTriggerInfo)
         {
             //这时表明视频触发开始,视频结果出来是主动调用进来的
-            SendDebugInfoToClient(strTriggerInfo, DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+            SendDebugInfoToClient(strTriggerInfo, DebugInfoTypeEnum.Normal);
             //只能保证匹配到
             return MatchCarCode();
         }
@@ -1278,13 +1306,13 @@ namespace TcpOutputPluginWithCarId
                 if (GetTimeStamp() - m_lGetCarIdTime > BussinessParam.BeforeTriggerTime)
                 {
                     _strCarCode = BussinessParam.DefaultCarCode;
-                    SendDebugInfoToClient(string.Format("recv carcode too early.[before time={0}]", BussinessParam.BeforeTriggerTime), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                    SendDebugInfoToClient(string.Format("recv carcode too early.[before time={0}]", BussinessParam.BeforeTriggerTime), DebugInfoTypeEnum.Normal);
                 }
                 strCarCode = _strCarCode;
             }
             if (strCarCode == BussinessParam.DefaultCarCode)
             {
-                SendDebugInfoToClient(string.Format("wait carcode.[after time={0}]", BussinessParam.AfterTriggerTime), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                SendDebugInfoToClient(string.Format("wait carcode.[after time={0}]", BussinessParam.AfterTriggerTime), DebugInfoTypeEnum.Normal);
                 // Reset clears a signal left from an earlier code, so only a code arriving during
                 // this wait ends it early.
                 m_cCarIdEvent.Reset();
@@ -1294,7 +1322,7 @@ namespace TcpOutputPluginWithCarId
             {
                 //使用后立马清除 以免干扰下次
                 strCarCode = _strCarCode;
-                SendDebugInfoToClient(string.Format("binding carcode.[carcode={0}]", strCarCode), DebugInfoTypeEnum.DEBUG_INFO_TYPE_SHOW);
+                SendDebugInfoToClient(string.Format("binding carcode.[carcode={0}]", strCarCode), DebugInfoTypeEnum.Normal);
                 // Cleared after use so the same code cannot bind to the next trigger.
                 _strCarCode = BussinessParam.DefaultCarCode;
             }
@@ -1359,11 +1387,10 @@ namespace TcpOutputPluginWithCarId
         
         private void SentHeart(object state)
         {
-            // The heartbeat goes only to the PLC connection, UTF-8 encoded after binary wildcards
-            // are resolved.
+            // The heartbeat goes only to the PLC connection; each {0xHH} becomes that raw byte.
             if (BussinessParam.HeartEnable)
             {
-                var data = Encoding.UTF8.GetBytes(FormatBinaryWildcard(BussinessParam.HeartData));
+                var data = _dataFormat.FormatBinary2Byte(BussinessParam.HeartData);
 
                 m_cTcpOutPutManager.TCPSendMsg(data, data.Length);
             }
@@ -1376,12 +1403,12 @@ namespace TcpOutputPluginWithCarId
                 // Start and end markers must not be 0x00.
                 if (BussinessParam.CarIdMsgStart == "00" || BussinessParam.CarIdMsgEnd == "00")
                 {
-                    SendDebugInfoToClient("报文起始或结束符不能为0x00!", DebugInfoTypeEnum.DEBUG_INFO_TYPE_ERROR);
+                    SendDebugInfoToClient("报文起始或结束符不能为0x00!", DebugInfoTypeEnum.Error);
                     return false;
                 }
                 if (BussinessParam.HeartEnable && string.IsNullOrEmpty(BussinessParam.HeartData))
                 {
-                    SendDebugInfoToClient("心跳开启时心跳内容不能为空!", DebugInfoTypeEnum.DEBUG_INFO_TYPE_ERROR);
+                    SendDebugInfoToClient("心跳开启时心跳内容不能为空!", DebugInfoTypeEnum.Error);
                     return false;
                 }
                 // The +2 accounts for the one-byte start and end markers. For example, total
@@ -1389,19 +1416,19 @@ namespace TcpOutputPluginWithCarId
                 // fails.
                 if((BussinessParam.FuctionCodeLength + BussinessParam.CarIdLength + 2 > BussinessParam.CarMsgLength)&&BussinessParam.FuctionCodeEnable)
                 {
-                    SendDebugInfoToClient("功能码启用时 小车号长度+功能码长度+起始结束符长度 > 报文总长度!", DebugInfoTypeEnum.DEBUG_INFO_TYPE_ERROR);
+                    SendDebugInfoToClient("功能码启用时 小车号长度+功能码长度+起始结束符长度 > 报文总长度!", DebugInfoTypeEnum.Error);
                     return false;
                 }
                 //功能码是否开启   开启时 功能码长度+功能码位置<报文总长度
                 if(BussinessParam.FuctionCodeEnable&&(BussinessParam.FuctionCodeLength+ BussinessParam.FuctionCodeLocal+2> BussinessParam.CarMsgLength))
                 {
-                    SendDebugInfoToClient("功能码启用时 功能码长度 + 功能码位置 > 报文总长度!", DebugInfoTypeEnum.DEBUG_INFO_TYPE_ERROR);
+                    SendDebugInfoToClient("功能码启用时 功能码长度 + 功能码位置 > 报文总长度!", DebugInfoTypeEnum.Error);
                     return false;
                 }
                 //计算方式  小车号长度+小车号位置   该和  <后处理返回字符串
                 if(BussinessParam.CarIdLocal+ BussinessParam.CarIdLength>BussinessParam.CarMsgLength)
                 {
-                    SendDebugInfoToClient("小车号长度 + 小车号位置 > 报文总长度!", DebugInfoTypeEnum.DEBUG_INFO_TYPE_ERROR);
+                    SendDebugInfoToClient("小车号长度 + 小车号位置 > 报文总长度!", DebugInfoTypeEnum.Error);
                     return false;
                 }
 
@@ -1410,7 +1437,7 @@ namespace TcpOutputPluginWithCarId
             }
             catch(Exception ex)
             {
-                SendDebugInfoToClient(string.Format("校验参数有效性出错[{0}]", ex.Message), DebugInfoTypeEnum.DEBUG_INFO_TYPE_ERROR);
+                SendDebugInfoToClient(string.Format("校验参数有效性出错[{0}]", ex.Message), DebugInfoTypeEnum.Error);
                 SingleInstance<logger>.GetInstance().log("PriteNexTCPWithCarIdPlugin").Error(ex);
                 return false;
             }
