@@ -756,8 +756,8 @@ namespace TcpOutputPluginWithCarId
                 }
                 if (null != _heartTimer)
                 {
-                    // The same 200 ms floor as in PluginInit.
-                    _heartTimer.Change(1000, BussinessParam.HeartInterval < 200 ? 2000 : BussinessParam.HeartInterval);
+                    // Unlike PluginInit, the interval is applied here without the 200 ms floor.
+                    _heartTimer.Change(1000,BussinessParam.HeartInterval);
                 }
                 _strCarCode = BussinessParam.DefaultCarCode;
 
