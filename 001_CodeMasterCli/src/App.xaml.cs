@@ -73,6 +73,9 @@ namespace CodeMasterCli
                         //反初始化软加密
                         SingleInstance<SoftEncryptUtils>.GetInstance().DeInit();
                         // If soft-encryption init fails, it is torn down and no window is opened.
+                        // No window ever closes then, so the application is ended here.
+                        SingleInstance<Logger>.GetInstance().log.Error("licence check failed.");
+                        Shutdown();
                         return;
                     }
 

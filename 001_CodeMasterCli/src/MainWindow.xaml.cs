@@ -10,8 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using CodeMasterCli.Common;
-using CodeMasterCli.Common.ReadCode;
 using CodeMasterCli.Model;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Model.WindowsModule;
@@ -20,7 +18,6 @@ using CodeMasterCli.Utils;
 using log4net;
 using System.CodeDom.Compiler;
 using System.Timers;
-using HIK.Toolkit.WPF.UserControls;
 using System.Windows.Shell;
 using System.Runtime.Serialization.Json;
 using System.Runtime.InteropServices;
@@ -81,7 +78,7 @@ namespace CodeMasterCli
         /// Non-null while the dongle error dialog is open; ShowDongleErrorMsg uses this to avoid
         /// opening a second dialog on every failed check.
         /// </summary>
-        private MessageWindowEx _windowDongleError;
+        private MessageWindow _windowDongleError;
 
         /// <summary>
         /// Written by the dongle timer thread and read on the UI thread once the error dialog
@@ -265,7 +262,7 @@ namespace CodeMasterCli
                 InitDebugSDK();
                 SingleInstance<WindowsManger>.GetInstance().TcpFilterManager.RefreshTcpInfo(SingleInstance<WindowsManger>.GetInstance().FilterConfig);
                 // The update tool is started only when the UI language is Simplified Chinese.
-                if (SingleInstance<LanguageResources>.GetInstance().CurrentLanguage == CmLanguage.SimpleChinese)
+                if (SingleInstance<LanguageResources>.GetInstance().CurrentLanguage == LanguageResources.LanguageTypeEnum.zh_CN)
                 {
                     SingleInstance<ProcessHelper>.GetInstance().StartUpdateToolProcess("Auto");
                 }
@@ -646,7 +643,7 @@ namespace CodeMasterCli
                 {
                     return;
                 }
-                _windowDongleError = new MessageWindowEx(SingleInstance<LanguageResources>.GetInstance().GetResourceStr("DongleAbnormal"), MessageTypeEx.Modal);
+                _windowDongleError = new MessageWindow(SingleInstance<LanguageResources>.GetInstance().GetResourceStr("DongleAbnormal"), false);
                 _windowDongleError.Topmost = true;
                 DialogHelper.ShowDialog(_windowDongleError);
                 if (!_isDongleNormal)

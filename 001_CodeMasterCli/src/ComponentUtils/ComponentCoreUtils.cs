@@ -123,7 +123,7 @@ namespace CodeMasterCli.ComponentUtils
                     "SetSolution",
                     sendData,
                     sendData.Length,
-                    out info, out recvLen,1000*3);
+                    ref info, ref recvLen,1000*3);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -171,7 +171,7 @@ namespace CodeMasterCli.ComponentUtils
                     "GetSolutionList",
                     "",
                     0,
-                    out info, out recvLen,1000);
+                    ref info, ref recvLen,1000);
                 // A nonzero code returns false before the reply is read, leaving the cached list
                 // and current solution as they were.
                 if (ret != 0)
@@ -242,7 +242,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "CheckPasswd",
                                                           sendData,
                                                           sendData.Length,
-                                                          out info, out recvLen,1000);
+                                                          ref info, ref recvLen,1000);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -285,7 +285,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetPasswd",
                                                           sendData,
                                                           sendData.Length,
-                                                          out info, out recvLen,1000*2);
+                                                          ref info, ref recvLen,1000*2);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -341,7 +341,7 @@ namespace CodeMasterCli.ComponentUtils
                                                               "GetCameraList",
                                                               sendData,
                                                               sendData.Length,
-                                                              out info, out recvLen, 1000 * 2);
+                                                              ref info, ref recvLen, 1000 * 2);
                     if (ret != 0)
                     {
                         SingleInstance<Logger>.GetInstance().log.DebugFormat("[cameraType={1},ret={0}]", ret, cameraType);
@@ -396,7 +396,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "GetCalibrationConfig",
                                                           "",
                                                           0,
-                                                          out info, out recvLen,1000*2);
+                                                          ref info, ref recvLen,1000*2);
                 if (ret != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", ret);
@@ -439,7 +439,7 @@ namespace CodeMasterCli.ComponentUtils
                 // The request mirrors the CalibrationConfig.cameraOffsetList path that
                 // GetCalibrationConfig reads under result, so a list read there can be written
                 // back in the same shape.
-                ResultInfo reqJ = new ResultInfo();
+                Model.ComponentMsg.Calibration.ResultInfo reqJ = new Model.ComponentMsg.Calibration.ResultInfo();
                 CalibrationConfig cal = new CalibrationConfig();
                 cal.cameraOffsetList = cameraOffsetList;
                 reqJ.CalibrationConfig = cal;
@@ -448,7 +448,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetCalibrationConfig",
                                                           reqData,
                                                           reqData.Length,
-                                                          out info, out recvLen, 1000 * 2);
+                                                          ref info, ref recvLen, 1000 * 2);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -489,7 +489,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetRegularCleaningParam",
                                                           reqData,
                                                           reqData.Length,
-                                                          out info, out recvLen, 1000 * 2);
+                                                          ref info, ref recvLen, 1000 * 2);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -528,7 +528,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetManualCleaning",
                                                           reqData,
                                                           reqData.Length,
-                                                          out info, out recvLen, 1000 * 2);
+                                                          ref info, ref recvLen, 1000 * 2);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -566,7 +566,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetManualHeating",
                                                           reqData,
                                                           reqData.Length,
-                                                          out info, out recvLen, 1000 * 2);
+                                                          ref info, ref recvLen, 1000 * 2);
                 string recv = info.ConvertPtrToStr(recvLen);
                 if (string.IsNullOrEmpty(recv))
                 {
@@ -605,7 +605,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "GetRegularCleaningParam",
                                                           "",
                                                           0,
-                                                          out info, out recvLen,1000*2);
+                                                          ref info, ref recvLen,1000*2);
                 if (ret != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", ret);
@@ -660,7 +660,7 @@ namespace CodeMasterCli.ComponentUtils
                                                               "SetRenderHandle",
                                                               reqData,
                                                               reqData.Length,
-                                                              out info, out recvLen,1000*2);
+                                                              ref info, ref recvLen,1000*2);
                 SingleInstance<Logger>.GetInstance().log.InfoFormat("[id={0}] {1}",id.ToString(), reqData);
                 if (ret != 0)
                 {
@@ -713,7 +713,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetVirCameraRenderHandle",
                                                           reqData,
                                                           reqData.Length,
-                                                          out info, out recvLen,1000*2);
+                                                          ref info, ref recvLen,1000*2);
                 if (ret != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", ret);
@@ -765,7 +765,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "AddCodeInfo",
                                                           data,
                                                           data.Length,
-                                                          out info, out recvLen,1000);
+                                                          ref info, ref recvLen,1000);
 
                 // Null here means the service sent an empty reply. Malformed JSON throws instead
                 // and lands in the catch.
@@ -800,7 +800,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "GetWeightModuleStatus",
                                                           "",
                                                           0,
-                                                          out info, out recvLen,1000);
+                                                          ref info, ref recvLen,1000);
                 if (ret != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", ret);
@@ -836,7 +836,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "GetLineScanModuleStatus",
                                                           "",
                                                           0,
-                                                          out info, out recvLen,1000);
+                                                          ref info, ref recvLen,1000);
                 if (ret != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", ret);
@@ -874,7 +874,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "StartDwsSysConfig",
                                                           "",
                                                           0,
-                                                          out info, out recvLen,1000);
+                                                          ref info, ref recvLen,1000);
                 // Only a negative code is logged. Zero and positive codes pass silently, and the
                 // method reports nothing to its caller.
                 if (ret < 0)
@@ -903,7 +903,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "GetSoftwareInfo",
                                                           "",
                                                           0,
-                                                          out info, out recvLen,1000);
+                                                          ref info, ref recvLen,1000);
                 if (retCode != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", retCode);
@@ -950,7 +950,7 @@ namespace CodeMasterCli.ComponentUtils
                                                           "SetSoftwareInfo",
                                                           byteArr,
                                                           byteArr.Length,
-                                                          out infoPtr, out recvLen,1000);
+                                                          ref infoPtr, ref recvLen,1000);
                 if (retCode != 0)
                 {
                     SingleInstance<Logger>.GetInstance().log.Error(retCode);
@@ -998,7 +998,7 @@ namespace CodeMasterCli.ComponentUtils
                                                               , "GetImageSaveEnable"
                                                               , ""
                                                               , 0
-                                                              , out info, out recvLen,1000);
+                                                              , ref info, ref recvLen,1000);
                     if (retCode != 0)
                     {
                         SingleInstance<Logger>.GetInstance().log.DebugFormat("[ret={0}]", retCode);

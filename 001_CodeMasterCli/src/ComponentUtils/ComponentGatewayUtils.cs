@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
+using CodeResult = CodeMasterCli.Model.CodeResult;
 
 namespace CodeMasterCli.ComponentUtils
 {
@@ -132,8 +133,11 @@ namespace CodeMasterCli.ComponentUtils
                             string[] strNewCode = Regex.Split(result.CodeInfo.CodeResults[i].CodeResult[j].CodeValue, "\r\n", RegexOptions.IgnoreCase);
                             foreach (string strValue in strNewCode)
                             {
+                                // Each part is its own copy of the original entry.
                                 CodeResult newCodeResult = new CodeResult();
-                                newCodeResult = result.CodeInfo.CodeResults[i].CodeResult[j];
+                                newCodeResult.CodeStatus = result.CodeInfo.CodeResults[i].CodeResult[j].CodeStatus;
+                                newCodeResult.Angle = result.CodeInfo.CodeResults[i].CodeResult[j].Angle;
+                                newCodeResult.CodePosition = result.CodeInfo.CodeResults[i].CodeResult[j].CodePosition;
                                 newCodeResult.CodeValue = strValue;
                                 lstResult.Add(newCodeResult);
                             }

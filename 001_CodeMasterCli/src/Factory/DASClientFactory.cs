@@ -16,9 +16,9 @@ namespace CodeMasterCli.Factory
         /// </summary>
         public override void GetConfigList(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList)
         {
-            GetConfigList.Add(ComponentManager.ComponentSDKManager.GetDASServerClientParam);
+            GetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.GetDASServerClientParam);
 
-            SetConfigList.Add(ComponentManager.ComponentSDKManager.SetDASServerClientParam);
+            SetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.SetDASServerClientParam);
         }
     }
 }

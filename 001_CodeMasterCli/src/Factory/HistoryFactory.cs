@@ -15,9 +15,9 @@ namespace CodeMasterCli.Factory
         /// </summary>
         public override void GetConfigList(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList)
         {
-            GetConfigList.Add(ComponentManager.ComponentSDKManager.GetMaxSaveTime);
+            GetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.GetMaxSaveTime);
 
-            SetConfigList.Add(ComponentManager.ComponentSDKManager.SetMaxSaveTime);
+            SetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.SetMaxSaveTime);
         }
     }
 }

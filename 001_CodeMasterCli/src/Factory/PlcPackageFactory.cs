@@ -16,11 +16,11 @@ namespace CodeMasterCli.Factory
         /// </summary>
         public override void GetConfigList(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList)
         {
-            GetConfigList.Add(ComponentManager.ComponentSDKManager.GetModuleEnableStatus);
-            GetConfigList.Add(ComponentManager.ComponentSDKManager.GetProtocolParam);
+            GetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.GetModuleEnableStatus);
+            GetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.GetProtocolParam);
 
-            SetConfigList.Add(ComponentManager.ComponentSDKManager.SetModuleEnableStatus);
-            SetConfigList.Add(ComponentManager.ComponentSDKManager.SetProtocolParam);
+            SetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.SetModuleEnableStatus);
+            SetConfigList.Add(ComponentUtils.ComponentManager.ComponentSDKManager.SetProtocolParam);
         }
     }
 }

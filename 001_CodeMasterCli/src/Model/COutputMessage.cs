@@ -1,6 +1,5 @@
 using CodeMasterCli.Pages;
 using CodeMasterCli.Utils;
-using CodeMasterCli.ViewModels.MainPageModel.InfoDetailModel;
 
 namespace CodeMasterCli.Model
 {
@@ -10,13 +9,13 @@ namespace CodeMasterCli.Model
     /// </summary>
     public class COutputMessage
     {
-        public MainPage.OnePackageInfo m_cOnePackageInfo;
+        public Pages.MainPage.OnePackageInfo m_cOnePackageInfo;
         public string m_strData;
         public string m_strJsonData;
         public string strSplitOutput;
         public string strSplitJsonData;
 
-        public COutputMessage(MainPage.OnePackageInfo onePackageInfo, string data, string jsonData, string splitData, string splitJsonData)
+        public COutputMessage(Pages.MainPage.OnePackageInfo onePackageInfo, string data, string jsonData, string splitData, string splitJsonData)
         {
             m_cOnePackageInfo = onePackageInfo;
             m_strData = data;

@@ -178,7 +178,7 @@ namespace CodeMasterCli.Model
         /// Produces both renderings of one package. On an exception, such as a null _outputConfig
         /// or a null split sign, the ref strings keep the values the caller passed in.
         /// </summary>
-        public void TransformOutputResult(MainPage.OnePackageInfo pageInfo, ref string strJsonData, ref string strOutput, 
+        public void TransformOutputResult(Pages.MainPage.OnePackageInfo pageInfo, ref string strJsonData, ref string strOutput, 
             ref string strSplitJsonData, ref string strSplitOutput)
         {
             try
@@ -214,7 +214,7 @@ namespace CodeMasterCli.Model
             }
         }
 
-        public void DoOutput(MainPage.OnePackageInfo onePackageInfo)
+        public void DoOutput(Pages.MainPage.OnePackageInfo onePackageInfo)
         {
             try
             {
@@ -481,7 +481,7 @@ namespace CodeMasterCli.Model
         /// gives hour "9" and minute "5". A null package field serializes as JSON null.
         /// StringEscapeHandling.Default leaves non-ASCII text unescaped.
         /// </summary>
-        private string GetOutputResult(MainPage.OnePackageInfo pageInfo, string code)
+        private string GetOutputResult(Pages.MainPage.OnePackageInfo pageInfo, string code)
         {
             Dictionary<string, string> dic = new Dictionary<string, string>();
             dic["code"] = code;
@@ -610,7 +610,7 @@ namespace CodeMasterCli.Model
 
                 if (configNew.HttpEnable)
                 {
-                    m_cHttpOutput = new HttpOutput(0);
+                    m_cHttpOutput = new HttpOutput();
                     if (configNew.IsHttpGet)
                     {
                         // 2 is passed for GET and 1 for every other case.
@@ -700,6 +700,7 @@ namespace CodeMasterCli.Model
                 if (m_cUdpOutput != null && configOriginal != null)
                 {
                     if (configOriginal.UdpEnable.Equals(configNew.UdpEnable)
+                        && configOriginal.StrUdpIp.Equals(configNew.StrUdpIp)
                         && configOriginal.StrUdpPort.Equals(configNew.StrUdpPort))
                     {
                         return;
@@ -764,7 +765,8 @@ namespace CodeMasterCli.Model
                 if (m_cSerialOutput != null && configOriginal != null)
                 {
                     if (configOriginal.SerialEnable.Equals(configNew.SerialEnable)
-                        && configOriginal.StrSerialPort.Equals(configNew.StrSerialPort))
+                        && configOriginal.StrSerialPort.Equals(configNew.StrSerialPort)
+                        && configOriginal.StrSerialRate.Equals(configNew.StrSerialRate))
                     {
                         return;
                     }
@@ -904,13 +906,13 @@ namespace CodeMasterCli.Model
                 {
                     // Only the enable flag is compared, so an unchanged flag keeps the existing
                     // instance.
-                    if(configOriginal.MinovioDllEnable.Equals(configNew.MinovioDllEnable))
+                    if(configOriginal.DrarelorDllEnable.Equals(configNew.DrarelorDllEnable))
                     {
                         return;
                     }
                 }
 
-                if (configNew.MinovioDllEnable)
+                if (configNew.DrarelorDllEnable)
                 {
                     m_cTorteRio = new TorteRio();
                 }

@@ -1,7 +1,6 @@
 using CodeMasterCli.ComponentUtils;
 using CodeMasterCli.Model.ComponentMsg;
 using CodeMasterCli.Model.ImageDisplay;
-using CodeMasterCli.Model.IO;
 using CodeMasterCli.Model.JsonDataStruct;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Model.WindowsModule;
@@ -288,11 +287,8 @@ namespace CodeMasterCli.Pages
                     _viewModel.MainModel.Height = "0";
                     _viewModel.MainModel.VolumeInfo = "0";
                     _viewModel.MainModel.RealtimeCodeSize = "0";
-                    textWeightInfo.Foreground = Brushes.White;
-                    textLengthInfo.Foreground = Brushes.White;
-                    textWidthInfo.Foreground = Brushes.White;
-                    textHeightInfo.Foreground = Brushes.White;
-                    textVolumeInfo.Foreground = Brushes.White;
+                    _viewModel.MainModel.WeightColor = Brushes.White;
+                    _viewModel.MainModel.VolumeColor = Brushes.White;
                 }
                 catch (Exception exp)
                 {
@@ -452,7 +448,7 @@ namespace CodeMasterCli.Pages
                     // bound and the list is posted with no entries.
                     for (; index < cameraList.Count; index++)
                     {
-                        var item = new CameraHandle(cameraList[index].cameraSerial, cutHandle, 1);
+                        var item = new Model.CameraConfig.CameraHandle(cameraList[index].cameraSerial, cutHandle, 1);
                         cameraHandleList.CameraList.Add(item);
                         // The camera's name and size go to the slot that follows the source view
                         // and, when shown, the cut view.

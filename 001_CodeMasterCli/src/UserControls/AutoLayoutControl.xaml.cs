@@ -1,10 +1,8 @@
 using CodeMasterCli.Model;
 using CodeMasterCli.Model.CameraConfig;
-using CodeMasterCli.Model.MachineConfig;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Utils;
 using HIK.Toolkit.WPF.CustomControls;
-using HIK.Toolkit.WPF.UserControls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -882,7 +880,7 @@ namespace CodeMasterCli.UserControls
         {
             try
             {
-                var numericControl = new NumericControl();
+                var numericControl = new CalibrationTextBox();
                 numericControl.SetValue(Grid.RowProperty, rowIndex);
                 numericControl.SetValue(Grid.ColumnProperty, 2);
                 numericControl.HorizontalAlignment = HorizontalAlignment.Left;
@@ -1239,11 +1237,13 @@ namespace CodeMasterCli.UserControls
                     // Reset first so a confirmation from an earlier dialog cannot carry over.
                     _changeMainCameraFlag = false;
                     string message = SingleInstance<LanguageResources>.GetInstance().GetResourceStr(value ? "SetMainCameraConfirm" : "CancelMainCameraConfirm");
-                    string confirmText = SingleInstance<LanguageResources>.GetInstance().GetResourceStr("ButtonConfirm");
-                    string cancelText = SingleInstance<LanguageResources>.GetInstance().GetResourceStr("ButtonCanel");
-                    // The cancel callback is null, so only confirming sets the flag.
-                    var confirmWindow = new ConfirmWindow(message, ChangeMainCameraConfirm, null, confirmText, cancelText);
+                    // Only the OK button (DialogResult true) confirms and sets the flag.
+                    var confirmWindow = new Windows.MessageWindow(message, true);
                     DialogHelper.ShowDialog(confirmWindow, Window.GetWindow(this));
+                    if (confirmWindow.DialogResult == true)
+                    {
+                        ChangeMainCameraConfirm();
+                    }
                     if (!_changeMainCameraFlag)
                     {
                         //取消则恢复原状态

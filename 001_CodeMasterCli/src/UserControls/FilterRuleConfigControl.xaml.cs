@@ -1,4 +1,3 @@
-using CodeMasterCli.Localization;
 using CodeMasterCli.Model.Filter;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Utils;
@@ -44,8 +43,8 @@ namespace CodeMasterCli.UserControls
             {
                 m_lFilterRule = codeRule;
 
-                // 勾选
-                m_ConfigUi = codeRule.ui;
+                // 勾选. A user-defined rule, or one saved without ui, starts from default controls.
+                m_ConfigUi = codeRule.ui ?? new UIControl();
                 textRuleName.Text = codeRule.name;
 
                 if (codeRule.userDefine)
@@ -55,7 +54,7 @@ namespace CodeMasterCli.UserControls
                 else
                 {
                     // 初始化控件，上一次保存
-                    InitCodeRuleUI(codeRule.ui);
+                    InitCodeRuleUI(m_ConfigUi);
                 }
 
                 // 记录规则完整字符串

@@ -42,8 +42,8 @@ namespace CodeMasterCli.UserControls
         public static readonly DependencyProperty LineOpacityProperty = DependencyProperty.Register("LineOpacity", typeof(double), typeof(LineChart), new PropertyMetadata(1.0));
         public double LineOpacity
         {
-            set { SetValue(OpacityProperty, value); }
-            get { return (double)GetValue(OpacityProperty); }
+            set { SetValue(LineOpacityProperty, value); }
+            get { return (double)GetValue(LineOpacityProperty); }
         }
 
 

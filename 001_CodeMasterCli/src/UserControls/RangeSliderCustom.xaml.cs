@@ -238,8 +238,8 @@ namespace CodeMasterCli.UserControls
                 double left = Canvas.GetLeft(thumb) + e.HorizontalChange;
 
                 // A thumb is 10 wide, so a Left of -5 puts its centre at bar coordinate 0. A step
-                // outside the range is dropped and the thumb stays put. If the canvas Width is
-                // unset (NaN), the upper comparison is always false.
+                // outside the range is dropped and the thumb stays put. The canvas Width is bound
+                // to RangeBarWidth.
                 if (left < -5 || left > PART_CanvasThumb.Width - 5)
                 {
                     return;

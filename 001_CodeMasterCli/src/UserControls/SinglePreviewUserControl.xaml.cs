@@ -1,7 +1,5 @@
 using CodeMasterCli.Model.ImageDisplay;
-using CodeMasterCli.Model.MyInterface;
 using CodeMasterCli.Model.ResourcesManger;
-using CodeMasterCli.Model.UserConfig;
 using CodeMasterCli.Model.WindowsModule;
 using CodeMasterCli.Utils;
 using CodeMasterCli.Windows;

@@ -1,4 +1,3 @@
-using CodeMasterCli.Meassage.SolutionInfo;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Model.Show;
 using CodeMasterCli.Utils;

@@ -32,6 +32,35 @@ namespace CodeMasterCli.UserControls
         {
             InitializeComponent();
             ResetValue(this.Text);
+            this.LostKeyboardFocus += TextBoxIP_LostKeyboardFocus;
+        }
+
+        /// <summary>
+        /// Raised with this control as sender when an edit is committed, i.e. when the keyboard
+        /// focus leaves the four boxes.
+        /// </summary>
+        public event Action<object> IpValueChangedEvent;
+
+        /// <summary>
+        /// The dotted address; the same value as Text.
+        /// </summary>
+        public string Value
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
+        private void TextBoxIP_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            DependencyObject newFocus = e.NewFocus as DependencyObject;
+            if (newFocus != null && IsAncestorOf(newFocus))
+            {
+                return;
+            }
+            if (IpValueChangedEvent != null)
+            {
+                IpValueChangedEvent(this);
+            }
         }
 
         public string Text

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-using CodeMasterCli.Model.CMClientConfig.Component;
-using CodeMasterCli.Model.CMClientConfig.PackageTrack;
 using CodeMasterCli.Model.CameraConfig;
-using CodeMasterCli.Model.State;
 using CodeMasterCli.Windows;
 
 namespace CodeMasterCli.Utils

@@ -13,7 +13,7 @@ namespace CodeMasterCli.Utils
     /// Static helpers for time formatting, native string conversion, resource translation and
     /// reading or writing XML settings nodes.
     /// </summary>
-    public class CommonFunctionUtils
+    public static class CommonFunctionUtils
     {
 		/// <summary>
 		/// Every field except the year is zero-padded to two digits, so month 3 becomes "03". The
@@ -57,7 +57,7 @@ namespace CodeMasterCli.Utils
 		/// len is a byte count, and the bytes are decoded as UTF-8. A null pointer gives an empty
 		/// string.
 		/// </summary>
-		public static String ConvertPtrToStr(IntPtr ptr, int len)
+		public static String ConvertPtrToStr(this IntPtr ptr, int len)
 		{
 			if (ptr == IntPtr.Zero)
 			{
@@ -99,7 +99,7 @@ namespace CodeMasterCli.Utils
 		}
 
         ///读取bool型配置文件信息
-        public static bool ReadParaBool(XmlNode root, String childName, bool defaultValue)
+        public static bool ReadParaBool(this XmlNode root, String childName, bool defaultValue)
         {
             try
             {
@@ -158,7 +158,7 @@ namespace CodeMasterCli.Utils
         }
 
         //读取Int型配置文件信息
-        public static int ReadParaInt(XmlNode root, String childName, int defaultValue)
+        public static int ReadParaInt(this XmlNode root, String childName, int defaultValue)
         {
             XmlNode node = root.SelectSingleNode(childName);
             if (node == null)
@@ -186,7 +186,7 @@ namespace CodeMasterCli.Utils
         }
 
         ///获取配置文件节点
-        public static XmlNode GetOrCreateNode(XmlDocument doc, XmlNode root, String childName)
+        public static XmlNode GetOrCreateNode(this XmlDocument doc, XmlNode root, String childName)
         {
             // childName serves both as the XPath for lookup and as the element name on creation,
             // so it must be a single valid element name.

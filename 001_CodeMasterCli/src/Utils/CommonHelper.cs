@@ -1,7 +1,4 @@
-using CodeMasterCli.Model.CmuWebSocketModel;
-using CodeMasterCli.Model.HttpRestful;
 using CodeMasterCli.Model.ResourcesManger;
-using CodeMasterCli.Model.State;
 using CodeMasterCli.Windows;
 using log4net;
 using System;

@@ -2,7 +2,7 @@ using CodeMasterCli.ComponentUtils;
 using CodeMasterCli.Model.ComponentMsg;
 using CodeMasterCli.Model.WindowsModule;
 using CodeMasterCli.Model.Configs;
-using CodeMasterCli.Utils.CommonDelegateUtils;
+using static CodeMasterCli.Utils.CommonDelegateUtils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -274,11 +274,14 @@ namespace CodeMasterCli.ViewModel
             {
                 _mainModel.CodeSizeNum += lCodeTemp.Count;
                 _mainModel.CodeRateDouble = GetCodeRate(lCodeTemp.Count);
-                // The window size is parsed from a language resource. A non-numeric value throws
-                // and is logged by the caller's catch.
-                int nPackageNum = int.Parse(SingleInstance<LanguageResources>.GetInstance().GetResource("otherPageCurrentCodeRatePackageNum").ToString());
-                bool isRead = lCodeTemp.Count == 0 ? false : true;
-                _mainModel.CurrentCodeRate = SingleInstance<LanguageResources>.GetInstance().GetResource("mainPageRealTimeRate").ToString() + GetCurrentCodeRate(nPackageNum, isRead) + " ";
+                // The window size is parsed from a language resource. A missing or non-numeric
+                // value only leaves the rolling rate as it was; the result is still listed and output.
+                int nPackageNum;
+                if (int.TryParse(Convert.ToString(SingleInstance<LanguageResources>.GetInstance().GetResource("otherPageCurrentCodeRatePackageNum")), out nPackageNum))
+                {
+                    bool isRead = lCodeTemp.Count == 0 ? false : true;
+                    _mainModel.CurrentCodeRate = SingleInstance<LanguageResources>.GetInstance().GetResource("mainPageRealTimeRate").ToString() + GetCurrentCodeRate(nPackageNum, isRead) + " ";
+                }
             }
 
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>

@@ -142,7 +142,7 @@ namespace CodeMasterCli.Windows
             {
                 // The combo box's left margin depends on the UI language: -2 for Chinese, 58
                 // otherwise.
-                if (SingleInstance<LanguageResources>.GetInstance().CurrentLanguage == CodeMasterCli.Model.ResourcesManger.Language.CHN)
+                if (SingleInstance<LanguageResources>.GetInstance().CurrentLanguage == LanguageResources.LanguageTypeEnum.zh_CN)
                 {
                     CameraListComboBox.Margin = new Thickness(-2, 0, 0, 0);
                 }
@@ -244,7 +244,7 @@ namespace CodeMasterCli.Windows
                 if (removeComboBoxItem != null && removeComboBoxItem.Tag != null)
                 {
                     previousCameraSerial = removeComboBoxItem.Tag.ToString();
-                    previousCameraName = removeComboBoxItem.Tag.ToString();
+                    previousCameraName = Convert.ToString(removeComboBoxItem.Content);
                 }
             }
             // Runs before the new page is built, so the prompt still applies to the page of the

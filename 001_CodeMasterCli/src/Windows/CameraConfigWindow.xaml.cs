@@ -138,7 +138,8 @@ namespace CodeMasterCli.Windows
             {
                 if (this.radioButtonDockPanel.Children != null)
                 {
-                    this.radioButtonDockPanel.Children.RemoveRange(1, this.radioButtonDockPanel.Children.Count);
+                    // Keeps only the arrow panel, the last child; camera buttons are inserted before it.
+                    this.radioButtonDockPanel.Children.RemoveRange(0, this.radioButtonDockPanel.Children.Count - 1);
                 }
                 radioButtonList.Clear();
                 foreach (var item in this.cameraModelResult.result.CameraList)

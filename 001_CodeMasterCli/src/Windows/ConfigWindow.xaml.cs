@@ -23,7 +23,7 @@ namespace CodeMasterCli.Windows
     {
         #region properties
         /// <summary>
-        /// Set by the close button before the final change check and never cleared afterwards.
+        /// Set before the final change check on closing and never cleared afterwards.
         /// </summary>
         public bool IsClosing
         {
@@ -653,10 +653,11 @@ namespace CodeMasterCli.Windows
         {
             try
             {
-                if (tabControl.SelectedContent is ScrollViewer &&
-                    (tabControl.SelectedContent as ScrollViewer).Content is AutoLayoutPageControl)
+                // Closing by any other way than the close button prompts for the open tab too.
+                if (!_isClosing)
                 {
-                    ConfigSaveTipWindowHandler();
+                    _isClosing = true;
+                    CheckChange(tabControl.SelectedItem as TabItem, null);
                 }
 
                 // A new delegate removes the handler because delegates compare by target and

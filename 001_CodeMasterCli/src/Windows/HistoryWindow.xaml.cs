@@ -67,9 +67,6 @@ namespace CodeMasterCli.Windows
             //初始化
             InitializeComponent();
 
-            //数据绑定配置
-            this.DataContext = _model;
-
             //输出结果分隔符
             _splitSign = splitSign;
 
@@ -79,6 +76,10 @@ namespace CodeMasterCli.Windows
             //dateTimePicker相关配置
             MinTimeDatePicker.DisplayDateEnd = System.DateTime.Now;
             MaxTimeDatePicker.DisplayDateEnd = System.DateTime.Now;
+
+            //数据绑定配置: after Init, because the Out* and image settings raise no change
+            //notification, and after DisplayDateEnd, which the bound dates must not pass
+            this.DataContext = _model;
         }
 
         private void queryButton_Click(object sender, RoutedEventArgs e)
@@ -327,10 +328,13 @@ namespace CodeMasterCli.Windows
             }
         }
 
+        /// <summary>
+        /// The image buttons act on the row of the clicked button, which need not be the selected row.
+        /// </summary>
         private void BtnAction_Click(object sender, RoutedEventArgs e)
         {
-            int rowid = HistoryDataGridRight.SelectedIndex;
-            var rawpath = _model.PacketDatas[rowid].rawPath;
+            PacketData packet = ((FrameworkElement)sender).DataContext as PacketData;
+            var rawpath = packet.rawPath;
             string[] rawarr = ConvertStr2PathArr(rawpath);
 
             var param = new CImageShow()
@@ -339,22 +343,20 @@ namespace CodeMasterCli.Windows
             };
             param.bShowVolume = _model.OutVolume == Visibility.Visible;
             param.bShowWeight = _model.OutWeight == Visibility.Visible;
-            param.cPackageData = _model.PacketDatas[rowid];
+            param.cPackageData = packet;
             var win = new MultiImagePreviewWindow(rawarr, param);
             DialogHelper.Show(win, this);
         }
 
         private void BtnAction1_Click(object sender, RoutedEventArgs e)
         {
-            int rowid = HistoryDataGridRight.SelectedIndex;
-            var cutpath = _model.PacketDatas[rowid].cutPath;
+            var cutpath = (((FrameworkElement)sender).DataContext as PacketData).cutPath;
             OpenImage(cutpath);
         }
 
         private void BtnAction2_Click(object sender, RoutedEventArgs e)
         {
-            int rowid = HistoryDataGridRight.SelectedIndex;
-            var overpath = _model.PacketDatas[rowid].overPath;
+            var overpath = (((FrameworkElement)sender).DataContext as PacketData).overPath;
             OpenImage(overpath);
         }
         private void closeBtn_Click(object sender, RoutedEventArgs e)
@@ -606,13 +608,12 @@ namespace CodeMasterCli.Windows
                     _model.SaveOverImageEnable = imageConfig.saveOverImgStatus ? Visibility.Visible : Visibility.Collapsed;
                 }
 
-                //turnPageControl绑定
+                //turnPageControl绑定: the command is set first, since PageChangedCmd raises no change notification
+                PageChangedCmd = new Utils.DelegateCommand(Page_Changed);
                 controlTurnPage.DataContext = this;
 
                 //初始化列宽
                 InitColumnWidth();
-
-                PageChangedCmd = new Utils.DelegateCommand(Page_Changed);
 
                 OnedayRadioButton.IsChecked = true;
             }
@@ -870,6 +871,19 @@ namespace CodeMasterCli.Windows
             }
         }
 
+        /// <summary>
+        /// 图片路径字段转为路径数组: the database keeps several paths of one kind joined by ';'.
+        /// Empty entries are dropped; a null or empty field gives an empty array.
+        /// </summary>
+        public static string[] ConvertStr2PathArr(string paths)
+        {
+            if (string.IsNullOrEmpty(paths))
+            {
+                return new string[0];
+            }
+            return paths.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
         //计算符合条件的记录的总页数
         private int CalcPageCount(int allNum, int pageNum)
         {
@@ -1039,10 +1053,11 @@ namespace CodeMasterCli.Windows
         {
             _queryCondition.Clear();
 
-            _queryCondition.MinLength = ConvertLengthToMm(_model.MinLength).ToString();
-            _queryCondition.MaxLength = ConvertLengthToMm(_model.MaxLength).ToString();
-            _queryCondition.MinWeight = ConvertWeightToKg(_model.MinWeight).ToString();
-            _queryCondition.MaxWeight = ConvertWeightToKg(_model.MaxWeight).ToString();
+            // Invariant culture, as ConvertToWhereSql checks the bounds with it.
+            _queryCondition.MinLength = ConvertLengthToMm(_model.MinLength).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            _queryCondition.MaxLength = ConvertLengthToMm(_model.MaxLength).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            _queryCondition.MinWeight = ConvertWeightToKg(_model.MinWeight).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            _queryCondition.MaxWeight = ConvertWeightToKg(_model.MaxWeight).ToString(System.Globalization.CultureInfo.InvariantCulture);
             _queryCondition.StartTime = ConvertTimeToUnix(_model.StartTime);
             _queryCondition.EndTime = ConvertTimeToUnix(_model.EndTime);
             _queryCondition.Code = _model.Code;

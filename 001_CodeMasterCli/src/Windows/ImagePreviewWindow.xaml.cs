@@ -72,6 +72,8 @@ namespace CodeMasterCli.Windows
                 picViewSrc.Image = DisplayImage.GetImageFromFile(path);
                 IntPtr pi = picViewSrc.Handle;
                 long picSrcHandle = pi.ToInt64();
+                // The post waits 200 ms, so it runs on the pool.
+                System.Threading.Tasks.Task.Run(() => SetEnlargeImageRender(picSrcHandle, true));
 
                 pGrid.SizeChanged += pGrid_SizeChanged;
             }
@@ -338,7 +340,7 @@ namespace CodeMasterCli.Windows
                 config.ZoomRenderConfig.isNewWindow = isNewWindow;
                 string configPara = JsonConvert.SerializeObject(config);
                 Logger.GetInstance().log.Debug(configPara);
-                int ret = CMComponentSDKUtils.CMPostMessageToServer((int)WndMsgU.MSU_CM_SET_ZOOM_RENDER_WND_REQ, configPara, configPara.Length);
+                int ret = CMComponentSDKUtils.CMPostMessageToServer(ComponentMsgTypeEnum.SetEnlargeImageRender, configPara, configPara.Length);
                 // A non-zero result is only logged at debug level and is not reported to the
                 // caller.
                 if (ret != 0)
@@ -353,10 +355,14 @@ namespace CodeMasterCli.Windows
             }
         }
 
+        /// <summary>
+        /// Sends the enlarged view's handle again, e.g. after the main window changed state.
+        /// </summary>
         public void SetEnlargeImageRender()
         {
             IntPtr pi = picViewSrc.Handle;
             long picSrcHandle = pi.ToInt64();
+            System.Threading.Tasks.Task.Run(() => SetEnlargeImageRender(picSrcHandle, false));
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using HIK.Toolkit.WPF.CustomControls;
-using HIK.Toolkit.WPF.UserControls;
 using CodeMasterCli.Pages.MenuPage;
 using CodeMasterCli.ComponentUtils;
 using System.Security.Cryptography;

@@ -8,5 +8,20 @@ namespace CodeMasterCli.Model.CameraConfig
         public string cameraSerial;
         public string cameraName;
         public int previewHandle;
+        /// <summary>
+        /// The camera channel rendered, as in CameraInfo.channelNum; 1 unless a caller names one.
+        /// </summary>
+        public int channelNum = 1;
+
+        public CameraHandle()
+        {
+        }
+
+        public CameraHandle(string cameraSerial, int previewHandle, int channelNum)
+        {
+            this.cameraSerial = cameraSerial;
+            this.previewHandle = previewHandle;
+            this.channelNum = channelNum;
+        }
     }
 }

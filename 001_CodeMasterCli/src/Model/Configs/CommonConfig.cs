@@ -56,7 +56,7 @@ namespace CodeMasterCli.Model.Configs
             set
             {
                 _showCutImage = value;
-                RaisePropertyChanged("IsShowCutImage");
+                RaisePropertyChanged("ShowCutImage");
             }
         }
 
@@ -70,7 +70,7 @@ namespace CodeMasterCli.Model.Configs
             set
             {
                 _showRecognitionRate = value;
-                RaisePropertyChanged("IsShowRecognitionRate");
+                RaisePropertyChanged("ShowRecognitionRate");
             }
         }
 

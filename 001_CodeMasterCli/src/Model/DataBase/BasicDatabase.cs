@@ -1,6 +1,5 @@
 using CodeMasterCli.Model.WindowsModule;
 using CodeMasterCli.Utils;
-using Microsoft.Expression.Drawing.Core;
 using Newtonsoft.Json;
 using System;
 using System.Collections;

@@ -1,5 +1,3 @@
-using CodeMasterCli.Model.Notice;
-using CodeMasterCli.Model.Setting;
 using CodeMasterCli.Model.WindowsModule;
 using CodeMasterCli.Utils;
 using System;

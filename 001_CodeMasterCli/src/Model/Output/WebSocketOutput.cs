@@ -4,6 +4,7 @@ namespace CodeMasterCli.Model.Output
     using System;
     using System.Threading;
     using WebSocketSharp;
+    using Logger = CodeMasterCli.Utils.Logger;
 
     /// <summary>
     /// WebSocket模式进行数据输出

@@ -1,5 +1,3 @@
-using CodeMasterCli.Model.DataChangeState;
-using CodeMasterCli.Model.Message;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Model.WindowsModule;
 

@@ -1,4 +1,3 @@
-using CodeMasterCli.Model.DataChangeState;
 
 namespace CodeMasterCli.Model.Show
 {

@@ -783,17 +783,17 @@ namespace CodeMasterCli.Model.WindowsModule
                     {
                         case "code":
                             {
-                                UpdateCameraList((int)CameraTypeEnum.code, cameraStatus.CameraStatus, ref sizeChanged);
+                                UpdateCameraList((int)CameraTypeEnum.CameraCode, cameraStatus.CameraStatus, ref sizeChanged);
                                 break;
                             }
                         case "overView":
                             {
-                                UpdateCameraList((int)CameraTypeEnum.overView, cameraStatus.CameraStatus, ref sizeChanged);
+                                UpdateCameraList((int)CameraTypeEnum.CameraPano, cameraStatus.CameraStatus, ref sizeChanged);
                                 break;
                             }
                         case "3d":
                             {
-                                UpdateCameraList((int)CameraTypeEnum.volume, cameraStatus.CameraStatus, ref sizeChanged);
+                                UpdateCameraList((int)CameraTypeEnum.CameraVol, cameraStatus.CameraStatus, ref sizeChanged);
                                 break;
                             }
                         default:
@@ -1385,13 +1385,13 @@ namespace CodeMasterCli.Model.WindowsModule
                 switch (cameraStatus.CameraType)
                 {
                         case "code":
-                            moduleStatusEntity.CodeCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.code);
+                            moduleStatusEntity.CodeCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.CameraCode);
                             break;
                         case "overView":
-                            moduleStatusEntity.PanoCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.overView);
+                            moduleStatusEntity.PanoCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.CameraPano);
                             break;
                         case "3d":
-                            moduleStatusEntity.VolCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.volume);
+                            moduleStatusEntity.VolCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.CameraVol);
                             break;
                         default:
                             {
@@ -1461,17 +1461,17 @@ namespace CodeMasterCli.Model.WindowsModule
             try
             {
                 // get camera module status
-                GetCameraModuleStatus((int)CameraTypeEnum.code, _moduleStatusEntity.CodeCameraStatus);
+                GetCameraModuleStatus((int)CameraTypeEnum.CameraCode, _moduleStatusEntity.CodeCameraStatus);
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
                 }
-                GetCameraModuleStatus((int)CameraTypeEnum.overView, _moduleStatusEntity.PanoCameraStatus);
+                GetCameraModuleStatus((int)CameraTypeEnum.CameraPano, _moduleStatusEntity.PanoCameraStatus);
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
                 }
-                GetCameraModuleStatus((int)CameraTypeEnum.volume, _moduleStatusEntity.VolCameraStatus);
+                GetCameraModuleStatus((int)CameraTypeEnum.CameraVol, _moduleStatusEntity.VolCameraStatus);
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;

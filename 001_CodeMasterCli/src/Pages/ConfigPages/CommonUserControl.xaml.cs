@@ -10,12 +10,8 @@ using CodeMasterCli.Model;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using CodeMasterCli.Weight;
 using HIK.Toolkit.WPF.CustomControls;
 using System.Diagnostics;
-using CodeMasterCli.Client;
-using CodeMasterCli.Message;
-using CodeMasterCli.Model.DecodeCtrlStatusModule;
 using System.Collections.Concurrent;
 
 
@@ -32,9 +28,17 @@ namespace CodeMasterCli.Pages.ConfigPages
 
         private AutoLayoutPageControl currentAutoLayoutPageControl;
 
+        /// <summary>
+        /// The general settings or the record keeping settings below them.
+        /// </summary>
         public bool IsPageChanaged
         {
-            get { return IsChanged(); }
+            get { return IsChanged() || (currentAutoLayoutPageControl != null && currentAutoLayoutPageControl.IsPageChanaged); }
+        }
+
+        public override bool Chanaged()
+        {
+            return IsPageChanaged;
         }
 
         
@@ -59,6 +63,7 @@ namespace CodeMasterCli.Pages.ConfigPages
         public CommonUserControl()
         {
             InitializeComponent();
+            InitHistoryConfigContent();
         }
 
 
@@ -114,8 +119,9 @@ namespace CodeMasterCli.Pages.ConfigPages
         }
 
         /// <summary>
-        /// This must succeed before InitOriginalJTokens, Reload or RollBack are called, because
-        /// those use currentAutoLayoutPageControl without a null check.
+        /// Run by the constructor. It must succeed before InitOriginalJTokens, Reload or RollBack
+        /// are called, because those use currentAutoLayoutPageControl without a null check. The
+        /// baseline for RollBack is taken here.
         /// </summary>
         public void InitHistoryConfigContent()
         {
@@ -136,6 +142,7 @@ namespace CodeMasterCli.Pages.ConfigPages
                 gridHistoryConfig.RowDefinitions.Add(rowDefinition);
                 gridHistoryConfig.Children?.Add(currentAutoLayoutPageControl);
                 #endregion
+                currentAutoLayoutPageControl.InitOriginalJTokens();
             }
             catch (Exception ex)
             {
@@ -199,7 +206,9 @@ namespace CodeMasterCli.Pages.ConfigPages
 
                     SingleInstance<WindowsManger>.GetInstance().UpdateMainPageView();
 
-                    return true;
+                    // The record keeping settings are sent as they are edited; this makes them the
+                    // new baseline.
+                    return currentAutoLayoutPageControl == null || currentAutoLayoutPageControl.Save();
                 }
             }
             catch (Exception ex)

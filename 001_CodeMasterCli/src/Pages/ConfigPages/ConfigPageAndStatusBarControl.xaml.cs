@@ -4,9 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CodeMasterCli.UserControls;
 using CodeMasterCli.Utils;
-using CodeMasterCli.Resource;
 using CodeMasterCli.Model.Enums;
-using CodeMasterCli.Model.Messages;
 using CodeMasterCli.Model.Configs;
 using CodeMasterCli.Model.WindowsModule;
 

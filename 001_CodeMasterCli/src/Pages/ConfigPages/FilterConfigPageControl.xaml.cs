@@ -54,6 +54,11 @@ namespace CodeMasterCli.Pages.ConfigPages
                 return false;
             }
         }
+
+        public override bool Chanaged()
+        {
+            return IsPageChanaged;
+        }
         #endregion
         #region 构造函数
         public FilterConfigPageControl(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList)
@@ -162,9 +167,14 @@ namespace CodeMasterCli.Pages.ConfigPages
                 }
                 else
                 {
-                    // This replaces the collection object. The list box stays bound to the old one
-                    // until ReloadFilterRule sets ItemsSource again.
+                    // This replaces the collection object, so the restored rules get the enable
+                    // callback again and ReloadFilterRule binds the list box to them.
                     m_lFilterRules = SingleInstance<JsonHelper>.GetInstance().DeserializeObject<ObservableCollection<CodeRule>>(originallFilterRulesStr);
+                    foreach (CodeRule ruleIndex in m_lFilterRules)
+                    {
+                        ruleIndex.EnableChangedAction = RuleEnableChanged;
+                    }
+                    ReloadFilterRule();
                     // Writes the restored rules back to the working file, because each edit was
                     // already written to disk as it was made.
                     System.Threading.ThreadPool.QueueUserWorkItem(DoSave);
@@ -457,15 +467,14 @@ namespace CodeMasterCli.Pages.ConfigPages
         /// <param name="e"></param>
         private void btnOperation_Click(object sender, RoutedEventArgs e)
         {
-            // Acts on the list's selected row, not on the row whose button was pressed. With
-            // nothing selected the click does nothing.
-            int nIndex = listBoxFilterRulesM.SelectedIndex;
-            if (-1 == nIndex)
+            // Acts on the row whose button was pressed, which need not be the selected row.
+            CodeRule rule = (sender as FrameworkElement)?.DataContext as CodeRule;
+            if (null == rule)
             {
                 return;
             }
             // The rule object itself is handed to the dialog.
-            FilterRuleConfigControl operationRuleControl = new FilterRuleConfigControl(m_lFilterRules[nIndex]);
+            FilterRuleConfigControl operationRuleControl = new FilterRuleConfigControl(rule);
             DialogHelper.ShowDialog(operationRuleControl);
 
             // A save is queued whether or not the dialog changed anything.
@@ -480,12 +489,12 @@ namespace CodeMasterCli.Pages.ConfigPages
         /// <param name="e"></param>
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
-            int nIndex = listBoxFilterRulesM.SelectedIndex;
-            if (-1 == nIndex)
+            CodeRule rule = (sender as FrameworkElement)?.DataContext as CodeRule;
+            if (null == rule)
             {
                 return;
             }
-            m_lFilterRules.RemoveAt(nIndex);
+            m_lFilterRules.Remove(rule);
             System.Threading.ThreadPool.QueueUserWorkItem(DoSave);
         }
 
@@ -550,8 +559,12 @@ namespace CodeMasterCli.Pages.ConfigPages
             }
             catch
             {
-                MessageWindow tmp = new MessageWindow(string.Format("{0}", (string)SingleInstance<LanguageResources>.GetInstance().GetResource("filterPageSaveFailed")), false);
-                DialogHelper.ShowDialog(tmp);
+                // DoSave runs on a pool thread, so the message window is built on the UI thread.
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MessageWindow tmp = new MessageWindow(string.Format("{0}", (string)SingleInstance<LanguageResources>.GetInstance().GetResource("filterPageSaveFailed")), false);
+                    DialogHelper.ShowDialog(tmp);
+                }));
             }
         }
 

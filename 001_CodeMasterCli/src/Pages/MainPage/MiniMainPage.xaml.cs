@@ -464,7 +464,6 @@ namespace CodeMasterCli.Pages.MainPage
         {
             try
             {
-                CodeInfo codeInfo = model.CodeInfo;
                 this.textCodeSize.Text = model.CodeSize;
                 this.textCodeRate.Text = model.CodeRate + "%";
 

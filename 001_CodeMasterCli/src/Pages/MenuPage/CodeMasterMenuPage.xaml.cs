@@ -1,5 +1,4 @@
 using CodeMasterCli.ComponentUtils;
-using CodeMasterCli.Control;
 using CodeMasterCli.Model.ComponentMsg;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Model.WindowsModule;
@@ -104,7 +103,7 @@ namespace CodeMasterCli.Pages.MenuPage
             foreach(var item in menuLanguage.Items)
             {
                 MenuItem menu = item as MenuItem;
-                // The Tag strings ("0" to "3") are compared with the enum's integer value. If none
+                // The Tag strings ("0" to "4") are compared with the enum's integer value. If none
                 // matches, no language is checked.
                 if(menu!=null && menu.Tag!=null && menu.Tag.ToString().Equals(language.ToString()))
                 {
@@ -175,7 +174,7 @@ namespace CodeMasterCli.Pages.MenuPage
 
                 // Which help entries appear is decided once, at construction. Changing the
                 // language later does not re-run this.
-                if (SingleInstance<Model.ResourcesManger.LanguageResources>.GetInstance().CurrentLanguage == LanguageType.English)
+                if (SingleInstance<Model.ResourcesManger.LanguageResources>.GetInstance().CurrentLanguage == LanguageResources.LanguageTypeEnum.en_Us)
                 {
                     menuUpdateOnLine.Visibility = Visibility.Visible;
                     menuSoftwareInfo.Visibility = Visibility.Visible;
@@ -462,7 +461,7 @@ namespace CodeMasterCli.Pages.MenuPage
                 string strOutput = JsonConvert.SerializeObject(jsonObj);
                 // The length passed is the character count. It matches the byte count only because
                 // this JSON is ASCII: {"IsTopMost":true} is 18 characters, and false gives 19.
-                CMComponentSDKUtils.CMPostMessageToServer((int)CmStructDef.CMComponentResponseType.Response_MainWindow, strOutput, strOutput.Length);
+                CMComponentSDKUtils.CMPostMessageToServer(ComponentMsgTypeEnum.SoftTopMostStatus, strOutput, strOutput.Length);
 
                 SendMsgToDebugClient(m_mainWindow.Topmost);
             }
