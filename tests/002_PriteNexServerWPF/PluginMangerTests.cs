@@ -13,11 +13,13 @@ namespace Station.Tests.PriteNexServerWPF
     /// A test-only output plugin: the test assembly itself is copied to
     /// Plugins\FakeOutputPlugin\FakeOutputPlugin.dll and loaded from there by the gateway.
     /// </summary>
-    public class FakeOutputPlugin : PluginInterface, PluginInterfaceExtend, PluginConfigsInterface, PluginHandleMsgInterface, PluginInterfaceMsg, PluginHandleMethondInterface
+    public class FakeOutputPlugin : PluginInterface, PluginInterfaceExtend, PluginConfigsInterface, PluginHandleMsgInterface, PluginInterfaceMsg, PluginHandleMethondInterface, PluginInterfaceFusionProcess
     {
         public static FakeOutputPlugin Last;
         public static OutputTypeEnum OutputType = OutputTypeEnum.SYNC_TYPE;
         public static int SyncUploadState;
+        public static string BoundCarCode;
+        public string LastMsg;
 
         public List<string> Calls = new List<string>();
         public messageCallback MessageCallback;
@@ -54,6 +56,7 @@ namespace Station.Tests.PriteNexServerWPF
         public OutputResponseMsgSync PluginDoOutputSync(string strMsg, bool refreshStatus)
         {
             Calls.Add("Sync");
+            LastMsg = strMsg;
             return new OutputResponseMsgSync { UploadState = SyncUploadState, ReUpload = SyncUploadState != 0, Msg = "sync" };
         }
         public void PluginDoOutputAsync(string guid, string strMsg, bool refreshStatus) { Calls.Add("Async=" + guid + "," + refreshStatus); }
@@ -65,6 +68,9 @@ namespace Station.Tests.PriteNexServerWPF
         public bool HandleComponentMsg(int nMsgType, string strMsg) { Calls.Add("Msg=" + nMsgType); return true; }
         public int SetImageDataFunc(Func<string, string> func) { ImageFunc = func; return 0; }
         public int SetMethondFunc(Func<int, string, string, string> func) { MethodFunc = func; return 0; }
+        public int DoCodeFilter(string strCode) { return 0; }
+        public string SetTriggerInfo(string strTriggerInfo) { Calls.Add("Trigger=" + strTriggerInfo.Contains("\"PackageId\":7")); return BoundCarCode; }
+        public void SetCarCode(string strCarCode) { }
     }
 
     [Collection("PriteNexServerWPF")]
@@ -87,6 +93,7 @@ namespace Station.Tests.PriteNexServerWPF
             Assert.Equal(0, _db.Init(_info, Path.Combine(_dir, "Gateway.db")));
             FakeOutputPlugin.OutputType = OutputTypeEnum.SYNC_TYPE;
             FakeOutputPlugin.SyncUploadState = 0;
+            FakeOutputPlugin.BoundCarCode = "";
         }
 
         public void Dispose()
@@ -157,6 +164,18 @@ namespace Station.Tests.PriteNexServerWPF
 
             Assert.Equal(1, _db.ReUploadOutputResult());
             Assert.Equal("Async=idx-a,False", plugin.Calls[plugin.Calls.Count - 1]);
+        }
+
+        [Fact]
+        public void TheCarCodeBoundToTheTriggerGoesOutWithTheResult()
+        {
+            FakeOutputPlugin.BoundCarCode = "C42";
+            _manger.LoadPlugin(Name);
+
+            _manger.OutputFusionResult("{\"FusionResultIndex\":\"idx-c\",\"PackageId\":7}");
+
+            Assert.Contains("Trigger=True", FakeOutputPlugin.Last.Calls);
+            Assert.Equal("C42", Newtonsoft.Json.JsonConvert.DeserializeObject<ProtocolStruct.FusionResult>(FakeOutputPlugin.Last.LastMsg).CarCode);
         }
 
         [Fact]

@@ -295,12 +295,60 @@ namespace PriteNexServerWPF.Utils
                 return (int)GatewayError.CM_ERROR;
             }
 
-            foreach (KeyValuePair<string, PluginInterface> item in GetPluginsSnapshot())
+            List<KeyValuePair<string, PluginInterface>> plugins = GetPluginsSnapshot();
+            FusionResult processed = DoFusionProcess(plugins, fusionResult);
+            if (null != processed)
+            {
+                fusionResult = processed;
+                strMsg = JsonConvert.SerializeObject(fusionResult);
+            }
+
+            foreach (KeyValuePair<string, PluginInterface> item in plugins)
             {
                 OutputToPlugin(item.Key, item.Value, fusionResult.FusionResultIndex, strMsg, true);
             }
 
             return (int)GatewayError.CM_OK;
+        }
+
+        /// <summary>
+        /// 融合处理: a plugin that binds car codes gets the trigger of the result and hands back the
+        /// car code bound to it; a plugin with its own fusion step may change the result. Returns
+        /// the processed result, null when no plugin has these steps.
+        /// </summary>
+        private FusionResult DoFusionProcess(List<KeyValuePair<string, PluginInterface>> plugins, FusionResult fusionResult)
+        {
+            bool processed = false;
+            foreach (KeyValuePair<string, PluginInterface> item in plugins)
+            {
+                try
+                {
+                    PluginInterfaceFusionProcess fusionProcess = item.Value as PluginInterfaceFusionProcess;
+                    if (null != fusionProcess)
+                    {
+                        TriggerInfo trigger = new TriggerInfo { PackageId = fusionResult.PackageId, Time = fusionResult.TriggerStartTime, FusionGuid = fusionResult.FusionResultIndex, CarCode = fusionResult.CarCode };
+                        string carCode = fusionProcess.SetTriggerInfo(JsonConvert.SerializeObject(trigger));
+                        if (!string.IsNullOrEmpty(carCode))
+                        {
+                            fusionResult.CarCode = carCode;
+                        }
+                        processed = true;
+                    }
+
+                    PluginInterfaceFusionProcessEx fusionProcessEx = item.Value as PluginInterfaceFusionProcessEx;
+                    if (null != fusionProcessEx)
+                    {
+                        fusionResult = fusionProcessEx.DoFusionProcess(fusionResult) ?? fusionResult;
+                        processed = true;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).ErrorFormat("[plugin={0}] fusion process failed:{1}", item.Key, ex);
+                }
+            }
+
+            return processed ? fusionResult : null;
         }
 
         /// <summary>
