@@ -176,6 +176,12 @@ namespace Station.Tests.PriteNexServerWPF
 
             Assert.Contains("Trigger=True", FakeOutputPlugin.Last.Calls);
             Assert.Equal("C42", Newtonsoft.Json.JsonConvert.DeserializeObject<ProtocolStruct.FusionResult>(FakeOutputPlugin.Last.LastMsg).CarCode);
+
+            // The client's re-upload of a stored result takes no car code from the live trigger.
+            FakeOutputPlugin.Last.Calls.Clear();
+            _manger.OutputFusionResult("{\"FusionResultIndex\":\"idx-old\",\"PackageId\":7}", true);
+            Assert.DoesNotContain(FakeOutputPlugin.Last.Calls, c => c.StartsWith("Trigger="));
+            Assert.Equal("", Newtonsoft.Json.JsonConvert.DeserializeObject<ProtocolStruct.FusionResult>(FakeOutputPlugin.Last.LastMsg).CarCode);
         }
 
         [Fact]

@@ -277,9 +277,10 @@ namespace PriteNexServerWPF.Utils
 
         /// <summary>
         /// 输出融合结果 (message 5505 and the client's "OutputFusionResult"): every loaded plugin
-        /// gets it by its output type. 0 ok, -1 when the body is no FusionResult.
+        /// gets it by its output type. The client's call re-uploads a stored result, so it is bound
+        /// to no trigger. 0 ok, -1 when the body is no FusionResult.
         /// </summary>
-        public int OutputFusionResult(string strMsg)
+        public int OutputFusionResult(string strMsg, bool isReUpload = false)
         {
             FusionResult fusionResult = null;
             try
@@ -296,7 +297,7 @@ namespace PriteNexServerWPF.Utils
             }
 
             List<KeyValuePair<string, PluginInterface>> plugins = GetPluginsSnapshot();
-            FusionResult processed = DoFusionProcess(plugins, fusionResult);
+            FusionResult processed = isReUpload ? null : DoFusionProcess(plugins, fusionResult);
             if (null != processed)
             {
                 fusionResult = processed;

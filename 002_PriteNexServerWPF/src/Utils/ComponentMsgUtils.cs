@@ -169,7 +169,7 @@ namespace PriteNexServerWPF.Utils
                         break;
                     case ProtocolDefine.METHOD_OUTPUT_FUSION_RESULT:
                         response = new ResponseResult();
-                        response.result.errorCode = SingleInstance<CPluginManger>.GetInstance().OutputFusionResult(strMsg);
+                        response.result.errorCode = SingleInstance<CPluginManger>.GetInstance().OutputFusionResult(strMsg, true);
                         break;
                     default:
                         SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).WarnFormat("[method={0}] Unsupported method.", strMethod);
