@@ -718,8 +718,8 @@ namespace HttpOutputPlugin
 
         private void httpModelSelectChanged(object sender,SelectionChangedEventArgs e)
         {
-            // Index 1 is the "Json" item and index 0 is the "Http" item, in XAML order. In Json
-            // mode only the parameter list is shown.
+            // Index 1 is the "GET" item and index 0 is the "POST" item, in XAML order. For GET
+            // only the parameter list is shown.
             if(this.ComboBoxHttpModelSelect.SelectedIndex == 1)
             {
                 this.gridRadiobuttonConfig.Visibility = Visibility.Collapsed;
@@ -730,7 +730,7 @@ namespace HttpOutputPlugin
             else if(this.ComboBoxHttpModelSelect.SelectedIndex == 0)
             {
                 this.gridRadiobuttonConfig.Visibility = Visibility.Visible;
-                // In Http mode with Body selected, urlEncode and Json use the key/value list and
+                // For POST with Body selected, urlEncode and Json use the key/value list and
                 // Text uses the free template. If Param is selected, nothing is changed here.
                 if(this.RadioBody.IsChecked==true&&(this.RadioButtonJson.IsChecked == true||this.RadioButtonurlEncode.IsChecked==true))
                 {
