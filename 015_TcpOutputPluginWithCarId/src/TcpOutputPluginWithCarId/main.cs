@@ -141,9 +141,8 @@ namespace TcpOutputPluginWithCarId
                 // running on a disposed socket.
                 if (_exit) return;
                 _receiveBytes = _udpClient.EndReceive(ar, ref  _ipDst);
-                // The host sets the debug callback after PluginInit, so a datagram may come first.
-                if (_debugInfoCallback != null)
-                    _debugInfoCallback(DebugInfoTypeEnum.Normal, string.Format( "[Udp msg:{0}]",BitConverter.ToString( _receiveBytes) ));
+                // Throws if no debug callback was set; the catch then logs it and the loop stops.
+                _debugInfoCallback(DebugInfoTypeEnum.Normal, string.Format( "[Udp msg:{0}]",BitConverter.ToString( _receiveBytes) ));
                 // Datagrams shorter than two bytes are logged but not processed.
                 if (_receiveBytes.Length >= 2)
                     SingleInstance<ProcessCarId>.GetInstance().ProcessCarIdMsg( _receiveBytes);
