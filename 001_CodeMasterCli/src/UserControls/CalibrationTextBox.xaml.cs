@@ -192,7 +192,7 @@ namespace CodeMasterCli.UserControls
             if (parts.Length > 1 && parts[1].Length > 2)
             {
                 int length = parts[0].Length + 3;
-                if (parts[1].Length > 3 && double.Parse(parts[1].Substring(2, 1)) > 5)
+                if (double.Parse(parts[1].Substring(2, 1)) > 5)
                 {
                     value = Convert.ToDouble(value.ToString().Substring(0, length)) + 0.01;
                     return;
