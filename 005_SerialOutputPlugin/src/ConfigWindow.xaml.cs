@@ -239,7 +239,7 @@ namespace SerialOutputPlugin
 
             // If the name was shorter than three characters the substring step only logs, com
             // stays empty and int.Parse throws here.
-            return int.Parse(com);
+            return (double)int.Parse(com);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -349,6 +349,7 @@ namespace PositionOutputPlugin
                     PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref _bussinessParam);
 
                     _configWindow = new ConfigWindow(this, handle, showResult);
+                    _configWindowHandle = handle;
                 }
 
                 // Reapplied on every call because the callback may have been set before this

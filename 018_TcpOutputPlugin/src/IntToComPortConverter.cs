@@ -25,7 +25,7 @@ namespace TcpOutputPlugin
                 SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").Error(ex);
             }
 
-            return int.Parse(strValue);
+            return (double)int.Parse(strValue);
         }
         /// <summary>
         /// Expects a double, such as a slider value, and rounds it, so 3.6 becomes "COM4".

@@ -16,7 +16,7 @@ namespace Station.Tests.PositionOutputPlugin
         public void AMissingNativeModuleIsReportedAsAnError()
         {
             PositionOutput output = new PositionOutput();
-            Assert.Equal(-1, output.Init(1));
+            Assert.Equal(-1, output.DoOutput("{\"code\":\"A1\",\"weight\":\"1.5\"}"));
         }
     }
 }
