@@ -1,7 +1,8 @@
-// Stand-in for the maker's toolkit control Numberic: a number box whose Value is edited as text.
+// Stand-in for the maker's toolkit control Numberic: a number box whose Value is edited as text, taken on Enter or focus lost.
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace HIK.Toolkit.WPF.CustomControls
 {
@@ -13,22 +14,25 @@ namespace HIK.Toolkit.WPF.CustomControls
         public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
         /// <summary>
-        /// Raised after the user's typing changed Value (and a two-way binding has passed it on).
+        /// Raised after the user's typed value, taken on Enter or focus lost, changed Value (and a two-way binding has passed it on).
         /// </summary>
         public event RoutedEventHandler OnValueChanged;
 
         public Numberic()
         {
             Text = "0";
-            TextChanged += (s, e) =>
+            LostKeyboardFocus += (s, e) => Commit();
+            KeyDown += (s, e) => { if (e.Key == Key.Enter) Commit(); };
+        }
+
+        private void Commit()
+        {
+            double value;
+            if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out value) && value != Value)
             {
-                double value;
-                if (double.TryParse(Text, NumberStyles.Float, CultureInfo.CurrentCulture, out value) && value != Value)
-                {
-                    Value = value;
-                    OnValueChanged?.Invoke(this, new RoutedEventArgs());
-                }
-            };
+                Value = value;
+                OnValueChanged?.Invoke(this, new RoutedEventArgs());
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using CodeMasterCli.Model.CameraConfig;
 using CodeMasterCli.Model.ResourcesManger;
 using CodeMasterCli.Utils;
 using HIK.Toolkit.WPF.CustomControls;
+using HIK.Toolkit.WPF.UserControls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -880,7 +881,7 @@ namespace CodeMasterCli.UserControls
         {
             try
             {
-                var numericControl = new CalibrationTextBox();
+                var numericControl = new NumericControl();
                 numericControl.SetValue(Grid.RowProperty, rowIndex);
                 numericControl.SetValue(Grid.ColumnProperty, 2);
                 numericControl.HorizontalAlignment = HorizontalAlignment.Left;

@@ -1,3 +1,4 @@
+using HIK.Toolkit.WPF.UserControls;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -9,13 +10,13 @@ namespace CodeMasterCli.UserControls
     /// </summary>
     public class RangeControl : UserControl
     {
-        public CalibrationTextBox LeftNumericControl { get; private set; }
-        public CalibrationTextBox RightNumericControl { get; private set; }
+        public NumericControl LeftNumericControl { get; private set; }
+        public NumericControl RightNumericControl { get; private set; }
 
         public RangeControl()
         {
-            LeftNumericControl = new CalibrationTextBox() { Width = 120 };
-            RightNumericControl = new CalibrationTextBox() { Width = 120 };
+            LeftNumericControl = new NumericControl() { Width = 120 };
+            RightNumericControl = new NumericControl() { Width = 120 };
             StackPanel panel = new StackPanel() { Orientation = Orientation.Horizontal };
             panel.Children.Add(LeftNumericControl);
             panel.Children.Add(new TextBlock() { Text = "-", Margin = new Thickness(6, 0, 6, 0), VerticalAlignment = VerticalAlignment.Center });

@@ -90,8 +90,8 @@ namespace CodeMasterCli.Windows
 
         private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Only a single press starts DragMove.
-            if (e.ClickCount == 1)
+            // Only a single press on the grid itself starts DragMove, so tiles and the close image get their clicks.
+            if (e.ClickCount == 1 && e.OriginalSource == sender)
             {
                 this.DragMove();
             }
