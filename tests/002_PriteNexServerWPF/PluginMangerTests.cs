@@ -185,6 +185,27 @@ namespace Station.Tests.PriteNexServerWPF
         }
 
         [Fact]
+        public void WhenTheStatusMovesOnlyThePluginThatWasShownGetsTheClearingHandle()
+        {
+            string other = Path.Combine(_dir, "Plugins", "FakeOutputPlugin2");
+            Directory.CreateDirectory(other);
+            File.Copy(typeof(FakeOutputPlugin).Assembly.Location, Path.Combine(other, "FakeOutputPlugin2.dll"));
+            _manger.LoadPlugin(Name);
+            _manger.LoadPlugin("FakeOutputPlugin2");
+            FakeOutputPlugin shown = (FakeOutputPlugin)_manger.GetPlugin(Name);
+            FakeOutputPlugin next = (FakeOutputPlugin)_manger.GetPlugin("FakeOutputPlugin2");
+
+            _manger.SetShowStatusPlugin(Name);
+            Assert.Equal(0, _manger.SetUpdateHandle(100));
+            _manger.SetShowStatusPlugin("FakeOutputPlugin2");
+            _manger.ClearAllPluginsRenderHandle(-1);
+            _manger.SetShowStatusPlugin(string.Empty);
+
+            Assert.Equal(new[] { "SetUpdateHandle=100", "SetUpdateHandle=-1" }, shown.Calls.FindAll(c => c.StartsWith("SetUpdateHandle")));
+            Assert.DoesNotContain(next.Calls, c => c.StartsWith("SetUpdateHandle"));
+        }
+
+        [Fact]
         public void ABodyThatIsNoFusionResultReachesNoPluginAndOtherMessagesDo()
         {
             _manger.LoadPlugin(Name);

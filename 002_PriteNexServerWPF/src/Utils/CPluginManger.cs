@@ -24,6 +24,11 @@ namespace PriteNexServerWPF.Utils
         private List<KeyValuePair<string, PluginInterface>> _listPlugins = new List<KeyValuePair<string, PluginInterface>>();
 
         /// <summary>
+        /// The loaded plugins that were handed a preview handle, and so hold a status window.
+        /// </summary>
+        private HashSet<PluginInterface> _renderedPlugins = new HashSet<PluginInterface>();
+
+        /// <summary>
         /// The delegates handed to every plugin; held here for the life of the manager.
         /// </summary>
         private componentMsgCallback _componentMsgCallback;
@@ -162,6 +167,7 @@ namespace PriteNexServerWPF.Utils
             lock (_lockPlugins)
             {
                 _listPlugins.RemoveAll(t => t.Key == pluginName);
+                _renderedPlugins.Remove(plugin);
             }
 
             try
@@ -217,16 +223,28 @@ namespace PriteNexServerWPF.Utils
                 return (int)GatewayError.CM_ERROR;
             }
 
+            lock (_lockPlugins)
+            {
+                _renderedPlugins.Add(plugin);
+            }
             return plugin.SetUpdateHandle(handle);
         }
 
         /// <summary>
-        /// 清除所有插件的预览窗口句柄
+        /// 清除所有插件的预览窗口句柄: only the plugins that hold a status window get the handle,
+        /// since a plugin creates its window for any handle it is given.
         /// </summary>
         public void ClearAllPluginsRenderHandle(int handle)
         {
             foreach (KeyValuePair<string, PluginInterface> item in GetPluginsSnapshot())
             {
+                lock (_lockPlugins)
+                {
+                    if (!_renderedPlugins.Contains(item.Value))
+                    {
+                        continue;
+                    }
+                }
                 try
                 {
                     item.Value.SetUpdateHandle(handle);

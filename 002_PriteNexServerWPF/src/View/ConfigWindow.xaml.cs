@@ -1,4 +1,5 @@
 using IPluginProtocol;
+using Newtonsoft.Json.Linq;
 using PriteNex.Common;
 using PriteNexServerWPF.Model;
 using PriteNexServerWPF.Utils;
@@ -64,6 +65,7 @@ namespace PriteNexServerWPF.View
                 listPlugins.SelectedItem = select;
                 _isRefreshing = false;
 
+                btnTopMost.IsChecked = this.Topmost;
                 ShowPluginConfig(select);
                 return 0;
             }
@@ -223,6 +225,7 @@ namespace PriteNexServerWPF.View
                 gatewayConfig.SaveConfigFile();
                 SingleInstance<GatewayServerManager>.GetInstance().PostIsPluginEnable();
 
+                listPlugins.Items.Refresh();
                 _isRefreshing = true;
                 listPlugins.SelectedItem = desc;
                 _isRefreshing = false;
@@ -233,6 +236,39 @@ namespace PriteNexServerWPF.View
                 _isRefreshing = false;
                 SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).Error(ex);
             }
+        }
+
+        /// <summary>
+        /// 选择展示状态插件: the chosen enabled plugin shows its status in the client and posts its
+        /// outcome to it; the choice is saved and the client sends its panel handle again (7001).
+        /// </summary>
+        private void ShowStatus_Click(object sender, RoutedEventArgs e)
+        {
+            PluginDesc desc = (sender as FrameworkElement)?.DataContext as PluginDesc;
+            try
+            {
+                if (null != desc && desc.PluginEnable)
+                {
+                    GatewayServerManager manager = SingleInstance<GatewayServerManager>.GetInstance();
+                    JObject body = new JObject();
+                    body["pluginName"] = manager.GetPluginNameByLanguage(desc, SingleInstance<LanguageResources>.GetInstance().CurrentLanguage);
+                    body["previewHandle"] = -1;
+                    manager.SetShowStatusPlugin(body.ToString());
+                    if (desc.PluginModuleName == SingleInstance<CPluginManger>.GetInstance().ShowStatusPlugin)
+                    {
+                        CGatewayConfig gatewayConfig = SingleInstance<CGatewayConfig>.GetInstance();
+                        gatewayConfig.GatewayInfo.OutputStatusPlugin = desc.PluginModuleName;
+                        SingleInstance<CPluginManger>.GetInstance().SetOutputPlugin(desc.PluginModuleName);
+                        gatewayConfig.SaveConfigFile();
+                        manager.PostIsPluginEnable();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).Error(ex);
+            }
+            listPlugins.Items.Refresh();
         }
 
         private void TitleBar_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -266,6 +302,23 @@ namespace PriteNexServerWPF.View
             CheckConfigsChanged(_currentPlugin);
             e.Cancel = true;
             this.Hide();
+        }
+    }
+
+    /// <summary>
+    /// True for the PluginDesc of the plugin whose status the client shows.
+    /// </summary>
+    public class ShowStatusPluginConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            PluginDesc desc = value as PluginDesc;
+            return null != desc && desc.PluginModuleName == SingleInstance<CPluginManger>.GetInstance().ShowStatusPlugin;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
         }
     }
 
