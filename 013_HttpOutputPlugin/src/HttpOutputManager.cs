@@ -2,6 +2,7 @@ using PriteNex.Common;
 using IPluginProtocol;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -42,14 +43,37 @@ namespace HttpOutputPlugin
                 }
                 foreach (KeyValuePair<string, string> kv in lsHeader)
                 {
-                    // Content-Type may only be set through its property.
-                    if (kv.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
+                    // The restricted headers may only be set through their properties; Content-Length
+                    // is set from the body below.
+                    string value = kv.Value;
+                    switch (kv.Key.ToLowerInvariant())
                     {
-                        webRequest.ContentType = kv.Value;
-                    }
-                    else
-                    {
-                        webRequest.Headers.Add(kv.Key, kv.Value);
+                        case "content-type": webRequest.ContentType = value; break;
+                        case "accept": webRequest.Accept = value; break;
+                        case "user-agent": webRequest.UserAgent = value; break;
+                        case "referer": webRequest.Referer = value; break;
+                        case "host": webRequest.Host = value; break;
+                        case "date": webRequest.Date = DateTime.Parse(value, CultureInfo.InvariantCulture); break;
+                        case "if-modified-since": webRequest.IfModifiedSince = DateTime.Parse(value, CultureInfo.InvariantCulture); break;
+                        case "content-length": break;
+                        case "connection":
+                            webRequest.KeepAlive = !value.Equals("close", StringComparison.OrdinalIgnoreCase);
+                            if (webRequest.KeepAlive && !value.Equals("keep-alive", StringComparison.OrdinalIgnoreCase)) webRequest.Connection = value;
+                            break;
+                        case "expect":
+                            if (value.Equals("100-continue", StringComparison.OrdinalIgnoreCase)) webRequest.ServicePoint.Expect100Continue = true; else webRequest.Expect = value;
+                            break;
+                        case "transfer-encoding":
+                            webRequest.SendChunked = true;
+                            if (!value.Equals("chunked", StringComparison.OrdinalIgnoreCase)) webRequest.TransferEncoding = value;
+                            break;
+                        case "range": // "bytes=0-499", "bytes=500-" or "bytes=-500"
+                            string[] range = value.Split('=', '-');
+                            if (range[2] == "") webRequest.AddRange(range[0], long.Parse(range[1]));
+                            else if (range[1] == "") webRequest.AddRange(range[0], -long.Parse(range[2]));
+                            else webRequest.AddRange(range[0], long.Parse(range[1]), long.Parse(range[2]));
+                            break;
+                        default: webRequest.Headers.Add(kv.Key, value); break;
                     }
                 }
                 if (isAuthorization)

@@ -21,6 +21,7 @@ namespace Station.Tests.IPluginProtocol
         {
             PluginInfo info = new PluginInfo();
             info.PlguinConfig.PluginParams.Add(new PluginParam { ParamKey = "Port", ParamType = "int", ParamMin = "1", ParamMax = "65535", ParamValues = new List<string> { "a", "b" }, ParamValue = "9000" });
+            info.PlguinConfig.PluginParams.Add(new PluginParam { ParamKey = "MiddleDelimiter", ParamType = "string", ParamValue = " " });
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Config.xml");
             try
             {
@@ -35,6 +36,7 @@ namespace Station.Tests.IPluginProtocol
                 PluginParam param = read.CopyToPluginInfo().PlguinConfig.PluginParams[0];
                 Assert.Equal(new[] { "Port", "int", "1", "65535", "9000" }, new[] { param.ParamKey, param.ParamType, param.ParamMin, param.ParamMax, param.ParamValue });
                 Assert.Equal(new[] { "a", "b" }, param.ParamValues);
+                Assert.Equal(" ", read.CopyToPluginInfo().PlguinConfig.PluginParams[1].ParamValue);
                 KeyValueTemple body = read.GetKeyValueParamFromXML().ListKeyValueTemple[0];
                 Assert.Equal(new[] { "1", "body", "{code}", "string" }, new[] { body.ID, body.Key, body.Value, body.ValueType });
                 Assert.Equal("header", read.GetHeaderKeyValueParamFromXML().ListKeyValueTemple[0].Key);

@@ -17,7 +17,7 @@ namespace Station.Tests.HttpOutputPlugin_New
     {
         private class Seen
         {
-            public string Method, Url, ContentType, Authorization, Sign;
+            public string Method, Url, ContentType, Authorization, Sign, Accept, UserAgent;
             public byte[] Body;
         }
 
@@ -50,6 +50,8 @@ namespace Station.Tests.HttpOutputPlugin_New
                         ContentType = ctx.Request.ContentType,
                         Authorization = ctx.Request.Headers["Authorization"],
                         Sign = ctx.Request.Headers["X-Sign"],
+                        Accept = ctx.Request.Headers["Accept"],
+                        UserAgent = ctx.Request.UserAgent,
                     };
                     using (MemoryStream ms = new MemoryStream())
                     {
@@ -102,6 +104,24 @@ namespace Station.Tests.HttpOutputPlugin_New
             Assert.Equal("ABC123", seen.Sign);
             Assert.Equal("Basic " + auth, seen.Authorization);
             Assert.Equal("{\"code\":\"A1\",\"weight\":1.5}", Encoding.UTF8.GetString(seen.Body));
+        }
+
+        // A header row named like a restricted header (Accept, User-Agent) no longer makes the send
+        // fail: it goes through its request property and reaches the server.
+        [Fact]
+        public void PostSendsRestrictedHeadersOfTheTemplate()
+        {
+            HttpOutPutManager http = new HttpOutPutManager(null);
+            Dictionary<string, string> headers = new Dictionary<string, string> { { "Accept", "application/json" }, { "User-Agent", "Station/1.0" } };
+            Seen seen;
+
+            string reply = Serve(200, "ok", 0,
+                url => http.HttpPostMsg(url, "code=A1", "application/x-www-form-urlencoded", "", false, 5000, headers, new List<byte[]>()),
+                out seen);
+
+            Assert.Equal("ok", reply);
+            Assert.Equal("application/json", seen.Accept);
+            Assert.Equal("Station/1.0", seen.UserAgent);
         }
 
         // Form-data (DataType 3): the text parts go first, then the file part header, the file bytes

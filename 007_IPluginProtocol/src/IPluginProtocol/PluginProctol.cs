@@ -80,6 +80,8 @@ namespace IPluginProtocol
         {
             try
             {
+                // A value of blanks only (a space delimiter) is kept as it was saved.
+                m_xmlDoc.PreserveWhitespace = true;
                 m_xmlDoc.Load(strFilePath);
                 // Element names, including the spelling "plguinConfig", are the on-disk format.
                 // They must match the names used when building and saving, or an existing file's
