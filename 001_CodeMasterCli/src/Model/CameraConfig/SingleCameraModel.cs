@@ -139,7 +139,7 @@ namespace CodeMasterCli.Model.CameraConfig
             set
             {
                 _volCameraTypeVisible = value;
-                RaisePropertyChanged("IsVolCamera");
+                RaisePropertyChanged("VolCameraTypeVisible");
             }
         }
     }
