@@ -73,6 +73,25 @@ namespace Station.Tests.CodeMasterCli
             Assert.Equal("g", otherSolution.WeightUnit);
         }
 
+        [Fact]
+        public void SavingTheRollWeightSettingsOfOneSolutionKeepsTheOthers()
+        {
+            string path = Path.Combine(_folder, "RollWeightConfig.xml");
+            Directory.CreateDirectory(_folder);
+            RollWeightParas solA = new RollWeightParas();
+            solA.Init(path, "SolA");
+            solA.ComNum = 7;
+            Assert.True(solA.Save());
+            RollWeightParas solB = new RollWeightParas();
+            solB.Init(path, "SolB");
+            solB.ComNum = 8;
+            Assert.True(solB.Save());
+
+            RollWeightParas solARead = new RollWeightParas();
+            solARead.Init(path, "SolA");
+            Assert.Equal(7, solARead.ComNum);
+        }
+
         [Theory]
         [InlineData("OutSort")]
         [InlineData("OutUploadStatus")]

@@ -150,9 +150,13 @@ namespace CodeMasterCli.Model.Configs
         {
             try
             {
-                // The document starts empty, so the saved file holds only this one section under
-                // Config; any other sections the file held are not carried over.
+                // The existing file is loaded first, so other sections under Config are kept and
+                // only this section is written.
                 XmlDocument xmlDoc = new XmlDocument();
+                if (System.IO.File.Exists(_path))
+                {
+                    xmlDoc.Load(_path);
+                }
 
                 XmlNode rootNode = CommonFunctionUtils.GetOrCreateNode(xmlDoc, xmlDoc, "Config");
                 XmlNode dataNode = CommonFunctionUtils.GetOrCreateNode(xmlDoc, rootNode, _solName);
