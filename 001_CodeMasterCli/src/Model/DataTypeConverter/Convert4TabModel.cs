@@ -2,7 +2,6 @@ using CodeMasterCli.Model.WindowsModule;
 using CodeMasterCli.Utils;
 using System;
 using System.Globalization;
-using System.Threading;
 using System.Windows;
 using System.Windows.Data;
 
@@ -63,10 +62,10 @@ namespace CodeMasterCli.Model.DataTypeConverter
         {
             try
             {
-                // Both conversion and text use the current thread culture, which Convert below may
-                // have switched to en-US. Unconvertible input gives "0".
-                Decimal test = System.Convert.ToDecimal(value);
-                return test.ToString();
+                // Both conversion and text use en-US, matching Convert below. Unconvertible input
+                // gives "0".
+                Decimal test = System.Convert.ToDecimal(value, new CultureInfo("en-US"));
+                return test.ToString(new CultureInfo("en-US"));
             }
             catch
             {
@@ -80,11 +79,8 @@ namespace CodeMasterCli.Model.DataTypeConverter
             {
                 if (!string.IsNullOrEmpty((string)value))
                 {
-                    // This changes the culture for the whole thread, not just this parse, so later
-                    // formatting on the thread also uses en-US. "1.5" then parses as 1.5.
-                    Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-                    Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
-                    return Double.Parse((string)value);
+                    // The parse uses en-US without changing the thread culture. "1.5" parses as 1.5.
+                    return Double.Parse((string)value, new CultureInfo("en-US"));
                 }
                 else
                 {

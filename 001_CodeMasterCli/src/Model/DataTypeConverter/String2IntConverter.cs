@@ -23,8 +23,7 @@ namespace CodeMasterCli.Model.DataTypeConverter
         }
 
         /// <summary>
-        /// Sets both the culture and the UI culture of the calling thread to en-US. This stays in
-        /// effect after the call and affects later formatting on that thread.
+        /// Parses with en-US without changing the thread culture.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -32,11 +31,9 @@ namespace CodeMasterCli.Model.DataTypeConverter
             {
                 if (!string.IsNullOrEmpty((string)value))
                 {
-                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-                    System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US");
                     // Non-numeric or overflowing input gives 0; "1,000" also gives 0 because group
                     // separators are not accepted.
-                    return Int32.Parse((string)value);
+                    return Int32.Parse((string)value, new System.Globalization.CultureInfo("en-US"));
                 }
                 else
                 {
