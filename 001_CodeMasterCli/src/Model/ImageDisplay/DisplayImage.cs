@@ -168,7 +168,10 @@ namespace CodeMasterCli.Model.ImageDisplay
             {
                 FileStream fs = new FileStream(imagePath, FileMode.Open, FileAccess.Read);//创建文件流
                 //通过文件流获取Image
-                Image returnImg = Image.FromStream(fs);
+                MemoryStream ms = new MemoryStream();
+                fs.CopyTo(ms);
+                ms.Position = 0;
+                Image returnImg = Image.FromStream(ms);
                 fs.Close();
                 fs.Dispose();
                 return returnImg;
