@@ -32,7 +32,7 @@ namespace CodeMasterCli.Model.Output
                 // The flag is set first so the reconnect loop, accept callback and receive loops
                 // stop taking new work while the sockets close.
                 m_bExit = true;
-                foreach (Socket item in m_lClientList)
+                foreach (Socket item in m_lClientList.ToArray())
                 {
                     // Disconnect(true) allows the socket to be reused. The sockets stay in the
                     // list.
@@ -171,7 +171,7 @@ namespace CodeMasterCli.Model.Output
                         return;
                     }
                     // The next accept is posted only after this client is set up. If anything
-                    // above throws, no further accept is posted.
+                    // above throws, the next accept is posted from the catch block.
                     Socket clientSocket = serverSocket.EndAccept(ar);
                     Thread receiveThread = new Thread(ReceiveMessage);
                     receiveThread.Start(clientSocket);
@@ -181,6 +181,17 @@ namespace CodeMasterCli.Model.Output
                 catch (Exception e)
                 {
                     SingleInstance<Logger>.GetInstance().log.ErrorFormat("AsyncCallback:{0}", e.Message);
+                    if (!m_bExit)
+                    {
+                        try
+                        {
+                            m_cTcpServer.BeginAccept(new AsyncCallback(AsyncCallback), m_cTcpServer);
+                        }
+                        catch (Exception ex)
+                        {
+                            SingleInstance<Logger>.GetInstance().log.ErrorFormat("AsyncCallback:{0}", ex.Message);
+                        }
+                    }
                 }
             }
         }
@@ -265,7 +276,7 @@ namespace CodeMasterCli.Model.Output
                     {
                         // Broadcast succeeds if any one client accepted the send. With no clients
                         // it reports FAILED.
-                        foreach (Socket item in m_lClientList)
+                        foreach (Socket item in m_lClientList.ToArray())
                         {
                             if (DoOutput(item, strData))
                             {
