@@ -21,8 +21,16 @@ namespace CodeMasterCli.Model.Output
         {
             int rawsize = Marshal.SizeOf(obj);
             byte[] rawdatas = new byte[rawsize];
-            IntPtr buffer = Marshal.UnsafeAddrOfPinnedArrayElement(rawdatas, 0);
-            Marshal.StructureToPtr(obj, buffer, true);
+            GCHandle handle = GCHandle.Alloc(rawdatas, GCHandleType.Pinned);
+            try
+            {
+                IntPtr buffer = handle.AddrOfPinnedObject();
+                Marshal.StructureToPtr(obj, buffer, true);
+            }
+            finally
+            {
+                handle.Free();
+            }
             return rawdatas;
         }
 
