@@ -419,10 +419,10 @@ namespace CodeMasterCli.Pages
 
                     List<int> lstHandles = cameraPreviewControl.GetHandles();
                     int cutHandle = 0;
-                    // Handles are read only when the preview control returns at least four.
+                    // Handles are read only when the preview control returns every slot used below.
                     // Otherwise _handleSrc and _handleCut keep their previous values and cutHandle
                     // stays 0.
-                    if (lstHandles != null && lstHandles.Count > 3)
+                    if (lstHandles != null && lstHandles.Count > (_bShowCutImage ? 2 : 1))
                     {
                         _handleSrc = lstHandles[0];
                         _handleCut = _bShowCutImage ? lstHandles[1] : 0;
