@@ -58,7 +58,7 @@ namespace CodeMasterCli.Pages.MainPage
             string weightStr = (fusionResult.WeightInfo.WeightValue * weightRate).ToString("#0.000").TrimEnd('0');
             this.WeightInfo = weightStr.TrimEnd('.');
             volRate = SingleInstance<WindowsManger>.GetInstance().CommonConfig.VolRate;
-            // Volume is formatted here unscaled and then parsed back below, so VolumeInfo briefly
+            // Volume is formatted here unscaled, so VolumeInfo briefly
             // holds the raw value and raises a PropertyChanged for it.
             string volStr = (fusionResult.VolumeInfo.VolumeValue).ToString("#0.000").TrimEnd('0');
             this.VolumeInfo = volStr.TrimEnd('.');
@@ -68,7 +68,7 @@ namespace CodeMasterCli.Pages.MainPage
 
             // Volume is a cubic measure, so the linear VolRate is applied three times; with a rate
             // of 10, a value of 0.002 becomes 0.002 * 1000 = 2.
-            double volume = Convert.ToDouble(VolumeInfo) * volRate * volRate * volRate;
+            double volume = Convert.ToDouble(fusionResult.VolumeInfo.VolumeValue) * volRate * volRate * volRate;
             // With a rate of exactly 1 the value is cut to an integer, not rounded, so 1234.9
             // shows as "1234".
             if (volRate == 1)
