@@ -1139,7 +1139,7 @@ namespace CodeMasterCli.UserControls
                     foreach (var fileName in fileNameArr)
                     {
                         // Each comma-separated entry is appended as a "name|name" pair.
-                        filePathControl.FileFilter = string.Format("{0}{1}", filePathControl.FileFilter, string.Format("{0}|{1}", fileName, fileName));
+                        filePathControl.FileFilter = string.Format("{0}{1}{2}", filePathControl.FileFilter, string.IsNullOrEmpty(filePathControl.FileFilter) ? string.Empty : "|", string.Format("{0}|{1}", fileName, fileName));
                     }
                 }
                 filePathControl.ValueText.Tag = key;
@@ -1296,9 +1296,9 @@ namespace CodeMasterCli.UserControls
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             var textbox = sender as TextBox;
-            if (textbox != null && textbox.Tag != null && textBoxOldValueDic.ContainsKey(textbox.Tag.ToString()))
+            if (textbox != null && textbox.Tag != null && !string.IsNullOrEmpty(textbox.Text) && textBoxOldValueDic.ContainsKey(textbox.Tag.ToString()))
             {
-                // Keeps the stored entry in step with every edit of the box.
+                // Keeps the stored entry in step with every non-empty edit of the box.
                 textBoxOldValueDic[textbox.Tag.ToString()] = textbox.Text;
             }
         }
