@@ -209,6 +209,7 @@ namespace CodeMasterCli.UserControls
             try
             {
                 double value = 0;
+                double oldValue = this.Value;
                 // For non-numeric text the current Value is kept.
                 if (!double.TryParse(this.ValueText.Text, out value))
                 {
@@ -237,6 +238,10 @@ namespace CodeMasterCli.UserControls
                     this.Value = parseV;
                 }
                 this.ValueText.Text = this.Value.ToString();
+                if (this.Value != oldValue)
+                {
+                    this.OnValueChanged();
+                }
                 // Each button is disabled only when the rounded entry equals its limit exactly.
                 this.UpButton.IsEnabled = parseV == this.MaxValue ? false : true;
                 this.DownButton.IsEnabled = parseV == this.MinValue ? false : true;
