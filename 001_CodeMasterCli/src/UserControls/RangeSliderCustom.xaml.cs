@@ -103,7 +103,7 @@ namespace CodeMasterCli.UserControls
         /// this is set to false.
         /// </summary>
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsEnabled", typeof(bool), typeof(RangeSliderCustom), new PropertyMetadata(true, IsCheckedChangedCallback));
+            DependencyProperty.Register("IsChecked", typeof(bool), typeof(RangeSliderCustom), new PropertyMetadata(true, IsCheckedChangedCallback));
         #endregion
 
         #region Wrapper
