@@ -85,7 +85,7 @@ namespace CodeMasterCli.UserControls
             if (tb == null)
                 return;
 
-            var values = tb.Text.Split('.');
+            var values = (tb.Text ?? "").Split('.');
             if (values.Length > 0)
             {
                 tb._addressFirst = values[0];
@@ -308,7 +308,7 @@ namespace CodeMasterCli.UserControls
 
                 // && binds tighter than ||, so a dot, an Enter or a third digit moves focus to the
                 // next box; the fourth box keeps focus.
-                if (e.Text == "." || e.Text == "\r" || e.Text == "\n" || e.Text == "\r\n" || e.Text == "\n\r" || tb.Text.Length == 2 && !IsNotNum(e.Text))
+                if (e.Text == "." || e.Text == "\r" || e.Text == "\n" || e.Text == "\r\n" || e.Text == "\n\r" || tb.Text.Length == 2 && tb.SelectionLength == 0 && !IsNotNum(e.Text))
                 {
                     //判断位数
                     HandleTbText(tb, e.Text);
