@@ -18,9 +18,8 @@ namespace CodeMasterCli.UserControls
                 DependencyProperty.Register("SelectedItem", typeof(object),
                 typeof(TurnPageControl));
         /// <summary>
-        /// Only PageIndexCur has a change callback. PageCount must already hold its new value
-        /// before PageIndexCur is set, and setting PageIndexCur to its current value rebuilds
-        /// nothing.
+        /// PageIndexCur and PageCount share the same change callback. Setting either to its
+        /// current value rebuilds nothing.
         /// </summary>
         public static readonly DependencyProperty PageIndexCurProperty =
                 DependencyProperty.Register("PageIndexCur", typeof(int),
@@ -30,7 +29,7 @@ namespace CodeMasterCli.UserControls
         /// </summary>
         public static readonly DependencyProperty PageCountProperty =
                 DependencyProperty.Register("PageCount", typeof(int),
-                typeof(TurnPageControl));
+                typeof(TurnPageControl), new PropertyMetadata(0,OnPropertyChanged,null));
         public static readonly DependencyProperty AllNumProperty =
                 DependencyProperty.Register("AllNum", typeof(int),
                 typeof(TurnPageControl));
@@ -247,9 +246,9 @@ namespace CodeMasterCli.UserControls
                     }
                     else
                     {
-                        // Remaining case, e.g. 9 pages at page 3 gives 2 3 4 5 6 ... 9, starting
-                        // at PageCount - 7.
-                        for (int i = PageCount - 7; i <= PageCount - 7 + 5 - 1; i++)
+                        // Remaining case, e.g. 9 pages at page 3 gives 1 2 3 4 5 ... 9, starting
+                        // at page 1.
+                        for (int i = 1; i <= 5; i++)
                         {
                             _packInfoPageList.Add(InitPage(i.ToString()));
                         }
