@@ -228,7 +228,7 @@ namespace CodeMasterCli.Windows
         }
         private bool SaveCameraConfig()
         {
-            return currentAutoLayoutPageControl.Save();
+            return currentAutoLayoutPageControl != null && currentAutoLayoutPageControl.Save();
         }
 
         private void BackCameraConfig()
