@@ -171,10 +171,18 @@ namespace CodeMasterCli.Windows
                 {
                     this.picView.Width = (int)(this.picView.Width - zoomWidth);
                 }
+                if (this.picView.Right < this.picViewHost.Width)
+                {
+                    this.picView.Left = Math.Min(0, (int)(this.picViewHost.Width - this.picView.Width));
+                }
 
                 if ((int)(this.picView.Height - zoomHeight) >= orgiHeight)
                 {
                     this.picView.Height = (int)(this.picView.Height - zoomHeight);
+                }
+                if (this.picView.Bottom < this.picViewHost.Height)
+                {
+                    this.picView.Top = Math.Min(0, (int)(this.picViewHost.Height - this.picView.Height));
                 }
             }
         }
@@ -192,7 +200,7 @@ namespace CodeMasterCli.Windows
             if (this.MoveFlag)
             {
                 // Horizontal pan clamps the left edge to 0. A move that would leave the right edge
-                // short of the work-area width is undone.
+                // short of the host width is undone.
                 this.picView.Left += Convert.ToInt16(e.X - this.xPos);
                 if (this.picView.Left > 0)
                 {
@@ -200,12 +208,12 @@ namespace CodeMasterCli.Windows
                 }
                 else
                 {
-                    if (this.picView.Right < SystemParameters.WorkArea.Width)
+                    if (this.picView.Right < this.picViewHost.Width)
                     {
                         this.picView.Left -= Convert.ToInt16(e.X - this.xPos);
                     }
                 }
-                // The same rule applies vertically against the work-area height.
+                // The same rule applies vertically against the host height.
                 this.picView.Top += Convert.ToInt16(e.Y - this.yPos);
                 if (this.picView.Top > 0)
                 {
@@ -213,7 +221,7 @@ namespace CodeMasterCli.Windows
                 }
                 else
                 {
-                    if (this.picView.Bottom < SystemParameters.WorkArea.Height)
+                    if (this.picView.Bottom < this.picViewHost.Height)
                     {
                         this.picView.Top -= Convert.ToInt16(e.Y - this.yPos);
                     }
