@@ -42,8 +42,8 @@ namespace CodeMasterCli.Utils
 		{
 			try
 			{
-				Int64 tick = Dt1970.Ticks + time * 10000;
-				DateTime dt = new DateTime(tick, DateTimeKind.Local);
+				Int64 tick = new DateTime(1970, 1, 1).Ticks + time * 10000;
+				DateTime dt = new DateTime(tick, DateTimeKind.Utc).ToLocalTime();
 				return dt.ToString("yyyy-MM-dd HH:mm:ss.fff");
 			}
 			catch (System.Exception ex)

@@ -1069,8 +1069,7 @@ namespace CodeMasterCli.Windows
         private long ConvertTimeToUnix(System.DateTime dt)
         {
             //详细时间转化为时间戳
-            DateTime start = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            long ms_t = (long)(dt - start).TotalSeconds * 1000;
+            long ms_t = (long)(dt.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds * 1000;
             return ms_t;
         }
 

@@ -33,7 +33,7 @@ namespace CodeMasterCli.Windows
             {
 
 
-                DateTime startTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+                DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 int tstamp = 0;
                 if (value!=null)
                 {
@@ -46,7 +46,7 @@ namespace CodeMasterCli.Windows
                 string tmp = tstamp.ToString()+"0000000";
                 long num = long.Parse(tmp);
                 TimeSpan toNow = new TimeSpan(num);
-               return startTime.Add(toNow).ToString();
+               return startTime.Add(toNow).ToLocalTime().ToString();
 
             }
             catch (Exception ex)
