@@ -388,6 +388,7 @@ namespace CodeMasterCli.Windows
                     if (_lstCodeResult.Count > index && _cImageShow.bShowCode && bitmapSource != null)
                     {
                         string strCode = string.Empty;
+                        if (_lstCodeResult[index].CodeResult != null)
                         foreach(var item in _lstCodeResult[index].CodeResult)
                         {
                             strCode += string.Format("{0}+", item.CodeValue);
