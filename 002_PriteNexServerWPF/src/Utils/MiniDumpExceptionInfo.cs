@@ -1,8 +1,10 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace PriteNexServerWPF.Utils
 {
     //异常信息获取结构体 
+    [StructLayout(LayoutKind.Sequential, Pack = 4)]
     public struct MiniDumpExceptionInfo
     {
         /// <summary>
