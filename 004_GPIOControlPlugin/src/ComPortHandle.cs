@@ -39,6 +39,8 @@ namespace GPIOControlPlugin
         //端口输出结束时间戳
         private long _endTime;
 
+        private readonly object _endTimeLock = new object();
+
         public ComPortHandle(int portIndex, bool isEnabled, int duration, IOControlSDKUtils.MV_GIO_LEVEL outputLevel)
         {
             this._portIndex = portIndex;
@@ -101,10 +103,14 @@ namespace GPIOControlPlugin
             SingleInstance<IPluginProtocol.logger>.GetInstance().log(LogName).
                   DebugFormat("[portIndex={0}] output start", _portIndex);
 
-            bool ret = this.ResetIOStatus(this._portIndex, this._outputLevel);
-            // Example: a timestamp of 1,000,000 ms and a 2000 ms duration give an end at
-            // 1,002,000. The thread ends the pulse within about 100 ms after that.
-            this._endTime = this.GetTimeStamp() + (long)this._duration;
+            bool ret;
+            lock (this._endTimeLock)
+            {
+                ret = this.ResetIOStatus(this._portIndex, this._outputLevel);
+                // Example: a timestamp of 1,000,000 ms and a 2000 ms duration give an end at
+                // 1,002,000. The thread ends the pulse within about 100 ms after that.
+                this._endTime = this.GetTimeStamp() + (long)this._duration;
+            }
             return ret;
         }
 
@@ -211,10 +217,13 @@ namespace GPIOControlPlugin
                 {
                     // An end time of 0 means no pulse is pending; it is reset to 0 after stopping
                     // so each pulse ends only once.
-                    if ((long)0 != this._endTime && this.GetTimeStamp() >= this._endTime)
+                    lock (this._endTimeLock)
                     {
-                        this.StopOutput();
-                        this._endTime = (long)0;
+                        if ((long)0 != this._endTime && this.GetTimeStamp() >= this._endTime)
+                        {
+                            this.StopOutput();
+                            this._endTime = (long)0;
+                        }
                     }
                     Thread.Sleep(100);
                 }
