@@ -60,17 +60,9 @@ namespace GPIOControlPlugin
                 _abnormalOutputTime = paramModel.AbnormalOutputTime;
 
                 _albumIp = paramModel.AlbumIP;
-                int nInitializeRet = InitializeIOControl(nPolarity, _normalOutputPort, _abnormalOutputPort);
-                if (nInitializeRet != (int)GPIO_OUTPUT_ERROR.GPIO_OK)
-                {
-                    SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").ErrorFormat("[err={0}] IOControl Set Params Failed.", nInitializeRet);
-                    return false;
-                }
-                SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").DebugFormat("IOControl Set Params Succeed!");
 
-                // The device is opened after the output levels are set, so the first
-                // InitializeIOControl call runs on whatever handle is already held. On a first
-                // start that is the zero handle.
+                // The device is opened before the output levels are set, so
+                // InitializeIOControl runs on the opened handle.
                 if ((int)GPIO_OUTPUT_ERROR.GPIO_OK != GD_OpenIODevice(ref _hIODevice, _albumIp))
                 {
                     // 关闭旧连接
@@ -86,6 +78,14 @@ namespace GPIOControlPlugin
                         return false;
                     }
                 } 
+
+                int nInitializeRet = InitializeIOControl(nPolarity, _normalOutputPort, _abnormalOutputPort);
+                if (nInitializeRet != (int)GPIO_OUTPUT_ERROR.GPIO_OK)
+                {
+                    SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").ErrorFormat("[err={0}] IOControl Set Params Failed.", nInitializeRet);
+                    return false;
+                }
+                SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").DebugFormat("IOControl Set Params Succeed!");
 
                 return true;
             }
@@ -127,7 +127,7 @@ namespace GPIOControlPlugin
             }
 
             // 设置输出电平
-            GD_SetGPOOutputWithDelay(_hIODevice, _normalOutputLevel, (int)GPIO_POLARITY.GPIO_POLARITY_PNP,
+            GD_SetGPOOutputWithDelay(_hIODevice, (int)GPIO_POLARITY.GPIO_POLARITY_PNP, _normalOutputLevel,
                 GetPort(_normalOutputPort), 0);
             SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").DebugFormat(
                 "[normalOutputLvl={0}, normalOutputPort={1}]", _normalOutputLevel, _normalOutputPort);
@@ -139,13 +139,14 @@ namespace GPIOControlPlugin
             SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").DebugFormat(
                 "[After Change NormalOutputLvl={0}]", nResetLevel);
             // 开启定时器，到时后颠倒电平
+            if (_normalOutputTimer != null) _normalOutputTimer.Dispose();
             _normalOutputTimer = new System.Threading.Timer(delegate
             {
                 // 电平取反
-                GD_GPOOutput(_hIODevice, nResetLevel, (int)GPIO_POLARITY.GPIO_POLARITY_PNP, GetPort(_normalOutputPort));
+                GD_GPOOutput(_hIODevice, (int)GPIO_POLARITY.GPIO_POLARITY_PNP, nResetLevel, GetPort(_normalOutputPort));
                 // 关闭定时器
                 _normalOutputTimer.Dispose();
-            }, this, _normalOutputTime, _normalOutputTime);
+            }, this, _normalOutputTime, System.Threading.Timeout.Infinite);
             return 0;
         }
 
@@ -156,7 +157,7 @@ namespace GPIOControlPlugin
                 return -1;
             }
             // 设置输出电平
-            GD_SetGPOOutputWithDelay(_hIODevice, _abnormalOutputLevel, (int)GPIO_POLARITY.GPIO_POLARITY_PNP,
+            GD_SetGPOOutputWithDelay(_hIODevice, (int)GPIO_POLARITY.GPIO_POLARITY_PNP, _abnormalOutputLevel,
                 GetPort(_abnormalOutputPort), 0);
             SingleInstance<logger>.GetInstance().log("PriteNexGPIOPlugin").DebugFormat(
                 "[AbnormalOutputLevel={0}, AbnormalOutputPort={1}]", _abnormalOutputLevel, _abnormalOutputPort);
@@ -169,13 +170,14 @@ namespace GPIOControlPlugin
                 "[After Change AbnormalOutputLvl={0}]", nResetLevel);
 
             // 开启定时器
+            if (_abnormalOutputTimer != null) _abnormalOutputTimer.Dispose();
             _abnormalOutputTimer = new System.Threading.Timer(delegate
             {
                 // 电平取反
-                GD_GPOOutput(_hIODevice, nResetLevel, (int)GPIO_POLARITY.GPIO_POLARITY_PNP, GetPort(_abnormalOutputPort));
+                GD_GPOOutput(_hIODevice, (int)GPIO_POLARITY.GPIO_POLARITY_PNP, nResetLevel, GetPort(_abnormalOutputPort));
                 // 关闭定时器
                 _abnormalOutputTimer.Dispose();
-            }, this, _abnormalOutputTime, _abnormalOutputTime);
+            }, this, _abnormalOutputTime, System.Threading.Timeout.Infinite);
 
             return 0;
             
