@@ -170,6 +170,15 @@ namespace IPluginProtocol
                 // field without reassigning it.
                 m_xnPluginConfigParam = m_xnPluginConfigParams.ChildNodes;
                 m_xnPluginConfig.AppendChild(m_xnPluginConfigParams);
+                m_xnKeyValueTempleConfigParams = m_xmlDoc.CreateElement("KeyValueConfig");
+                m_xnKeyValueTempleConfigParam = m_xnKeyValueTempleConfigParams.ChildNodes;
+                m_xnHeaderKeyValueTempleConfigParams = m_xmlDoc.CreateElement("HeaderKeyValueConfig");
+                m_xnHeaderKeyValueTempleConfigParam = m_xnHeaderKeyValueTempleConfigParams.ChildNodes;
+                m_xnParamsKeyValueTempleConfigParams = m_xmlDoc.CreateElement("ParamsKeyValueConfig");
+                m_xnParamsKeyValueTempleConfigParam = m_xnParamsKeyValueTempleConfigParams.ChildNodes;
+                m_xnPluginConfig.AppendChild(m_xnKeyValueTempleConfigParams);
+                m_xnPluginConfig.AppendChild(m_xnHeaderKeyValueTempleConfigParams);
+                m_xnPluginConfig.AppendChild(m_xnParamsKeyValueTempleConfigParams);
                 // The node is already a child of m_xnPlugin. Appending the same node again moves
                 // it to the end rather than duplicating it.
                 m_xnPlugin.AppendChild(m_xnPluginConfig);
