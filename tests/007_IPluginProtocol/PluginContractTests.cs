@@ -104,6 +104,7 @@ namespace Station.Tests.IPluginProtocol
         {
             CodeResultsStruct codes = Result(" A ", "BAD", "B").CodeInfo;
             Assert.Equal("A,B", codes.GetAllCodeString(","));
+            Assert.Equal("AB", codes.GetAllCodeString(""));
             Assert.Equal(new[] { "A", "B" }, codes.GetAllCodeList());
         }
 

@@ -260,7 +260,7 @@ namespace ProtocolStruct
                     }
                 }
                 }
-                if (stringValue.Length > 0)
+                if (stringValue.Length > 0 && !string.IsNullOrEmpty(strSplit))
                 {
                     // Every value was followed by strSplit, so cutting from its last occurrence
                     // drops only the trailing separator: "A,B," becomes "A,B".
@@ -404,7 +404,7 @@ namespace ProtocolStruct
                         }
                     }
                 }
-                if (stringValue.Length > 0)
+                if (stringValue.Length > 0 && !string.IsNullOrEmpty(strSplit))
                 {
                     stringValue = stringValue.Remove(stringValue.LastIndexOf(strSplit));
                 }
@@ -447,7 +447,7 @@ namespace ProtocolStruct
                         }
                     }
                 }
-                if (tempStringValue.Length > 0)
+                if (tempStringValue.Length > 0 && !string.IsNullOrEmpty(strSplit))
                 {
                     tempStringValue = tempStringValue.Remove(tempStringValue.LastIndexOf(strSplit));
                 }
