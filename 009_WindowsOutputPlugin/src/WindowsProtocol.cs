@@ -444,6 +444,7 @@ namespace WindowsOutputPlugin
                         param.Msg = strMsg;
                         param.RefreshStatus = refreshStatus;
                         _queneOutput.Add(guid, param);
+                        _queneOrder.Enqueue(guid);
                     }
                     else
                     {
@@ -572,6 +573,7 @@ namespace WindowsOutputPlugin
 
         // 异步输出识读结果队列
         private Dictionary<string, OutputMsgAsyncParams> _queneOutput = new Dictionary<string, OutputMsgAsyncParams>();
+        private Queue<string> _queneOrder = new Queue<string>();
         private DataFormat _dataFormat = new DataFormat();                    // 数据格式化
         private int _volumeUint;                                              // 体积单位
         private int _weightUnit;                                              // 重量单位
@@ -809,9 +811,8 @@ namespace WindowsOutputPlugin
         {
             try
             {
-                // Takes one message per pass in dictionary enumeration order, which is not
-                // guaranteed to be arrival order, then sleeps 20 ms. At most about 50 messages per
-                // second are handled even with no delay.
+                // Takes the oldest message per pass, then sleeps 20 ms. At most about 50 messages
+                // per second are handled even with no delay.
                 while (!_exit)
                 {
                     try
@@ -820,11 +821,10 @@ namespace WindowsOutputPlugin
                         lock (_lockAsync)
                         {
                             string key = "";
-                            foreach (var i in _queneOutput)
+                            if (_queneOrder.Count > 0)
                             {
-                                task = i.Value;
-                                key = i.Key;
-                                break;
+                                key = _queneOrder.Dequeue();
+                                task = _queneOutput[key];
                             }
 
                             if (!string.IsNullOrEmpty(key))
@@ -851,6 +851,7 @@ namespace WindowsOutputPlugin
                 lock (_lockAsync)
                 {
                     _queneOutput.Clear();
+                    _queneOrder.Clear();
                 }
             }
             catch (Exception ex)

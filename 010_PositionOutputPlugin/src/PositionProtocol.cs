@@ -56,6 +56,7 @@ namespace PositionOutputPlugin
         /// Guarded by _lockAsync because the caller thread adds and the output thread removes.
         /// </summary>
         private Dictionary<string, OutputMsgAsyncParams> _queneOutput = new Dictionary<string, OutputMsgAsyncParams>();
+        private Queue<string> _queneOrder = new Queue<string>();
 
         public string m_strGuid { get; set; } //插件的GUID
 
@@ -479,6 +480,7 @@ namespace PositionOutputPlugin
                         value.RefreshStatus = refreshStatus;
 
                         _queneOutput.Add(guid, value);
+                        _queneOrder.Enqueue(guid);
                     }
                     else
                     {
@@ -767,13 +769,12 @@ namespace PositionOutputPlugin
                             // An empty key means the queue was empty. asyncParams then stays null,
                             // and OutputMsgHandle returns without sending.
                             string key = "";
-                            // Takes whichever entry the dictionary enumerates first, then removes
-                            // it inside the same lock so no other taker sees it.
-                            foreach (var item in _queneOutput)
+                            // Takes the oldest queued entry, then removes it inside the same lock
+                            // so no other taker sees it.
+                            if (_queneOrder.Count > 0)
                             {
-                                asyncParams = item.Value;
-                                key = item.Key;
-                                break;
+                                key = _queneOrder.Dequeue();
+                                asyncParams = _queneOutput[key];
                             }
 
                             if (!String.IsNullOrEmpty(key))
@@ -799,6 +800,7 @@ namespace PositionOutputPlugin
                 lock (_lockAsync)
                 {
                     _queneOutput.Clear();
+                    _queneOrder.Clear();
                 }
             }
             catch (Exception ex)

@@ -43,6 +43,7 @@ namespace TcpOutputPluginWithCarId
         /// the count is capped at _maxCountMsg. Access only under _lockAsync.
         /// </summary>
         private Dictionary<string, OutputMsgAsyncParams> _queneOutput = new Dictionary<string, OutputMsgAsyncParams>();
+        private Queue<string> _queneOrder = new Queue<string>();
         /// <summary>
         /// Guards _queneOutput between the caller's thread and OutputMsgThread.
         /// </summary>
@@ -594,6 +595,7 @@ namespace TcpOutputPluginWithCarId
                         outputParam.Msg = strMsg;
                         outputParam.RefreshStatus = refreshStatus;
                         _queneOutput.Add(guid, outputParam);
+                        _queneOrder.Enqueue(guid);
                     }
                     else
                     {
@@ -984,11 +986,10 @@ namespace TcpOutputPluginWithCarId
                         lock (_lockAsync)
                         {
                             string key = "";
-                            foreach (KeyValuePair<string, OutputMsgAsyncParams> item in _queneOutput)
+                            if (_queneOrder.Count > 0)
                             {
-                                outputParam = item.Value;
-                                key = item.Key;
-                                break;
+                                key = _queneOrder.Dequeue();
+                                outputParam = _queneOutput[key];
                             }
                             // An empty key means nothing was queued; OutputMsgHandle then gets
                             // null and returns at once.
@@ -1010,6 +1011,7 @@ namespace TcpOutputPluginWithCarId
                 lock (_lockAsync)
                 {
                     _queneOutput.Clear();
+                    _queneOrder.Clear();
                 }
 
             }
