@@ -124,6 +124,7 @@ namespace PluginUserControl.UserControls
             else
             {
                 Value = Value + strContent;
+                m_nLastFocusIndex = Value.Length;
                 textBoxData.SelectionStart = textBoxData.Text.Length;
             }
         }
