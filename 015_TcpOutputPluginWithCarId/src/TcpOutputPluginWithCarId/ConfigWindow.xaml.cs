@@ -441,15 +441,16 @@ namespace TcpOutputPluginWithCarId
 
                 string[] splitStrs = data.Split(new char[] { '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
                 // Raw car-id bytes are spliced in only when the text splits into more than two
-                // pieces. Only the first and last pieces are kept around the id bytes, so any text
-                // between tokens is dropped. With two or fewer pieces, the literal "{0x..}" text
-                // is sent as characters.
-                if (splitStrs.Count() > 2)
+                // pieces. Only the text before the first token and after the last token is kept
+                // around the id bytes, so any text between tokens is dropped. With two or fewer
+                // pieces, the literal "{0x..}" text is sent as characters.
+                if (splitStrs.Count() > 2 && mc.Count > 0)
                 {
                     List<byte> ls = new List<byte>();
-                    ls.AddRange(Encoding.Default.GetBytes(splitStrs[0]));
+                    Match lastMatch = mc[mc.Count - 1];
+                    ls.AddRange(Encoding.Default.GetBytes(data.Substring(0, mc[0].Index)));
                     ls.AddRange(carIdByte);
-                    ls.AddRange(Encoding.Default.GetBytes(splitStrs[splitStrs.Length - 1]));
+                    ls.AddRange(Encoding.Default.GetBytes(data.Substring(lastMatch.Index + lastMatch.Length)));
                     return ls.ToArray();
                 }
                 else
