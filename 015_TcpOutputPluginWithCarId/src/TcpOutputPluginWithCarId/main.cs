@@ -141,20 +141,22 @@ namespace TcpOutputPluginWithCarId
                 // running on a disposed socket.
                 if (_exit) return;
                 _receiveBytes = _udpClient.EndReceive(ar, ref  _ipDst);
-                // Throws if no debug callback was set; the catch then logs it and the loop stops.
+                // Throws if no debug callback was set; the catch then logs it and queues the next receive.
                 _debugInfoCallback(DebugInfoTypeEnum.Normal, string.Format( "[Udp msg:{0}]",BitConverter.ToString( _receiveBytes) ));
                 // Datagrams shorter than two bytes are logged but not processed.
                 if (_receiveBytes.Length >= 2)
                     SingleInstance<ProcessCarId>.GetInstance().ProcessCarIdMsg( _receiveBytes);
                 
                 _receiveBytes = new byte[8];
-                // Each callback queues the next receive; any exception before this line ends
-                // listening until SetIPAndPort rebinds.
+                // Each callback queues the next receive; after an exception before this line the
+                // catch queues it instead, unless the client was closed.
                 _udpClient.BeginReceive(ReceiveCallback, null);
             }
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexTcpPlugin").Error(ex);
+                if (!_exit && !(ex is ObjectDisposedException))
+                    ReceiveAsync();
             }
             
         }
