@@ -100,10 +100,11 @@ namespace SerialOutputPlugin
                 }
                 else
                 {
-                    // An open port is closed and reopened so the new name and rate take effect.
+                    // PortName cannot be changed while the port is open, so the port is closed
+                    // before the new name and rate are applied.
+                    m_Sort.Close();
                     m_Sort.PortName = strComNum;
                     m_Sort.BaudRate = nRate;
-                    m_Sort.Close();
                     m_Sort.Open();
                     return 0;
                 }

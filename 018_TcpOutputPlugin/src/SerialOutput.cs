@@ -124,8 +124,11 @@ namespace TcpOutputPlugin
                 m_Sort.ReadTimeout = 50;
 
                 //增加读线程
-                m_threadAsyGetMsg = new Thread(GetData);
-                m_threadAsyGetMsg.Start();
+                if (m_threadAsyGetMsg == null || !m_threadAsyGetMsg.IsAlive)
+                {
+                    m_threadAsyGetMsg = new Thread(GetData);
+                    m_threadAsyGetMsg.Start();
+                }
 
                 if (!m_Sort.IsOpen)
                 {
@@ -137,12 +140,12 @@ namespace TcpOutputPlugin
                 }
                 else
                 {
-                    // PortName cannot be changed while the port is open, so on an open port this
-                    // throws and the call returns -1.
+                    // PortName cannot be changed while the port is open, so the port is closed
+                    // before the new name and rate are applied.
+                    m_Sort.Close();
+
                     m_Sort.PortName = strComNum;
                     m_Sort.BaudRate = nRate;
-
-                    m_Sort.Close();
                     m_Sort.Open();
                     return 0;
                 }
