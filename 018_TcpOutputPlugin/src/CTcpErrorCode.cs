@@ -31,18 +31,17 @@ public class CTcpErrorCode
 	{
 		IPluginProtocol.logger instance = PriteNex.Common.SingleInstance<IPluginProtocol.logger>.GetInstance();
 		log4net.ILog log = instance.log("PriteNexWeightPlugin1");
-		log4net.ILog iLog = log;
 		// Every code is logged at error level before conversion, including success codes.
-		iLog.ErrorFormat("[code={0}] WSA code.", WSACode.ToString());
+		log.ErrorFormat("[code={0}] WSA code.", WSACode.ToString());
 		string result = "";
 		long num = WSACode;
 		// Codes 10048 and 10049 are the only values here; 10049 gives the IP error text and 10048
 		// the port error text.
-		if (num <= (long)10049 && num >= (long)10048)
+		if (num <= WSAEADDRNOTAVAIL && num >= WSAEADDRINUSE)
 		{
-			switch (num - (long)10048)
+			switch (num - WSAEADDRINUSE)
 			{
-			case (long)1:
+			case 1:
 				result = "tcp_sever_iperror";
 				break;
 			default:
@@ -50,23 +49,23 @@ public class CTcpErrorCode
 				break;
 			}
 		}
-		else if (num <= (long)10061 && num >= (long)10060)
+		else if (num <= WSAECONNREFUSED && num >= WSAETIMEDOUT)
 		{
 			result = "tcp_client_error";
 		}
-		else if (num <= (long)20004 && num >= (long)20000)
+		else if (num <= 20004 && num >= TCP_SEVER_NOCLIENT)
 		{
 			// Within 20000 to 20004, codes 20001 and 20002 fall to the default and give
 			// "tcp_other", as does any code outside all ranges.
-			switch (num - (long)20000)
+			switch (num - TCP_SEVER_NOCLIENT)
 			{
-			case (long)3:
+			case 3:
 				result = "tcp_client_error";
 				break;
-			case (long)0:
+			case 0:
 				result = "tcp_sever_noclient";
 				break;
-			case (long)4:
+			case 4:
 				result = "tcp_sever_disconnect";
 				break;
 			default:

@@ -34,11 +34,11 @@ namespace TcpOutputPlugin
         {
             string str = "" ;
             // Any boxed type other than double throws an invalid cast here, outside the try block.
-            double lValue = (double)value;
-            int strValue = (int)Math.Round(lValue, 0);
+            double dValue = (double)value;
+            int nValue = (int)Math.Round(dValue, 0);
             try
             {
-                str = "COM" + strValue.ToString();
+                str = "COM" + nValue.ToString();
             }
             catch (Exception ex)
             {
