@@ -245,15 +245,15 @@ namespace TcpOutputPluginWithCarId
                     {
                         continue;
                     }
-                    byte[] szCarCode = new byte[nTailPos - nFirstMsgHead + 1];
-                    Array.Copy(szRecv, nFirstMsgHead, szCarCode, 0, (nTailPos - nFirstMsgHead + 1));
+                    byte[] szFrame = new byte[nTailPos - nFirstMsgHead + 1];
+                    Array.Copy(szRecv, nFirstMsgHead, szFrame, 0, (nTailPos - nFirstMsgHead + 1));
                     bool bFuctionCodeMatch = true;
                     if (m_bFuctionCodeEnable)
                     {
                         byte[] szFuctionCode = new byte[m_nFuctionCodeLength];
                         // Function code offset and length are relative to the frame start (the
                         // head byte is index 0).
-                        Array.Copy(szCarCode, m_nFuctionCodeLocal, szFuctionCode, 0, m_nFuctionCodeLength);
+                        Array.Copy(szFrame, m_nFuctionCodeLocal, szFuctionCode, 0, m_nFuctionCodeLength);
                         if (!CheckByteEquals(szFuctionCode, m_szFuctionCode))
                         {
                             bFuctionCodeMatch = false;
@@ -265,7 +265,7 @@ namespace TcpOutputPluginWithCarId
                     byte[] szCarId = new byte[m_nCarIdLength];
                     // The car ID offset is also relative to the frame start; with defaults it is
                     // bytes 2 to 5 of the frame.
-                    Array.Copy(szCarCode, m_nCarIdLocal, szCarId, 0, m_nCarIdLength);
+                    Array.Copy(szFrame, m_nCarIdLocal, szCarId, 0, m_nCarIdLength);
                     if (m_nCarCodeType==0)
                     {
                         szCarCodeValue = Encoding.ASCII.GetString(szCarId);

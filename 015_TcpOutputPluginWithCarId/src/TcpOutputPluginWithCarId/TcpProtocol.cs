@@ -173,8 +173,7 @@ namespace TcpOutputPluginWithCarId
         {
             string currentDllFullPath = Assembly.GetExecutingAssembly().Location;
             // Text between the last backslash and the last dot, e.g. "C:\p\Foo.dll" gives "Foo".
-            string moduleName = currentDllFullPath.Substring(currentDllFullPath.LastIndexOf('\\') + 1, currentDllFullPath.LastIndexOf('.') - currentDllFullPath.LastIndexOf('\\') - 1);
-            return moduleName;
+            return currentDllFullPath.Substring(currentDllFullPath.LastIndexOf('\\') + 1, currentDllFullPath.LastIndexOf('.') - currentDllFullPath.LastIndexOf('\\') - 1);
         }
 
         public ParamModel BussinessParam
@@ -1084,8 +1083,7 @@ namespace TcpOutputPluginWithCarId
                 // Converts units in place on fusionInfo before the template reads the values.
                 UnitTurn(ref fusionInfo);
 
-                string strTemp = FormatDataWildcard(fusionInfo, strCodeInfo, _dataTemplate);
-                return FormatBinaryWildcard(strTemp);
+                return FormatBinaryWildcard(FormatDataWildcard(fusionInfo, strCodeInfo, _dataTemplate));
             }
             catch (Exception ex)
             {
@@ -1229,29 +1227,29 @@ namespace TcpOutputPluginWithCarId
         /// <returns></returns>
         private string GetError(long nRet)
         {
-            string strKey = "";
+            string strResult = "";
 
             if (nRet != (long)0)
             {
                 // Any non-zero result gives "fail" text, except the missing-handle code.
                 if (nRet == TcpDLLOutPut.TCPMANAGER_NO_FIND_HANDLE)
                 {
-                    strKey = "can not find tcp actual object";
+                    strResult = "can not find tcp actual object";
                     SingleInstance<logger>.GetInstance().log("PriteNexTCPWithCarIdPlugin").Error("can not find handle");
                 }
                 else
                 {
-                    strKey = "fail";
+                    strResult = "fail";
                     SingleInstance<logger>.GetInstance().log("PriteNexTCPWithCarIdPlugin").Error("TCPSendMsg Error");
                 }
                 nRet = -1;
             }
             else
             {
-                strKey = "Succeed";
+                strResult = "Succeed";
             }
 
-            return strKey;
+            return strResult;
         }
         #endregion
 
