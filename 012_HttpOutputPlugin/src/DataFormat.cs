@@ -59,15 +59,15 @@ namespace HttpOutputPlugin
                 // The class also accepts a comma, so a token such as {0x,1} matches and then fails
                 // to parse; the exception is caught and an empty string is returned.
                 Regex regex = new Regex("{0x[0-9,a-f]{2}}", RegexOptions.IgnoreCase);
-                MatchCollection count = regex.Matches(data);
+                MatchCollection matches = regex.Matches(data);
 
-                for (int i = 0; i < count.Count; i++)
+                for (int i = 0; i < matches.Count; i++)
                 {
-                    string  findStr = count[i].Value.Substring(3, 2);
+                    string  findStr = matches[i].Value.Substring(3, 2);
                     string replaceStr = Char.ConvertFromUtf32(Convert.ToInt32(findStr, 16));
                     // The matched token has no regex metacharacters other than the braces, so it
                     // works as a literal pattern and replaces all of its occurrences at once.
-                    data = Regex.Replace(data, count[i].Value, replaceStr,RegexOptions.IgnoreCase);
+                    data = Regex.Replace(data, matches[i].Value, replaceStr,RegexOptions.IgnoreCase);
                 }
                 return data;
 

@@ -720,14 +720,14 @@ namespace HttpOutputPlugin
         {
             // Index 1 is the "GET" item and index 0 is the "POST" item, in XAML order. For GET
             // only the parameter list is shown.
-            if(this.ComboBoxHttpModelSelect.SelectedIndex == 1)
+            if(this.ComboBoxHttpModelSelect.SelectedIndex == (int)UPLOAD_TYPE.GET)
             {
                 this.gridRadiobuttonConfig.Visibility = Visibility.Collapsed;
                 this.StackPanelKeyValue.Visibility = Visibility.Collapsed;
                 this.GridModelTemple.Visibility = Visibility.Collapsed;
                 this.StackPanelKeyValueParams.Visibility = Visibility.Visible;
             }
-            else if(this.ComboBoxHttpModelSelect.SelectedIndex == 0)
+            else if(this.ComboBoxHttpModelSelect.SelectedIndex == (int)UPLOAD_TYPE.POST)
             {
                 this.gridRadiobuttonConfig.Visibility = Visibility.Visible;
                 // For POST with Body selected, urlEncode and Json use the key/value list and
