@@ -279,9 +279,9 @@ namespace IPluginProtocol
         /// <summary>
         /// 获取插件配置文件保存路径
         /// </summary>
-        /// <param name="strPluginPath">插件配置文件名</param>
+        /// <param name="strFileName">插件配置文件名</param>
         /// <returns>配置文件完整路径</returns>
-        public static string GetPluginCfgPath(string strPluginPath)
+        public static string GetPluginCfgPath(string strFileName)
         {
             // USERPROFILE can be unset. string.Format then puts an empty string in its place,
             // giving a path that starts at "\CodePlatform".
@@ -301,8 +301,8 @@ namespace IPluginProtocol
                 }
             }
 
-            // strPluginPath is a file name, joined under the fixed Configs folder.
-            strCfgPath = string.Format("{0}\\{1}", strCfgPath, strPluginPath);
+            // strFileName is joined under the fixed Configs folder.
+            strCfgPath = string.Format("{0}\\{1}", strCfgPath, strFileName);
 
             ProtocolStruct.SystemInfo.InitConfigString(strCfgPath);
 

@@ -23,8 +23,7 @@ namespace IPluginProtocol
 
         public ILog GetlLogger(string name)
         {
-            String node = name;
-            return LogManager.GetLogger(node);
+            return LogManager.GetLogger(name);
         }
     }
 }
