@@ -99,8 +99,8 @@ namespace PriteNexServerWPF
                 // BaseDirectory ends in a separator, so GetParent returns the base directory
                 // itself. The working directory then becomes two levels above it:
                 // <root>\Components\PriteNexServer\ gives <root>.
-                DirectoryInfo rootPath = Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory);
-                Environment.CurrentDirectory = rootPath.Parent.Parent.FullName;
+                DirectoryInfo exeDir = Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory);
+                Environment.CurrentDirectory = exeDir.Parent.Parent.FullName;
                 SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).DebugFormat("Environment:{0}", Environment.CurrentDirectory);
             }
             catch (Exception ex)

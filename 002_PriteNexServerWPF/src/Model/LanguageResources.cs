@@ -112,9 +112,7 @@ namespace PriteNexServerWPF.Model
             }
 
             // An unknown key returns the key text itself, so a missing translation shows its key.
-            string strResource = m_application.Resources.Contains(resourceName) ? m_application.Resources[resourceName].ToString() : resourceName;
-
-            return strResource;
+            return m_application.Resources.Contains(resourceName) ? m_application.Resources[resourceName].ToString() : resourceName;
         }
     }
 }

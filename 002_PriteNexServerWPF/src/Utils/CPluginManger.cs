@@ -144,7 +144,7 @@ namespace PriteNexServerWPF.Utils
                     _listPlugins.Add(new KeyValuePair<string, PluginInterface>(pluginName, plugin));
                 }
                 SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).InfoFormat("[plugin={0}][guid={1}] plugin loaded.", pluginName, plugin.m_strGuid);
-                return 0;
+                return (int)GatewayError.CM_OK;
             }
             catch (Exception ex)
             {

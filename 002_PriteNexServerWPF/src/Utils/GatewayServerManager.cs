@@ -86,10 +86,10 @@ namespace PriteNexServerWPF.Utils
                 }
 
                 // 获取数据保存目录
-                string sysDisk = Environment.GetEnvironmentVariable("USERPROFILE");
+                string userProfile = Environment.GetEnvironmentVariable("USERPROFILE");
                 // Data folder is chosen and created before any config or database path is built,
                 // since both live under it.
-                string dataPath = GetDataPath(sysDisk);
+                string dataPath = GetDataPath(userProfile);
 
                 // 配置文件路径
                 string configPath = $"{dataPath}\\Configs";
@@ -734,18 +734,18 @@ namespace PriteNexServerWPF.Utils
         /// <summary>
         /// 获取配置相关数据指定路径
         /// </summary>
-        /// <param name="sysDisk"></param>
+        /// <param name="userProfile"></param>
         /// <returns></returns>
-        private string GetDataPath(string sysDisk)
+        private string GetDataPath(string userProfile)
         {
             // 旧目录存在则使用旧目录，否则使用新目录（不存在时自动创建）
-            string dataPath = $"{sysDisk}\\CodeMaster\\Configs\\{CGatewayConfig.ModuleName}\\";
+            string dataPath = $"{userProfile}\\CodeMaster\\Configs\\{CGatewayConfig.ModuleName}\\";
             // An existing folder under the first root is kept; the second root is used and created
             // only when the first is absent.
             if (!Directory.Exists(dataPath))
             {
                 SingleInstance<logger>.GetInstance().log(CGatewayConfig.LOG_NAME).Debug("Apply new path:CodePlatform");
-                dataPath = $"{sysDisk}\\CodePlatform\\Configs\\{CGatewayConfig.ModuleName}\\";
+                dataPath = $"{userProfile}\\CodePlatform\\Configs\\{CGatewayConfig.ModuleName}\\";
                 if (!Directory.Exists(dataPath))
                 {
                     Directory.CreateDirectory(dataPath);

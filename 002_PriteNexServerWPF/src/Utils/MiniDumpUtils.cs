@@ -85,7 +85,7 @@ namespace PriteNexServerWPF.Utils
             // bytes at its end.
             using (FileStream fs = new FileStream(dmpFileName, FileMode.OpenOrCreate))
             {
-                var processHandle = Process.GetCurrentProcess();
+                var process = Process.GetCurrentProcess();
                 // Marshal.GetExceptionPointers is non-zero only while an exception is being
                 // handled on this thread.
                 var exceptionInfo = new MiniDumpExceptionInfo()
@@ -99,8 +99,8 @@ namespace PriteNexServerWPF.Utils
                     // Without a current exception the overload taking a null pointer is used,
                     // since the exception record would be empty.
                     return exceptionInfo.ExceptionPointers == IntPtr.Zero
-                        ? MiniDumpWriteDump(processHandle.Handle, processHandle.Id, fs.SafeFileHandle.DangerousGetHandle(), dmpType, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero)
-                        : MiniDumpWriteDump(processHandle.Handle, processHandle.Id, fs.SafeFileHandle.DangerousGetHandle(), dmpType, ref exceptionInfo, IntPtr.Zero, IntPtr.Zero);
+                        ? MiniDumpWriteDump(process.Handle, process.Id, fs.SafeFileHandle.DangerousGetHandle(), dmpType, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero)
+                        : MiniDumpWriteDump(process.Handle, process.Id, fs.SafeFileHandle.DangerousGetHandle(), dmpType, ref exceptionInfo, IntPtr.Zero, IntPtr.Zero);
                 }
                 else
                 {
