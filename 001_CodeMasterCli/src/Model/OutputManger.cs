@@ -522,8 +522,7 @@ namespace CodeMasterCli.Model
 
         private string FormatOutputData(string strData)
         {
-            string strRes = m_cDataFormat.GetDataResult(strData);
-            return strRes; 
+            return m_cDataFormat.GetDataResult(strData);
         }
 
         /// <summary>

@@ -121,11 +121,11 @@ namespace CodeMasterCli.Model.Configs
                 }
                 // Each read passes the field's current value along with the element name.
                 _isEnable = CommonFunctionUtils.ReadParaBool(configNode, "IsEnable", _isEnable);
-                // Int32.TryParse sets titleVal to 0 when the text is not a whole number, so a bad
+                // Int32.TryParse sets comNum to 0 when the text is not a whole number, so a bad
                 // ComNum becomes 0, not 5.
-                int titleVal = 5;
-                Int32.TryParse(CommonFunctionUtils.ReadParaStr(configNode, "ComNum", _comNum.ToString()), out titleVal);
-                _comNum = titleVal;
+                int comNum = 5;
+                Int32.TryParse(CommonFunctionUtils.ReadParaStr(configNode, "ComNum", _comNum.ToString()), out comNum);
+                _comNum = comNum;
                 _rate = CommonFunctionUtils.ReadParaStr(configNode, "Rate", _rate);
                 _delayTime = CommonFunctionUtils.ReadParaStr(configNode, "DelayTime", _delayTime);
                 _weight = CommonFunctionUtils.ReadParaStr(configNode, "Weight", _weight);

@@ -57,9 +57,7 @@ namespace CodeMasterCli.Model.DataTypeConverter
 
             // Both widths are truncated to whole pixels, so an overflow under one pixel counts as
             // fitting. The text is measured as one unwrapped line.
-            bool isTrimmed = (int)ft.Width > (int)textBlock.ActualWidth;
-
-            return isTrimmed;
+            return (int)ft.Width > (int)textBlock.ActualWidth;
         }
     }
 }

@@ -94,8 +94,7 @@ namespace CodeMasterCli.Model.Output
                 try
                 {
                     Monitor.Enter(oLockDll, ref bTaken);
-                    int nResult = CPythonCheckDataIsCorrect(funcName, inputmsg);
-                    return nResult;
+                    return CPythonCheckDataIsCorrect(funcName, inputmsg);
                 }
                 finally
                 {
@@ -126,8 +125,7 @@ namespace CodeMasterCli.Model.Output
                     // held.
                     IntPtr p = CPythonProcessData("ProcessData", strData);
                     // A null pointer gives a null string here.
-                    string outputBuf = Marshal.PtrToStringAnsi(p);
-                    return outputBuf;
+                    return Marshal.PtrToStringAnsi(p);
                 }
                 finally
                 {

@@ -16,7 +16,7 @@ namespace CodeMasterCli.Model.Output
     class RollWeightOutput
     {
 
-        public bool m_strIsEnble;                     //串口模块是否开启
+        public bool m_bIsEnble;                     //串口模块是否开启
         public string m_strComNum = "";                    //串口号
         public int m_nRate;                         //波特率
         public int m_nDelayTime;                      //延迟时间,单位ms
@@ -38,7 +38,7 @@ namespace CodeMasterCli.Model.Output
         }
         public RollWeightOutput(RollWeightParas rollWeightParas)
         {
-            m_strIsEnble = rollWeightParas.IsEnable;
+            m_bIsEnble = rollWeightParas.IsEnable;
             m_strComNum = string.Format("COM{0}",rollWeightParas.ComNum);
             m_nRate = Convert.ToInt32(rollWeightParas.Rate);
             m_nDelayTime = Convert.ToInt32(rollWeightParas.DelayTime);
@@ -142,9 +142,9 @@ namespace CodeMasterCli.Model.Output
         /// Blocks the caller for DelayTime, and also for ContinueTime when an end command is set.
         /// Throws if the JSON or its weight cannot be parsed.
         /// </summary>
-        public string DoOutput(string strFloat)
+        public string DoOutput(string strJsonData)
         {
-            FusionJsonResult fusionJsonResult = JsonConvert.DeserializeObject<FusionJsonResult>(strFloat);
+            FusionJsonResult fusionJsonResult = JsonConvert.DeserializeObject<FusionJsonResult>(strJsonData);
 
             string strResult = "FAILED";
 

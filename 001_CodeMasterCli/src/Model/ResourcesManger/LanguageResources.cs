@@ -145,9 +145,7 @@ namespace CodeMasterCli.Model.ResourcesManger
             }
 
             // An unknown key returns the key text itself, so a missing translation shows its key.
-            string strResource = m_application.Resources.Contains(resourceName) ? m_application.Resources[resourceName].ToString() : resourceName;
-
-            return strResource;
+            return m_application.Resources.Contains(resourceName) ? m_application.Resources[resourceName].ToString() : resourceName;
         }
 
         public string GetResourceStr(string resourceKey)

@@ -783,17 +783,17 @@ namespace CodeMasterCli.Model.WindowsModule
                     {
                         case "code":
                             {
-                                UpdateCameraList((int)CameraTypeEnum.CameraCode, cameraStatus.CameraStatus, ref sizeChanged);
+                                UpdateCameraList(CameraTypeEnum.CameraCode, cameraStatus.CameraStatus, ref sizeChanged);
                                 break;
                             }
                         case "overView":
                             {
-                                UpdateCameraList((int)CameraTypeEnum.CameraPano, cameraStatus.CameraStatus, ref sizeChanged);
+                                UpdateCameraList(CameraTypeEnum.CameraPano, cameraStatus.CameraStatus, ref sizeChanged);
                                 break;
                             }
                         case "3d":
                             {
-                                UpdateCameraList((int)CameraTypeEnum.CameraVol, cameraStatus.CameraStatus, ref sizeChanged);
+                                UpdateCameraList(CameraTypeEnum.CameraVol, cameraStatus.CameraStatus, ref sizeChanged);
                                 break;
                             }
                         default:
@@ -1385,13 +1385,13 @@ namespace CodeMasterCli.Model.WindowsModule
                 switch (cameraStatus.CameraType)
                 {
                         case "code":
-                            moduleStatusEntity.CodeCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.CameraCode);
+                            moduleStatusEntity.CodeCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, CameraTypeEnum.CameraCode);
                             break;
                         case "overView":
-                            moduleStatusEntity.PanoCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.CameraPano);
+                            moduleStatusEntity.PanoCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, CameraTypeEnum.CameraPano);
                             break;
                         case "3d":
-                            moduleStatusEntity.VolCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, (int)CameraTypeEnum.CameraVol);
+                            moduleStatusEntity.VolCameraStatus.UpdateCameraStatus(cameraStatus.CameraStatus, CameraTypeEnum.CameraVol);
                             break;
                         default:
                             {
@@ -1461,17 +1461,17 @@ namespace CodeMasterCli.Model.WindowsModule
             try
             {
                 // get camera module status
-                GetCameraModuleStatus((int)CameraTypeEnum.CameraCode, _moduleStatusEntity.CodeCameraStatus);
+                GetCameraModuleStatus(CameraTypeEnum.CameraCode, _moduleStatusEntity.CodeCameraStatus);
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
                 }
-                GetCameraModuleStatus((int)CameraTypeEnum.CameraPano, _moduleStatusEntity.PanoCameraStatus);
+                GetCameraModuleStatus(CameraTypeEnum.CameraPano, _moduleStatusEntity.PanoCameraStatus);
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
                 }
-                GetCameraModuleStatus((int)CameraTypeEnum.CameraVol, _moduleStatusEntity.VolCameraStatus);
+                GetCameraModuleStatus(CameraTypeEnum.CameraVol, _moduleStatusEntity.VolCameraStatus);
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
@@ -1488,24 +1488,24 @@ namespace CodeMasterCli.Model.WindowsModule
                 GetWeightModuleStatus(_moduleStatusEntity, weightInfo);
 
                 //get line clean status
-                ModuleStatusEntity superStatusInfo = _coreUtils.GetLineCleanModuleStatus();
+                ModuleStatusEntity lineCleanStatus = _coreUtils.GetLineCleanModuleStatus();
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
                 }
-                if (superStatusInfo != null)
+                if (lineCleanStatus != null)
                 {
                     // The line cleaning status goes through UpdateWeight, which only raises
                     // LineScanCleaningStatusChangedEvent for that module name.
-                    UpdateWeight(_moduleStatusEntity, superStatusInfo.moduleName, superStatusInfo.moduleStatus);
+                    UpdateWeight(_moduleStatusEntity, lineCleanStatus.moduleName, lineCleanStatus.moduleStatus);
                 }
                 if (CodeMasterCli.ComponentUtils.ComponentCoreUtils.IsExit)
                 {
                     return;
                 }
 
-                ComponentDwsSingleUtils coreUtilsNew = new ComponentDwsSingleUtils();
-                ModuleStatusEntity plcSingle = coreUtilsNew.GetDwsSingleStatus();
+                ComponentDwsSingleUtils dwsSingleUtils = new ComponentDwsSingleUtils();
+                ModuleStatusEntity plcSingle = dwsSingleUtils.GetDwsSingleStatus();
                 if (plcSingle != null)
                 {
                     UpdateWeight(_moduleStatusEntity, plcSingle.moduleName, plcSingle.moduleStatus);
