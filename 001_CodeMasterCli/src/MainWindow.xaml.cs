@@ -197,8 +197,7 @@ namespace CodeMasterCli
                 TimeSpan ts = DateTime.Now - _dateTimeStart;
                 // Hours include whole days, so there is no day field: 1 day 2 h 3 min 4 s shows as
                 // "26:03:04". Hours of 100 or more show three digits.
-                string tmp = string.Format("{0}:{1}:{2}", ConvertToStr(ts.Days * 24 + ts.Hours), ConvertToStr(ts.Minutes), ConvertToStr(ts.Seconds));
-                textSoftwareTick.Text = tmp;
+                textSoftwareTick.Text = string.Format("{0}:{1}:{2}", ConvertToStr(ts.Days * 24 + ts.Hours), ConvertToStr(ts.Minutes), ConvertToStr(ts.Seconds));
             }
             catch (System.Exception ex)
             {
@@ -381,7 +380,7 @@ namespace CodeMasterCli
                             // Paused so no further warnings queue while this one is open. The
                             // dispatcher restarts it once the modal dialog is dismissed, with the
                             // next check 3 minutes later.
-                            _diskTimer.Change(-1, -1);
+                            _diskTimer.Change(Timeout.Infinite, Timeout.Infinite);
                             string msg = SingleInstance<LanguageResources>.GetInstance().GetResourceStr("mainPageSysDiskOver");
                             SingleInstance<Logger>.GetInstance().log.Debug("System Disk Storage Warn.");
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>

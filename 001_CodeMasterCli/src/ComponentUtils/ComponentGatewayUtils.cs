@@ -168,9 +168,9 @@ namespace CodeMasterCli.ComponentUtils
                 string str = Newtonsoft.Json.JsonConvert.SerializeObject(result);
                 // Sent as UTF-8 bytes so that the length passed is the byte count even for
                 // non-ASCII barcode text; the timeout is 3000, longer than the settings calls.
-                byte[] strGet = Encoding.UTF8.GetBytes(str);
+                byte[] sendBytes = Encoding.UTF8.GetBytes(str);
                 CMComponentSDKUtils.CMGetDstComponentInfo(10003, "OutputFusionResult",
-                    strGet, strGet.Length, ref pRetPoint, ref unRetLength, 3000);
+                    sendBytes, sendBytes.Length, ref pRetPoint, ref unRetLength, 3000);
 
                 String retStr = CommonFunctionUtils.ConvertPtrToStr(pRetPoint, unRetLength);
                 ComponentRetInfo retInfo = Newtonsoft.Json.JsonConvert.DeserializeObject<ComponentRetInfo>(retStr);

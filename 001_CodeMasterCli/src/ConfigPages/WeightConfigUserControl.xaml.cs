@@ -110,16 +110,16 @@ namespace CodeMasterCli.ConfigPages
             rowItem.Height = GridLength.Auto;
             gridConfig.RowDefinitions.Add(rowItem);
 
-            AutoLayoutControl serialConfigCtrl = new AutoLayoutControl(GetConfig, SetConfig, false);
-            serialConfigCtrl.SetValue(Grid.RowProperty, rowIndex);
-            serialConfigCtrl.SetValue(Grid.ColumnProperty, 1);
-            serialConfigCtrl.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-            serialConfigCtrl.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+            AutoLayoutControl configCtrl = new AutoLayoutControl(GetConfig, SetConfig, false);
+            configCtrl.SetValue(Grid.RowProperty, rowIndex);
+            configCtrl.SetValue(Grid.ColumnProperty, 1);
+            configCtrl.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+            configCtrl.VerticalAlignment = System.Windows.VerticalAlignment.Center;
 
             // Advanced only after the row is assigned, so the next editor uses the row added on
             // its own call.
             rowIndex++;
-            return serialConfigCtrl;
+            return configCtrl;
         }
     }
 }

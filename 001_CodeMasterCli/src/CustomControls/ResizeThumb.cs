@@ -26,7 +26,7 @@ namespace CodeMasterCli.CustomControls
                 if (designerItem != null)
                 {
                     double deltaHorizontal, widthNew;
-                    switch ((HorizontalAlignment)base.HorizontalAlignment)
+                    switch (base.HorizontalAlignment)
                     {
                         case HorizontalAlignment.Right:
                             // Caps the shrink at ActualWidth minus MinWidth. For example, width

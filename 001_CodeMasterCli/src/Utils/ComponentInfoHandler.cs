@@ -26,10 +26,9 @@ namespace CodeMasterCli.Utils
                     var model = JsonConvert.DeserializeObject<ComponentListModelResult>(result);
                     if (model != null && model.result != null && model.result.ComponentList != null)
                     {
-                        var problemComponentList = model.result.ComponentList;
                         // Only these two ids are kept. A listed component with enable false is
                         // skipped, so it never appears in the map.
-                        var dynamicComponentList = problemComponentList.FindAll(n => n.id == 43001 || n.id == 10003);
+                        var dynamicComponentList = model.result.ComponentList.FindAll(n => n.id == 43001 || n.id == 10003);
                         foreach (var item in dynamicComponentList)
                         {
                             if (item.enable)

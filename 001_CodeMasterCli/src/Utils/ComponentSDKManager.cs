@@ -1155,11 +1155,11 @@ namespace CodeMasterCli.Utils
                 int nJsonLen = 0;
                 // A one-byte array is passed with length 0. The SDK receives a non-null buffer but
                 // is told there is no input.
-                byte[] JSONOut = new byte[1];
+                byte[] JsonInBuf = new byte[1];
                 IntPtr pJSONOut = new IntPtr();
                 // res is the SDK return code, and only 0 counts as success. On success pJSONOut
                 // points at nJsonLen reply bytes, which are copied out straight away.
-                int res = CMComponentSDKUtils.CMGetDstComponentInfo(componentId, methodName, JSONOut, 0, ref pJSONOut, ref nJsonLen, timeOut);
+                int res = CMComponentSDKUtils.CMGetDstComponentInfo(componentId, methodName, JsonInBuf, 0, ref pJSONOut, ref nJsonLen, timeOut);
                 if (res == 0)
                 {
                     // Exactly nJsonLen bytes are copied and decoded as UTF-8. A length of 0 gives
@@ -1267,8 +1267,7 @@ namespace CodeMasterCli.Utils
                 {
                     byte[] bBuffer = new byte[nJsonLen];
                     Marshal.Copy(pJSONOut, bBuffer, 0, nJsonLen);
-                    string configResult = Encoding.UTF8.GetString(bBuffer);
-                    return configResult;
+                    return Encoding.UTF8.GetString(bBuffer);
                 }
                 SingleInstance<Logger>.GetInstance().log.Error($" [Method={methodName},ComponentId={componentId},Result={res},Parameter={strConfig}] Call CMGetDstComponentInfo Interface Fail");
             }

@@ -717,7 +717,7 @@ namespace CodeMasterCli.ViewModel
             {
                 // The status bar shows FunsionState with type 0 when DataState is 1 and type 2
                 // otherwise.
-                DisplayRealLog(dataState==1 ? 0 : 2 ,onePackageInfo.FunsionState);
+                DisplayRealLog(dataState==1 ? (int)LogType.Normal : (int)LogType.Major ,onePackageInfo.FunsionState);
             }
         }
 
@@ -875,9 +875,9 @@ namespace CodeMasterCli.ViewModel
                 string strIndex = (++_indexId).ToString();
 
                 // 列表偶数行均匀背景色
-                string strID = (_indexId%2 ==0 ) ? _gridRowTransparent : _gridRowColor;
+                string rowBackground = (_indexId%2 ==0 ) ? _gridRowTransparent : _gridRowColor;
 
-                OnePackageInfo onePackageInfo = new OnePackageInfo(strIndex, string.IsNullOrEmpty(displayCode) ? _strNoRead : displayCode, fusionResult, strUploadStatus, strSortPortStatus, DateTime.Now, strID,null);
+                OnePackageInfo onePackageInfo = new OnePackageInfo(strIndex, string.IsNullOrEmpty(displayCode) ? _strNoRead : displayCode, fusionResult, strUploadStatus, strSortPortStatus, DateTime.Now, rowBackground,null);
                 AddToHistory(onePackageInfo, fusionResult.DataState);
                 // Output is sent after the package has been queued for the list.
                 SingleInstance<OutputManger>.GetInstance().DoOutput(onePackageInfo);
@@ -891,8 +891,8 @@ namespace CodeMasterCli.ViewModel
         private void AddPackageInfo(int index, string code, FusionResult fusionResult, string strUploadStatus, string strSortPortStatus)
         {
             // The row parity comes from the caller's index, not from _indexId.
-            string strID = (index % 2 == 0) ? _gridRowTransparent : _gridRowColor;
-            OnePackageInfo onePackageInfo = new OnePackageInfo(index.ToString(), code, fusionResult, strUploadStatus, strSortPortStatus, DateTime.Now, strID, null);
+            string rowBackground = (index % 2 == 0) ? _gridRowTransparent : _gridRowColor;
+            OnePackageInfo onePackageInfo = new OnePackageInfo(index.ToString(), code, fusionResult, strUploadStatus, strSortPortStatus, DateTime.Now, rowBackground, null);
 
             AddToHistory(onePackageInfo, fusionResult.DataState);
             SingleInstance<OutputManger>.GetInstance().DoOutput(onePackageInfo);

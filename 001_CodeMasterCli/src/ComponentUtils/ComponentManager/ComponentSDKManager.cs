@@ -115,17 +115,17 @@ namespace CodeMasterCli.ComponentUtils.ComponentManager
                 int unRetLength = 0;
                 // A one-byte array is passed with length 0: no argument is sent, yet the array is
                 // never empty.
-                byte[] todo = new byte[1];
+                byte[] requestBytes = new byte[1];
                 IntPtr pRetPoint = IntPtr.Zero;
                 int nRet = CMComponentSDKUtils.CMGetDstComponentInfo(componentId, methodName,
-                    todo, 0, ref pRetPoint, ref unRetLength, timeOut);
+                    requestBytes, 0, ref pRetPoint, ref unRetLength, timeOut);
                 //接口返回
                 if (nRet == 0)
                 {
-                    byte[] returnStr = new byte[unRetLength];
+                    byte[] replyBytes = new byte[unRetLength];
                     // Copies exactly unRetLength bytes from the reply pointer before decoding.
-                    System.Runtime.InteropServices.Marshal.Copy(pRetPoint, returnStr, 0, unRetLength);
-                    return System.Text.Encoding.UTF8.GetString(returnStr);
+                    System.Runtime.InteropServices.Marshal.Copy(pRetPoint, replyBytes, 0, unRetLength);
+                    return System.Text.Encoding.UTF8.GetString(replyBytes);
                 }
                 else
                 {
@@ -151,25 +151,25 @@ namespace CodeMasterCli.ComponentUtils.ComponentManager
                 int unRetLength = 0;
                 int unConfigLength = 0;
                 IntPtr pRetPoint = IntPtr.Zero;
-                byte[] todo;
+                byte[] requestBytes;
                 // A null or empty config falls back to the same one-byte, zero-length array as
                 // GetConfig.
                 if(string.IsNullOrEmpty(strConfig))
                 {
-                    todo= new byte[1];
+                    requestBytes= new byte[1];
                 }
                 else
                 {
-                    todo= System.Text.Encoding.UTF8.GetBytes(strConfig);
-                    unConfigLength = todo.Length;
+                    requestBytes= System.Text.Encoding.UTF8.GetBytes(strConfig);
+                    unConfigLength = requestBytes.Length;
                 }
-                int nRet = CMComponentSDKUtils.CMGetDstComponentInfo(componentId, methodName, todo, unConfigLength, ref pRetPoint, ref unRetLength, timeOut);
+                int nRet = CMComponentSDKUtils.CMGetDstComponentInfo(componentId, methodName, requestBytes, unConfigLength, ref pRetPoint, ref unRetLength, timeOut);
                 //接口返回
                 if (nRet == 0)
                 {
-                    byte[] returnStr = new byte[unRetLength];
-                    System.Runtime.InteropServices.Marshal.Copy(pRetPoint, returnStr, 0, unRetLength);
-                    return System.Text.Encoding.UTF8.GetString(returnStr);
+                    byte[] replyBytes = new byte[unRetLength];
+                    System.Runtime.InteropServices.Marshal.Copy(pRetPoint, replyBytes, 0, unRetLength);
+                    return System.Text.Encoding.UTF8.GetString(replyBytes);
                 }
                 else
                 {
