@@ -418,17 +418,17 @@ namespace CodeMasterCli.Pages
                     cameraPreviewControl.ResetCameraNumber(nCount);
 
                     List<int> lstHandles = cameraPreviewControl.GetHandles();
-                    int cutHandle = 0;
+                    int cameraHandle = 0;
                     // Handles are read only when the preview control returns every slot used below.
-                    // Otherwise _handleSrc and _handleCut keep their previous values and cutHandle
+                    // Otherwise _handleSrc and _handleCut keep their previous values and cameraHandle
                     // stays 0.
                     if (lstHandles != null && lstHandles.Count > (_bShowCutImage ? 2 : 1))
                     {
                         _handleSrc = lstHandles[0];
                         _handleCut = _bShowCutImage ? lstHandles[1] : 0;
-                        // cutHandle is the camera view slot: index 2 when the cut image takes
+                        // cameraHandle is the camera view slot: index 2 when the cut image takes
                         // index 1, otherwise index 1.
-                        cutHandle = _bShowCutImage ? lstHandles[2] : lstHandles[1];
+                        cameraHandle = _bShowCutImage ? lstHandles[2] : lstHandles[1];
 
                         // Only slot 1 can be cleared here, and only when the cut view is on and
                         // the slot count has just changed.
@@ -448,7 +448,7 @@ namespace CodeMasterCli.Pages
                     // bound and the list is posted with no entries.
                     for (; index < cameraList.Count; index++)
                     {
-                        var item = new Model.CameraConfig.CameraHandle(cameraList[index].cameraSerial, cutHandle, 1);
+                        var item = new Model.CameraConfig.CameraHandle(cameraList[index].cameraSerial, cameraHandle, 1);
                         cameraHandleList.CameraList.Add(item);
                         // The camera's name and size go to the slot that follows the source view
                         // and, when shown, the cut view.

@@ -534,12 +534,12 @@ namespace CodeMasterCli.UserControls
 
             //根据显示的精度进行四舍五入运算，保证输入的数字和显示的数字进行相同的精度
             var multiple = "0.001"; //Multiple of the increment relative to the Precision
-            // "0.001" splits into "0" and "001", so hypotenuse is 3 and the stored old value is
+            // "0.001" splits into "0" and "001", so decimals is 3 and the stored old value is
             // rounded to three decimals. For example, 1.23456 becomes 1.235 before it is compared
             // with the typed value.
             var multipleStr = multiple.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
-            int hypotenuse = multipleStr.Length > 1 ? multipleStr[1].Length : 0;
-            oldValue = Math.Round(double.Parse(oldValue), hypotenuse).ToString();
+            int decimals = multipleStr.Length > 1 ? multipleStr[1].Length : 0;
+            oldValue = Math.Round(double.Parse(oldValue), decimals).ToString();
 
             // Equal values are not sent. Because the first send already updated currentJToken,
             // pressing Enter and then leaving the box sends only once.

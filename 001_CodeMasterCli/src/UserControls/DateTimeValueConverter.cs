@@ -35,8 +35,7 @@ namespace CodeMasterCli.UserControls
         {
             try
             {
-                var temp = DateTime.Parse(value.ToString());
-                return temp;
+                return DateTime.Parse(value.ToString());
             }
             catch(Exception)
             {

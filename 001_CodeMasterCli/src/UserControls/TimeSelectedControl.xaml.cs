@@ -117,11 +117,11 @@ namespace CodeMasterCli.UserControls
         /// <param name="e"></param>
         private void minuteListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ListBoxItem hItem = minuteListBox.SelectedItem as ListBoxItem;
+            ListBoxItem minuteItem = minuteListBox.SelectedItem as ListBoxItem;
 
-            if (hItem != null && hItem.Content != null)
+            if (minuteItem != null && minuteItem.Content != null)
             {
-                _minute = hItem.Content.ToString();
+                _minute = minuteItem.Content.ToString();
                 RefrushTime();
             }
 

@@ -127,9 +127,9 @@ namespace CodeMasterCli.UserControls
                     {
                         // This holds used space (total minus available) in GiB, and percent is
                         // used/total. For example, 420 of 500 GiB gives 0.84 and a warning.
-                        var freeSpace = (double)(d.TotalSize - d.AvailableFreeSpace) / _step;
+                        var usedSpace = (double)(d.TotalSize - d.AvailableFreeSpace) / _step;
                         var totalSpace = (double)d.TotalSize / _step;
-                        var percent = (float)freeSpace / (float)totalSpace;
+                        var percent = (float)usedSpace / (float)totalSpace;
                         // "C:\" becomes "C". A name with no colon, or with a colon at position 0,
                         // is kept whole.
                         var index = d.Name.IndexOf(":");
@@ -137,7 +137,7 @@ namespace CodeMasterCli.UserControls
                         var diskSpace = new DiskSpace() { StrDiskName = diskName, Warning = percent > 0.8 };
                         // "f1" followed by trimming turns 120.0 into "120" and keeps 45.5 as
                         // "45.5".
-                        diskSpace.StrDiskSpace = string.Format("{0}G/{1}G", freeSpace.ToString("f1").TrimEnd('0').TrimEnd('.'), totalSpace.ToString("f1").TrimEnd('0').TrimEnd('.'));
+                        diskSpace.StrDiskSpace = string.Format("{0}G/{1}G", usedSpace.ToString("f1").TrimEnd('0').TrimEnd('.'), totalSpace.ToString("f1").TrimEnd('0').TrimEnd('.'));
                         lstDiskSpace.Add(diskSpace);
                     }
                     catch (Exception ex)

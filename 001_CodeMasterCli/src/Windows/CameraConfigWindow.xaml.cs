@@ -350,10 +350,10 @@ namespace CodeMasterCli.Windows
                     radioButtonList[i].Visibility = Visibility.Collapsed;
                 }
                 //一屏相机按钮显示个数
-                int downLimit = radioButtonList.Count - radioButtonStartIndex > canShowRadioButtonCount ? radioButtonStartIndex + canShowRadioButtonCount : radioButtonList.Count;
+                int endIndex = radioButtonList.Count - radioButtonStartIndex > canShowRadioButtonCount ? radioButtonStartIndex + canShowRadioButtonCount : radioButtonList.Count;
                 // The visible window is [start, start + 5). With 8 cameras and start 2, indexes 2
                 // to 6 show. At start 3, indexes 3 to 7 show and the right arrow disables.
-                for (int i = radioButtonStartIndex; i < downLimit; i++)
+                for (int i = radioButtonStartIndex; i < endIndex; i++)
                 {
                     radioButtonList[i].Visibility = Visibility.Visible;
                 }

@@ -391,11 +391,11 @@ namespace CodeMasterCli.Windows
                         else
                         {
                             // Pallet settings are enabled only for 42001, 42002 and 43001, and
-                            // only 20003 gets the PLC flag.
+                            // only 20003, the image saving component, gets the save-image flag.
                             bool enablePalletConfig = (componentId == 42001 || componentId == 42002 || componentId == 43001);
-                            bool isPopularityPlc = (componentId == 20003);
+                            bool isSaveImage = (componentId == 20003);
                             
-                            updateXamlContent = new AutoLayoutPageControl(componentInfoList, jsonToLocalModelFuncList, enablePalletConfig, isPopularityPlc);
+                            updateXamlContent = new AutoLayoutPageControl(componentInfoList, jsonToLocalModelFuncList, enablePalletConfig, isSaveImage);
                             updateXamlContent.Margin = new Thickness(128, 30, 0, 50);
                         }
 

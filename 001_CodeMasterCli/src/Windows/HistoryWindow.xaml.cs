@@ -1003,7 +1003,7 @@ namespace CodeMasterCli.Windows
         }
 
         // string转float
-        private float ConvertToDouble(string str)
+        private float ConvertToFloat(string str)
         {
             float ret = 0;
             float.TryParse(str, out ret);
@@ -1037,13 +1037,13 @@ namespace CodeMasterCli.Windows
             stuLists.CodeInfo.CodeResults.Add(codeResultsList);
 
             //重量
-            stuLists.WeightInfo.WeightValue = ConvertToDouble(packet.weight);
+            stuLists.WeightInfo.WeightValue = ConvertToFloat(packet.weight);
 
             //体积
-            stuLists.VolumeInfo.Length = ConvertToDouble(packet.length);
-            stuLists.VolumeInfo.Width = ConvertToDouble(packet.width);
-            stuLists.VolumeInfo.Height = ConvertToDouble(packet.height);
-            stuLists.VolumeInfo.VolumeValue = ConvertToDouble(packet.volume);
+            stuLists.VolumeInfo.Length = ConvertToFloat(packet.length);
+            stuLists.VolumeInfo.Width = ConvertToFloat(packet.width);
+            stuLists.VolumeInfo.Height = ConvertToFloat(packet.height);
+            stuLists.VolumeInfo.VolumeValue = ConvertToFloat(packet.volume);
 
             return stuLists;
         }

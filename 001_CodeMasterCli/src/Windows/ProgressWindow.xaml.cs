@@ -50,20 +50,20 @@ namespace CodeMasterCli.Windows
                     return;
                 }
                 var per = current/_step;
-                var str = Convert.ToInt32(per);
+                var percent = Convert.ToInt32(per);
                 // An unchanged percent is skipped so the dispatcher gets no redundant updates.
                 // Values above 100 are ignored and the bar keeps its last value.
-                if (str == _percent || str > 100)
+                if (percent == _percent || percent > 100)
                 {
                     return;
                 }
-                _percent = str;
-                var str2 = str.ToString() + "%";
+                _percent = percent;
+                var percentText = percent.ToString() + "%";
                 // This may be called from a worker thread, so the controls are only touched on the
                 // UI thread.
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    textBlockPercent.Text = str2;
+                    textBlockPercent.Text = percentText;
                     // 1.90 pixels per percent fills the 190-wide track exactly at 100%.
                     rectangleDone.Width = 1.90 * _percent;
                 }));
@@ -88,16 +88,16 @@ namespace CodeMasterCli.Windows
                 // Counts down: current equal to total shows 0%, and current 0 shows 100%. With
                 // total 500, current 400 shows 20%.
                 var per = (_total - current) / _step;
-                var str = Convert.ToInt32(per);
-                if (str == _percent || str > 100)
+                var percent = Convert.ToInt32(per);
+                if (percent == _percent || percent > 100)
                 {
                     return;
                 }
-                _percent = str;
-                var str2 = str.ToString() + "%";
+                _percent = percent;
+                var percentText = percent.ToString() + "%";
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    textBlockPercent.Text = str2;
+                    textBlockPercent.Text = percentText;
                     rectangleDone.Width = 1.90 * _percent;
                 }));
 

@@ -493,24 +493,24 @@ namespace CodeMasterCli.Windows
             //字符长度
             int nConvIdLen = strConvId.Length;
             //需要的行数
-            int nConvIdMaxWidth = (int)(Math.Ceiling((double)convIdText.Width / (double)nImageWidth));
+            int nConvIdLineCount = (int)(Math.Ceiling(convIdText.Width / (double)nImageWidth));
             //求每个字符的宽度
-            int nConvIdAvgWidth = (int)(Math.Ceiling((double)convIdText.Width / (double)(nConvIdLen)));
+            int nConvIdAvgWidth = (int)(Math.Ceiling(convIdText.Width / (double)(nConvIdLen)));
             //求每行能放多少个字符
-            int nRows = (int)(Math.Floor((double)nRealWidthForClacAvgWidth / (double)nConvIdAvgWidth));
+            int nConvIdCharsPerLine = (int)(Math.Floor((double)nRealWidthForClacAvgWidth / (double)nConvIdAvgWidth));
 
             // For example, take an image width of 1000 and text 2400 wide with 60 characters. That
             // gives ceil(2400/1000) = 3 lines and 40 per character, so floor(900/40) = 22
             // characters per line. Lines one and two take 22 each, and the last takes the
             // remaining 16.
             int nCurrentCur = 0;
-            for (int c = 0; c < nConvIdMaxWidth; c++)
+            for (int c = 0; c < nConvIdLineCount; c++)
             {
                 string strlabel;
-                if (c == nConvIdMaxWidth - 1)
+                if (c == nConvIdLineCount - 1)
                     strlabel = strConvId.Substring(nCurrentCur, (nConvIdLen - nCurrentCur));
                 else
-                    strlabel = strConvId.Substring(nCurrentCur, nRows);
+                    strlabel = strConvId.Substring(nCurrentCur, nConvIdCharsPerLine);
                 FormattedText formattedText = new FormattedText(
                 strlabel,
                 System.Globalization.CultureInfo.CurrentCulture,
@@ -520,7 +520,7 @@ namespace CodeMasterCli.Windows
                 Brushes.Green);
 
                 drawingContext.DrawText(formattedText, point);
-                nCurrentCur += nRows;
+                nCurrentCur += nConvIdCharsPerLine;
                 point.Y += nImageHeight / 20;
             }
             
@@ -560,22 +560,22 @@ namespace CodeMasterCli.Windows
                 //字符长度
                 int nVolLen = vol.Length;
                 //需要的行数
-                int nVolMaxWidth = (int)(Math.Ceiling((double)volText.Width / (double)nImageWidth));
+                int nVolLineCount = (int)(Math.Ceiling(volText.Width / (double)nImageWidth));
                 //求每个字符的宽度
-                int nVolAvgWidth = (int)(Math.Ceiling((double)volText.Width / (double)(nVolLen)));
+                int nVolAvgWidth = (int)(Math.Ceiling(volText.Width / (double)(nVolLen)));
                 //求每行能放多少个字符
-                int nVolRows = (int)(Math.Floor((double)nRealWidthForClacAvgWidth / (double)nVolAvgWidth));
+                int nVolCharsPerLine = (int)(Math.Floor((double)nRealWidthForClacAvgWidth / (double)nVolAvgWidth));
 
                 // This is wrapped like the code text, using the same usable width of image width
                 // minus 100.
                 int nVolCurrentCur = 0;
-                for (int c = 0; c < nVolMaxWidth; c++)
+                for (int c = 0; c < nVolLineCount; c++)
                 {
                     string strlabel;
-                    if (c == nVolMaxWidth - 1)
+                    if (c == nVolLineCount - 1)
                         strlabel = vol.Substring(nVolCurrentCur, (nVolLen - nVolCurrentCur));
                     else
-                        strlabel = vol.Substring(nVolCurrentCur, nVolRows);
+                        strlabel = vol.Substring(nVolCurrentCur, nVolCharsPerLine);
                     FormattedText formattedText = new FormattedText(
                     strlabel,
                     System.Globalization.CultureInfo.CurrentCulture,
@@ -585,7 +585,7 @@ namespace CodeMasterCli.Windows
                     Brushes.Green);
 
                     drawingContext.DrawText(formattedText, point);
-                    nVolCurrentCur += nVolRows;
+                    nVolCurrentCur += nVolCharsPerLine;
                     point.Y += nImageHeight / 20;
                 }
             }

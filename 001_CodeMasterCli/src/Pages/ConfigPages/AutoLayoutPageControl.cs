@@ -36,17 +36,17 @@ namespace CodeMasterCli.Pages.ConfigPages
         }
 
         /// <summary>
-        /// Component config. isPopularityPlc marks the image saving component, whose controls show
+        /// Component config. isSaveImage marks the image saving component, whose controls show
         /// their first label in bold. A switch that changes which settings apply (module enable)
         /// rebuilds the whole page. enablePalletConfig needs nothing extra here: the pallet
         /// settings come in the component's own config list.
         /// </summary>
-        public AutoLayoutPageControl(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList, bool enablePalletConfig, bool isPopularityPlc)
+        public AutoLayoutPageControl(List<Func<string>> GetConfigList, List<Func<string, string>> SetConfigList, bool enablePalletConfig, bool isSaveImage)
         {
             Content = _panel;
             for (int i = 0; i < GetConfigList.Count && i < SetConfigList.Count; i++)
             {
-                Add(new AutoLayoutControl(GetConfigList[i], SetConfigList[i], Reload, isPopularityPlc));
+                Add(new AutoLayoutControl(GetConfigList[i], SetConfigList[i], Reload, isSaveImage));
             }
         }
 

@@ -170,9 +170,9 @@ namespace CodeMasterCli.Pages.ConfigPages
                     // This replaces the collection object, so the restored rules get the enable
                     // callback again and ReloadFilterRule binds the list box to them.
                     m_lFilterRules = SingleInstance<JsonHelper>.GetInstance().DeserializeObject<ObservableCollection<CodeRule>>(originallFilterRulesStr);
-                    foreach (CodeRule ruleIndex in m_lFilterRules)
+                    foreach (CodeRule rule in m_lFilterRules)
                     {
-                        ruleIndex.EnableChangedAction = RuleEnableChanged;
+                        rule.EnableChangedAction = RuleEnableChanged;
                     }
                     ReloadFilterRule();
                     // Writes the restored rules back to the working file, because each edit was
@@ -322,12 +322,12 @@ namespace CodeMasterCli.Pages.ConfigPages
 
                     m_lFilterRules.Clear();
 
-                    foreach (CodeRule ruleIndex in rules.coderules)
+                    foreach (CodeRule rule in rules.coderules)
                     {
                         // Each loaded rule gets the callback so that ticking its checkbox
                         // refreshes the select-all box and the test result, and queues a save.
-                        ruleIndex.EnableChangedAction = RuleEnableChanged;
-                        m_lFilterRules.Add(ruleIndex);
+                        rule.EnableChangedAction = RuleEnableChanged;
+                        m_lFilterRules.Add(rule);
                     }
                     CheckedRuleCodeValidCheck(textCode.Text);
                 }
@@ -372,9 +372,9 @@ namespace CodeMasterCli.Pages.ConfigPages
 
                         m_originallFilterRules.Clear();
 
-                        foreach (CodeRule ruleIndex in rules.coderules)
+                        foreach (CodeRule rule in rules.coderules)
                         {
-                            m_originallFilterRules.Add(ruleIndex);
+                            m_originallFilterRules.Add(rule);
                         }
                     }
                 }
@@ -506,9 +506,9 @@ namespace CodeMasterCli.Pages.ConfigPages
         /// <param name="e"></param>
         private void allRuleCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            foreach (CodeRule ruleIndex in m_lFilterRules)
+            foreach (CodeRule rule in m_lFilterRules)
             {
-                ruleIndex.enable = true;
+                rule.enable = true;
             }
             System.Threading.ThreadPool.QueueUserWorkItem(DoSave);
         }
@@ -520,9 +520,9 @@ namespace CodeMasterCli.Pages.ConfigPages
         /// <param name="e"></param>
         private void allRuleCheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            foreach (CodeRule ruleIndex in m_lFilterRules)
+            foreach (CodeRule rule in m_lFilterRules)
             {
-                ruleIndex.enable = false;
+                rule.enable = false;
             }
             System.Threading.ThreadPool.QueueUserWorkItem(DoSave);
         }
@@ -539,9 +539,9 @@ namespace CodeMasterCli.Pages.ConfigPages
                 // SelectFilterFile: an object with a "coderules" array.
                 CodeRules jsonCodeRules = default(CodeRules);
                 jsonCodeRules.coderules = new List<CodeRule>();
-                foreach (CodeRule ruleIndex in m_lFilterRules)
+                foreach (CodeRule rule in m_lFilterRules)
                 {
-                    jsonCodeRules.coderules.Add(ruleIndex);
+                    jsonCodeRules.coderules.Add(rule);
                 }
 
                 if (string.IsNullOrEmpty(m_strLoadedFileName))
@@ -578,12 +578,12 @@ namespace CodeMasterCli.Pages.ConfigPages
             int ruleCount = 0;
             // The first enabled rule that matches decides a pass. A new Regex is built for every
             // enabled rule on every keystroke.
-            foreach (CodeRule ruleIndex in m_lFilterRules)
+            foreach (CodeRule rule in m_lFilterRules)
             {
-                if (ruleIndex.enable)
+                if (rule.enable)
                 {
                     ruleCount++;
-                    Regex regex = new Regex(ruleIndex.regex);
+                    Regex regex = new Regex(rule.regex);
                     if (CodeValidCheck(regex, textCode.Text))
                     {
                         ResultLabel.Content = (string)SingleInstance<LanguageResources>.GetInstance().GetResource("filterPagePass");
@@ -654,9 +654,9 @@ namespace CodeMasterCli.Pages.ConfigPages
         {
             // An empty list leaves this true, so the select-all box shows as checked.
             bool bCheckAllState = true;
-            foreach (CodeRule ruleIndex in m_lFilterRules)
+            foreach (CodeRule rule in m_lFilterRules)
             {
-                if (false == ruleIndex.enable)
+                if (false == rule.enable)
                 {
                     bCheckAllState = false;
                     break;
@@ -688,14 +688,14 @@ namespace CodeMasterCli.Pages.ConfigPages
         {
             int nDefaultRuleName = 0;
             int nNumberIndex = 0;
-            foreach (CodeRule ruleIndex in this.m_lFilterRules)
+            foreach (CodeRule rule in this.m_lFilterRules)
             {
                 nNumberIndex = 0;
                 // Any name that starts with the prefix counts. A suffix that is not a number
                 // parses to 0, so "AB" makes a new "A" become "A1".
-                if (ruleIndex.name.StartsWith(noName))
+                if (rule.name.StartsWith(noName))
                 {
-                    string k = ruleIndex.name.Substring(noName.Length);
+                    string k = rule.name.Substring(noName.Length);
                     int.TryParse(k, out nNumberIndex);
                     if (nNumberIndex >= nDefaultRuleName)
                     {
