@@ -141,9 +141,7 @@ namespace UdpOutputPlugin
         }
         private string GetCurrentDllFullPath()
         {
-            string path = System.Reflection.Assembly.GetExecutingAssembly().Location;//Dll全路径
-
-            return path;
+            return System.Reflection.Assembly.GetExecutingAssembly().Location;//Dll全路径
         }
 
         private string GetModuleName()
@@ -151,8 +149,7 @@ namespace UdpOutputPlugin
             string path = System.Reflection.Assembly.GetExecutingAssembly().Location;//Dll全路径
             // The length runs up to and including the dot, so "C:\p\Udp.dll" yields "Udp." and the
             // config name becomes "Udp.Config.xml".
-            string strModuleName = path.Substring(path.LastIndexOf('\\') + 1, path.LastIndexOf('.') - path.LastIndexOf('\\'));
-            return strModuleName;
+            return path.Substring(path.LastIndexOf('\\') + 1, path.LastIndexOf('.') - path.LastIndexOf('\\'));
         }
 
         public ParamModel BussinessParam
@@ -460,9 +457,7 @@ namespace UdpOutputPlugin
                         param.Guid = guid;
                         param.Msg = strMsg;
                         param.RefreshStatus = refreshStatus;
-                        KeyValuePair<string, OutputMsgAsyncParams> keyvalue = new KeyValuePair<string, OutputMsgAsyncParams>(guid, param);
-
-                        this._listOutput.Add(keyvalue);
+                        this._listOutput.Add(new KeyValuePair<string, OutputMsgAsyncParams>(guid, param));
                     }
                     else
                     {
@@ -499,10 +494,10 @@ namespace UdpOutputPlugin
             // model, so the result is true while edits remain unsaved.
             try
             {
-                ParamModel newParamModel = new ParamModel();
-                this.PluginParams2ParamModel(this.m_cPluginInfo.PlguinConfig.PluginParams, ref newParamModel);
+                ParamModel savedParamModel = new ParamModel();
+                this.PluginParams2ParamModel(this.m_cPluginInfo.PlguinConfig.PluginParams, ref savedParamModel);
 
-                return IsConfigsChanged(newParamModel, this._bussinessParam);
+                return IsConfigsChanged(savedParamModel, this._bussinessParam);
             }
             catch (Exception ex)
             {
