@@ -236,10 +236,9 @@ namespace GPIOControlPlugin
 
         private long GetTimeStamp()
         {
-            DateTime now = DateTime.Now;
             // Milliseconds since the Unix epoch in UTC, so local clock zone changes do not shift
             // pending end times.
-            return (now.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, 0).Ticks) / TimeSpan.TicksPerMillisecond;
+            return (DateTime.Now.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, 0).Ticks) / TimeSpan.TicksPerMillisecond;
         }
     }
 }

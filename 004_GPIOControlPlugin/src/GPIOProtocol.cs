@@ -123,8 +123,7 @@ namespace GPIOControlPlugin
             string strPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // The last extension is cut off. For example, "C:\\p\\GPIO.dll" gives "C:\\p\\GPIO",
             // and the description file becomes "C:\\p\\GPIO.bin".
-            strPath = strPath.Substring(0, strPath.LastIndexOf('.'));   // 获取后缀，得到插件所在路径
-            return strPath;
+            return strPath.Substring(0, strPath.LastIndexOf('.'));   // 获取后缀，得到插件所在路径
         }
 
 
@@ -133,8 +132,7 @@ namespace GPIOControlPlugin
         /// </summary>
         private string GetCurrentDllFullPath()
         {
-            string strPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            return strPath;
+            return System.Reflection.Assembly.GetExecutingAssembly().Location;
         }
 
 
@@ -146,8 +144,7 @@ namespace GPIOControlPlugin
             string strPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // The length counts from the backslash up to and including the dot. For example,
             // "C:\\p\\GPIO.dll" gives "GPIO.", so the config file name is "GPIO.Config.xml".
-            string strName = strPath.Substring(strPath.LastIndexOf('\\') + 1, strPath.LastIndexOf('.') - strPath.LastIndexOf('\\'));
-            return strName;
+            return strPath.Substring(strPath.LastIndexOf('\\') + 1, strPath.LastIndexOf('.') - strPath.LastIndexOf('\\'));
         }
         #endregion
 
@@ -562,9 +559,7 @@ namespace GPIOControlPlugin
                         omParam.Guid = guid;
                         omParam.Msg = strMsg;
                         omParam.RefreshStatus = refreshStatus;
-                        KeyValuePair<string, OutputMsgAsyncParams> pair = new KeyValuePair<string, OutputMsgAsyncParams>(guid, omParam);
-
-                        _listOutput.Add(pair);
+                        _listOutput.Add(new KeyValuePair<string, OutputMsgAsyncParams>(guid, omParam));
                     }
                     else
                     {
