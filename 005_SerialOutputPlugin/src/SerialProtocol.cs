@@ -143,14 +143,12 @@ namespace SerialOutputPlugin
         {
             string strLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // Throws if the path contains no '.', since LastIndexOf then returns -1.
-            strLocation = strLocation.Substring(0, strLocation.LastIndexOf('.'));
-            return strLocation;
+            return strLocation.Substring(0, strLocation.LastIndexOf('.'));
         }
 
         private string GetCurrentDllFullPath()
         {
-            string strLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            return strLocation;
+            return System.Reflection.Assembly.GetExecutingAssembly().Location;
         }
 
         
@@ -160,8 +158,7 @@ namespace SerialOutputPlugin
             string strSzLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // Takes the text after the last backslash up to and including the last dot. For
             // example, "C:\p\Serial.dll" yields "Serial.".
-            string strSubName = strSzLocation.Substring(strSzLocation.LastIndexOf('\\') + 1, strSzLocation.LastIndexOf('.') - strSzLocation.LastIndexOf('\\'));
-            return strSubName;
+            return strSzLocation.Substring(strSzLocation.LastIndexOf('\\') + 1, strSzLocation.LastIndexOf('.') - strSzLocation.LastIndexOf('\\'));
         }
 
         public ParamModel BussinessParam
@@ -437,8 +434,7 @@ namespace SerialOutputPlugin
                         param.Msg = strMsg;
                         param.RefreshStatus = refreshStatus;
 
-                        KeyValuePair<string, OutputMsgAsyncParams> item = new KeyValuePair<string, OutputMsgAsyncParams>(guid, param);
-                        _listOutput.Add(item);
+                        _listOutput.Add(new KeyValuePair<string, OutputMsgAsyncParams>(guid, param));
                     }
                     else
                     {
@@ -906,20 +902,20 @@ namespace SerialOutputPlugin
         public void UpdateSerialStatus(int nFlag)
         {
             //更新界面
-            CUpdatePreview updateordate = new CUpdatePreview();
+            CUpdatePreview previewInfo = new CUpdatePreview();
             // 0 shows OK, and any other code shows NG.
             if (nFlag == 0)
             {
-                updateordate.PreviewArray.Add(new CUpdatePreview.CPreviewParam("activeStatus", "OK"));
+                previewInfo.PreviewArray.Add(new CUpdatePreview.CPreviewParam("activeStatus", "OK"));
             }
             else
             {
-                updateordate.PreviewArray.Add(new CUpdatePreview.CPreviewParam("activeStatus", "NG"));
+                previewInfo.PreviewArray.Add(new CUpdatePreview.CPreviewParam("activeStatus", "NG"));
             }
 
             if (_showStatusWindow != null)
             {
-                _showStatusWindow.UpdateView(updateordate);
+                _showStatusWindow.UpdateView(previewInfo);
             }
         }
     }
