@@ -96,9 +96,9 @@ namespace StandardHttpOutputPlugin
         /// <param name="e"></param>
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            // saveConfigThread is always null at this check because it is a fresh local, so a new
+            // saveConfigAction is always null at this check because it is a fresh local, so a new
             // delegate is built on each click.
-            Action saveConfigThread = null;
+            Action saveConfigAction = null;
             try
             {
                 if (null != _protocol)
@@ -107,9 +107,9 @@ namespace StandardHttpOutputPlugin
                     // blocks a second save while one is running.
                     btnSave.IsEnabled = false;
                     
-                    if (null == saveConfigThread)
+                    if (null == saveConfigAction)
                     {
-                        saveConfigThread = () =>
+                        saveConfigAction = () =>
                         {
                             bool isSucess = false;
                             try
@@ -137,7 +137,7 @@ namespace StandardHttpOutputPlugin
                         };
                     }
 
-                    System.Threading.Tasks.Task.Run(saveConfigThread);
+                    System.Threading.Tasks.Task.Run(saveConfigAction);
                 }
 
             }

@@ -159,8 +159,7 @@ namespace StandardHttpOutputPlugin
 
         private string GetCurrentDllFullPath()
         {
-            string str = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            return str;
+            return System.Reflection.Assembly.GetExecutingAssembly().Location;
         }
 
         /** 
@@ -172,9 +171,7 @@ namespace StandardHttpOutputPlugin
             string strPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             // Takes from after the last backslash up to and including the last dot, so
             // "C:\p\X.dll" gives "X." and the config file name becomes "X.Config.xml".
-            string strFile = strPath.Substring(strPath.LastIndexOf('\\') + 1, strPath.LastIndexOf('.') - strPath.LastIndexOf('\\')); ;
-
-            return strFile;
+            return strPath.Substring(strPath.LastIndexOf('\\') + 1, strPath.LastIndexOf('.') - strPath.LastIndexOf('\\'));
         }
 
         public ParamModel BussinessParam
@@ -455,8 +452,7 @@ namespace StandardHttpOutputPlugin
                         msg.Guid = guid;
                         msg.Msg = strMsg;
                         msg.RefreshStatus = refreshStatus;
-                        KeyValuePair<string, OutputMsgAsyncParams> pair = new KeyValuePair<string, OutputMsgAsyncParams>(guid,msg);
-                        _listOutput.Add(pair);
+                        _listOutput.Add(new KeyValuePair<string, OutputMsgAsyncParams>(guid,msg));
                     }
                     else
                     {
@@ -617,11 +613,10 @@ namespace StandardHttpOutputPlugin
             #region 精确值
             // Turns a millisecond count into ticks (1 ms = 10000 ticks) and adds it to 1970-01-01
             // 08:00. Example: 1000 becomes 08:00:01 on that day.
-            long longTimestampMilliseconds = timestamp * 10000; //时间戳毫秒精度
+            long timestampTicks = timestamp * 10000; //时间戳毫秒精度
             DateTime dtStart = new DateTime(1970, 1, 1, 8, 0, 0);
-            long lTime = dtStart.Ticks + longTimestampMilliseconds;
-            DateTime dt = new DateTime(lTime);
-            return dt;
+            long lTime = dtStart.Ticks + timestampTicks;
+            return new DateTime(lTime);
             #endregion
         }
         
