@@ -95,15 +95,13 @@ namespace FocusOutputPlugin
         //获取插件DLL的文件路径
         private string GetCurrentDllFullPath()
         {
-            string currectDllFullPath = Assembly.GetExecutingAssembly().Location;
-            return currectDllFullPath;
+            return Assembly.GetExecutingAssembly().Location;
         }
         //获取插件名称
         private string GetModuleName()
         {
             string currectDllFullPath = Assembly.GetExecutingAssembly().Location;
-            string strCurrentName = currectDllFullPath.Substring(currectDllFullPath.LastIndexOf('\\') + 1, currectDllFullPath.LastIndexOf('.') - currectDllFullPath.LastIndexOf('\\'));
-            return strCurrentName;
+            return currectDllFullPath.Substring(currectDllFullPath.LastIndexOf('\\') + 1, currectDllFullPath.LastIndexOf('.') - currectDllFullPath.LastIndexOf('\\'));
         }
 
         #endregion
@@ -282,7 +280,7 @@ namespace FocusOutputPlugin
         // 配置插件具体参数信息
         public int SetPluginConfig(string strConfig)
         {
-            return (int)SetParams();
+            return SetParams();
         }
 
         // 注册组件消息回调函数
@@ -406,9 +404,9 @@ namespace FocusOutputPlugin
         {
             try
             {
-                ParamModel newParamModel = new ParamModel();
-                PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref newParamModel);
-                return IsConfigsChanged(newParamModel, _bussinessParam);
+                ParamModel savedParamModel = new ParamModel();
+                PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref savedParamModel);
+                return IsConfigsChanged(savedParamModel, _bussinessParam);
             }
             catch (Exception e)
             {
@@ -713,9 +711,7 @@ namespace FocusOutputPlugin
                 String dataWildcard = FormatDataWildcard(fusionInfo, fusionCodeString, _dataTemplate);
 
                 //掺杂通配符格式化
-                String keyWildcardStr = FormatKeyWildcard(dataWildcard);
-
-                return keyWildcardStr;
+                return FormatKeyWildcard(dataWildcard);
             }
             catch (Exception e)
             {
@@ -724,12 +720,11 @@ namespace FocusOutputPlugin
             }
         }
 
-        String FormatDataWildcard(ProtocolStruct.FusionResult fusionResult, String code, string strInfo)
+        String FormatDataWildcard(ProtocolStruct.FusionResult fusionResult, String code, string strDataTemplate)
         {
             try
             {
-                string formatData = _dataFormat.FormatData(fusionResult, code, strInfo, BussinessParam.MiddleDelimiter, BussinessParam.CodeTemplate, BussinessParam.CustomNoread);
-                return formatData;
+                return _dataFormat.FormatData(fusionResult, code, strDataTemplate, BussinessParam.MiddleDelimiter, BussinessParam.CodeTemplate, BussinessParam.CustomNoread);
             }
             catch (Exception e)
             {
@@ -742,8 +737,7 @@ namespace FocusOutputPlugin
         {
             try
             {
-                string formatData = _dataFormat.FormatKey(data);
-                return formatData;
+                return _dataFormat.FormatKey(data);
             }
             catch (Exception e)
             {

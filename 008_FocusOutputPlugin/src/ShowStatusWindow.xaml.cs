@@ -115,8 +115,7 @@ namespace FocusOutputPlugin
                 // entry stops processing of the rest and is only logged.
                 foreach (ProtocolStruct.CUpdatePreview.CPreviewParam param in cPreview.PreviewArray)
                 {
-                    string key = param.PreviewKey;
-                    switch (key)
+                    switch (param.PreviewKey)
                     {
                         case "uploadStatus":
                             UpdateControl(uploadStatus, param.PreviewValue);
