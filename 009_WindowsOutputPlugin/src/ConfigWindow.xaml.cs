@@ -121,7 +121,7 @@ namespace WindowsOutputPlugin
         /// <param name="e"></param>
         private void Save_Click(object sender, RoutedEventArgs e)
         {
-            Action load = null;
+            Action save = null;
             try
             {
                 // With no protocol the click does nothing and the button stays enabled.
@@ -130,9 +130,9 @@ namespace WindowsOutputPlugin
                     // Disabled until the background save returns, so a second click can't start an
                     // overlapping save.
                     btnSave.IsEnabled = false;
-                    if(load == null)
+                    if(save == null)
                     {
-                        load = delegate()
+                        save = delegate()
                         {
                             bool isSucess = false;
                             // A thrown save counts as a failure; isSucess stays false and the
@@ -159,7 +159,7 @@ namespace WindowsOutputPlugin
                     }
                     // Saving runs off the UI thread so the window stays responsive while configs
                     // are written.
-                    Task.Run(load);
+                    Task.Run(save);
                 }
             }
             catch (Exception exp)

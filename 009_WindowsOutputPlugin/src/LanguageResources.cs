@@ -29,28 +29,28 @@ namespace WindowsOutputPlugin
         {
             try
             {
-                string languageType = _languageEn;
+                string languageUri = _languageEn;
                 switch (type)
                 {
                     case IPluginProtocol.LanguageTypeEnum.zh_CN:
-                        languageType = _languageZh;
+                        languageUri = _languageZh;
                         break;
                     case IPluginProtocol.LanguageTypeEnum.en_US:
-                        languageType = _languageEn;
+                        languageUri = _languageEn;
                         break;
                     case IPluginProtocol.LanguageTypeEnum.corean:
-                        languageType = _languageCorean;
+                        languageUri = _languageCorean;
                         break;
                     case IPluginProtocol.LanguageTypeEnum.traditional:
-                        languageType = _languageTraditional;
+                        languageUri = _languageTraditional;
                         break;
                     case IPluginProtocol.LanguageTypeEnum.vietnam:
-                        languageType = _languageVietnam;
+                        languageUri = _languageVietnam;
                         break;
                 }
                 // Setting Source reloads the shared dictionary in place, so windows that hold
                 // ResourceDic see the new strings.
-                _resourceDictionary.Source = new Uri(languageType, UriKind.RelativeOrAbsolute);
+                _resourceDictionary.Source = new Uri(languageUri, UriKind.RelativeOrAbsolute);
             }
             catch (Exception exp)
             {

@@ -96,8 +96,7 @@ namespace WindowsOutputPlugin
         /// <returns></returns>
         private string GetCurrentDllFullPath()
         {
-            string strPath = Assembly.GetExecutingAssembly().Location;
-            return strPath;
+            return Assembly.GetExecutingAssembly().Location;
         }
         /// <summary>
         /// 取的模块的名称(包含.dll后缀)
@@ -108,8 +107,7 @@ namespace WindowsOutputPlugin
             string strPath = Assembly.GetExecutingAssembly().Location;
             // The length includes the '.', so "C:\\p\\X.dll" gives "X." and the config file
             // becomes "X.Config.xml".
-            string strFile = strPath.Substring(strPath.LastIndexOf('\\') + 1, strPath.LastIndexOf('.') - strPath.LastIndexOf('\\'));
-            return strFile;
+            return strPath.Substring(strPath.LastIndexOf('\\') + 1, strPath.LastIndexOf('.') - strPath.LastIndexOf('\\'));
         }
 
         public ParamModel BussinessParam
@@ -411,7 +409,7 @@ namespace WindowsOutputPlugin
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexWindowsPlugin")
                      .ErrorFormat("[err={0}] synchronous output error.", ex.Message);
-                responseMsg.UploadState = -1;
+                responseMsg.UploadState = (int)WINDOWS_OUTPUT_ERROR.WINDOWS_SEND_ERROR;
             }
 
             return responseMsg;
@@ -484,11 +482,11 @@ namespace WindowsOutputPlugin
         {
             try
             {
-                var newParamModel = new ParamModel();
-                PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref newParamModel);
+                var savedParamModel = new ParamModel();
+                PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref savedParamModel);
 
                 // Compares the stored plugin params against the model currently in use.
-                return IsConfigsChanged(newParamModel, _bussinessParam);
+                return IsConfigsChanged(savedParamModel, _bussinessParam);
             }
             catch (Exception ex)
             {
@@ -737,20 +735,16 @@ namespace WindowsOutputPlugin
         {
             if (!oldParamModel.WindowConfigPath.Equals(newParamModel.WindowConfigPath)) return true;
 
-            int temp;
-            temp = oldParamModel.SplitType;
-            if (!temp.Equals(newParamModel.SplitType)) return true;
+            if (!oldParamModel.SplitType.Equals(newParamModel.SplitType)) return true;
 
             if (!oldParamModel.FrontDelimiter.Equals(newParamModel.FrontDelimiter)) return true;
             if (!oldParamModel.BackDelimiter.Equals(newParamModel.BackDelimiter)) return true;
             if (!oldParamModel.MiddleDelimiter.Equals(newParamModel.MiddleDelimiter)) return true;
             if (!oldParamModel.CustomNoread.Equals(newParamModel.CustomNoread)) return true;
 
-            temp = oldParamModel.VolumeUnit;
-            if (!temp.Equals(newParamModel.VolumeUnit)) return true;
+            if (!oldParamModel.VolumeUnit.Equals(newParamModel.VolumeUnit)) return true;
 
-            temp = oldParamModel.WeightUnit;
-            if (!temp.Equals(newParamModel.WeightUnit)) return true;
+            if (!oldParamModel.WeightUnit.Equals(newParamModel.WeightUnit)) return true;
 
             if (!oldParamModel.DelayTime.Equals(newParamModel.DelayTime)) return true;
 
