@@ -10,30 +10,28 @@ namespace PositionOutputPlugin
     {
         public DataFormat()
         {
-            _keyList["{enter}"] = "{Enter}";
-            _keyList["{space}"] = "{Space}";
-            _keyList["{shift}"] = "{Shift}";
-            _keyList["{tab}"] = "{Tab}";
-            _keyList["{alt}"] = "{Alt}";
+            _keyMap["{enter}"] = "{Enter}";
+            _keyMap["{space}"] = "{Space}";
+            _keyMap["{shift}"] = "{Shift}";
+            _keyMap["{tab}"] = "{Tab}";
+            _keyMap["{alt}"] = "{Alt}";
         }
 
         public string FormatDataToJson(string code, float weight)
         {
             try
             {
-                Dictionary<string, string> dataLists = new Dictionary<string, string>();
+                Dictionary<string, string> dataFields = new Dictionary<string, string>();
 
-                dataLists["code"] = code;
+                dataFields["code"] = code;
                 // The weight is stored as text, so the JSON holds a string, for example
                 // {"code":"A1","weight":"1.5"}, formatted with the current culture.
-                dataLists["weight"] = weight.ToString();
+                dataFields["weight"] = weight.ToString();
 
-                string str = JsonConvert.SerializeObject(dataLists, new JsonSerializerSettings()
+                return JsonConvert.SerializeObject(dataFields, new JsonSerializerSettings()
                 {
                     StringEscapeHandling = StringEscapeHandling.Default
                 });
-
-                return str;
             }
             catch (Exception ec)
             {
@@ -51,7 +49,7 @@ namespace PositionOutputPlugin
         {
             try
             {
-                foreach (var item in _keyList)
+                foreach (var item in _keyMap)
                 {
                     data = data.Replace(item.Key, item.Value);
                 }
@@ -72,17 +70,15 @@ namespace PositionOutputPlugin
         {
             // Pads every field except the year to two digits; with separate "-" this gives e.g.
             // "2024-03-07 09:05:01".
-            string time = string.Format("{0}{6}{1}{6}{2} {3}:{4}:{5}", dt.Year, dt.Month.ToString().PadLeft(2, '0'),
+            return string.Format("{0}{6}{1}{6}{2} {3}:{4}:{5}", dt.Year, dt.Month.ToString().PadLeft(2, '0'),
                 dt.Day.ToString().PadLeft(2, '0'),
                 dt.Hour.ToString().PadLeft(2, '0'),
                 dt.Minute.ToString().PadLeft(2, '0'),
                 dt.Second.ToString().PadLeft(2, '0'),
                 separate);
-
-            return time;
         }
 
 
-        private Dictionary<string, string> _keyList = new Dictionary<string, string>();
+        private Dictionary<string, string> _keyMap = new Dictionary<string, string>();
     }
 }

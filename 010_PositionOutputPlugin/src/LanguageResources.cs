@@ -11,29 +11,29 @@ namespace PositionOutputPlugin
         public ResourceDictionary ResourceDic { get => _resourceDictionary; }
         /// <summary>
         /// The unmatched default, and any failure to load, fall back to or leave the English path,
-        /// because language starts out as the English URI.
+        /// because languageUri starts out as the English URI.
         /// </summary>
         public void MergeResource(LanguageTypeEnum type)
         {
             try
             {
-                string language = _languageEn;
+                string languageUri = _languageEn;
                 switch (type)
                 {
                     case LanguageTypeEnum.zh_CN:
-                        language = _languageZh;
+                        languageUri = _languageZh;
                         break;
                     case LanguageTypeEnum.en_US:
-                        language = _languageEn;
+                        languageUri = _languageEn;
                         break;
                     case LanguageTypeEnum.corean:
-                        language = _languageCorean;
+                        languageUri = _languageCorean;
                         break;
                     case LanguageTypeEnum.traditional:
-                        language = _languageTraditional;
+                        languageUri = _languageTraditional;
                         break;
                     case LanguageTypeEnum.vietnam:
-                        language = _languageVietnam;
+                        languageUri = _languageVietnam;
                         break;
                     default:
                         break;
@@ -41,7 +41,7 @@ namespace PositionOutputPlugin
 
                 // Setting Source reloads the contents of the one shared dictionary, so every
                 // window that has merged ResourceDic sees the new language.
-                _resourceDictionary.Source = new Uri(language, UriKind.RelativeOrAbsolute);
+                _resourceDictionary.Source = new Uri(languageUri, UriKind.RelativeOrAbsolute);
             }
             catch(Exception ec)
             {

@@ -173,8 +173,7 @@ namespace PositionOutputPlugin
         /// <returns></returns>
         private string GetCurrentDllFullPath()
         {
-            string path = Assembly.GetExecutingAssembly().Location;
-            return path;
+            return Assembly.GetExecutingAssembly().Location;
         }
 
         /// <summary>
@@ -186,8 +185,7 @@ namespace PositionOutputPlugin
             string path = Assembly.GetExecutingAssembly().Location;
             // The length runs up to and including the last dot. "C:\p\Plugin.dll" gives "Plugin.",
             // so the config file is named "Plugin.Config.xml".
-            string fileName = path.Substring(path.LastIndexOf('\\') + 1, path.LastIndexOf('.') - path.LastIndexOf('\\'));
-            return fileName;
+            return path.Substring(path.LastIndexOf('\\') + 1, path.LastIndexOf('.') - path.LastIndexOf('\\'));
         }
 
         /////////////插件初始化//////////////
@@ -377,7 +375,7 @@ namespace PositionOutputPlugin
         public int PluginSetComponentMsgCallback(componentMsgCallback callBackFunc)
         {
             m_fComMsgCallback = callBackFunc;
-            return 0;
+            return (int)POSITION_OUTPUT_ERROR.POSITION_OK;
         }
 
         public string GetPluginConfig()
@@ -390,12 +388,12 @@ namespace PositionOutputPlugin
 
         public int PluginDoOutput(string strMsg)
         {
-            return 0;
+            return (int)POSITION_OUTPUT_ERROR.POSITION_OK;
         }
 
         public int PluginSetCallback(messageCallback callBackFunc)
         {
-            return 0;
+            return (int)POSITION_OUTPUT_ERROR.POSITION_OK;
         }
 
         public OutputTypeEnum GetOutputType()
@@ -591,22 +589,22 @@ namespace PositionOutputPlugin
                     return;
                 }
 
-                foreach (var syncParam in srcListPlugin)
+                foreach (var storedParam in srcListPlugin)
                 {
                     PropertyInfo[] properties = dstParamModel.GetType().GetProperties();
                     foreach (var item in properties)
                     {
-                        if (syncParam.ParamKey.Equals(item.Name))
+                        if (storedParam.ParamKey.Equals(item.Name))
                         {
                             if (item.PropertyType == typeof(string))
                             {
-                                item.SetValue(dstParamModel, syncParam.ParamValue);
-                                SingleInstance<logger>.GetInstance().log("PriteNexPositionPlugin").DebugFormat("[{0}={1}] Set string", item.Name, syncParam.ParamValue);
+                                item.SetValue(dstParamModel, storedParam.ParamValue);
+                                SingleInstance<logger>.GetInstance().log("PriteNexPositionPlugin").DebugFormat("[{0}={1}] Set string", item.Name, storedParam.ParamValue);
                             }
                             else if (item.PropertyType == typeof(int) || item.GetType() == typeof(long))
                             {
-                                item.SetValue(dstParamModel, int.Parse(syncParam.ParamValue));
-                                SingleInstance<logger>.GetInstance().log("PriteNexPositionPlugin").DebugFormat("[{0}={1}] Set int", item.Name, syncParam.ParamValue);
+                                item.SetValue(dstParamModel, int.Parse(storedParam.ParamValue));
+                                SingleInstance<logger>.GetInstance().log("PriteNexPositionPlugin").DebugFormat("[{0}={1}] Set int", item.Name, storedParam.ParamValue);
                             }
                             else
                             {
