@@ -515,10 +515,10 @@ namespace PositionOutputPlugin
         {
             try
             {
-                ParamModel newParamModel = new ParamModel();
-                PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref newParamModel);
+                ParamModel savedParamModel = new ParamModel();
+                PluginParams2ParamModel(m_cPluginInfo.PlguinConfig.PluginParams, ref savedParamModel);
 
-                return IsConfigsChanged(newParamModel, _bussinessParam);
+                return IsConfigsChanged(savedParamModel, _bussinessParam);
             }
             catch (Exception ex)
             {

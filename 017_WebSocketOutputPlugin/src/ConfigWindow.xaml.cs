@@ -209,9 +209,9 @@ namespace WebSocketOutputPlugin
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int resolutionUnit = (int)value;
+            int volumeUnit = (int)value;
 
-            if (resolutionUnit != 0)
+            if (volumeUnit != 0)
             {
                 return "cm";
             }
