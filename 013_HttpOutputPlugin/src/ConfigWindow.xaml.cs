@@ -225,27 +225,27 @@ namespace HttpOutputPlugin
                 // The window collections hold the same KeyValueTemple objects as the managers, so
                 // in-place edits in the grid change the manager items even before Save.
                 _protocol.m_cKeyValueTempleManger.ListKeyValueTemple.ForEach(
-                   (aaa) =>
+                   (item) =>
                    {
-                       m_cKeyValueTemple.Add(aaa);
+                       m_cKeyValueTemple.Add(item);
                    }
                     );
                 listBoxDataTemplateKeyValue.ItemsSource = m_cKeyValueTemple;
 
                 m_cKeyValueTempleHeader.Clear();
                 _protocol.m_cHeaderKeyValueTempleManger.ListKeyValueTemple.ForEach(
-                 (aaa) =>
+                 (item) =>
                  {
-                     m_cKeyValueTempleHeader.Add(aaa);
+                     m_cKeyValueTempleHeader.Add(item);
                  }
                   );
                 listBoxDataTemplateKeyValueHeader.ItemsSource = m_cKeyValueTempleHeader;
 
                 m_cKeyValueTempleParams.Clear();
                 _protocol.m_cParamsKeyValueTempleManger.ListKeyValueTemple.ForEach(
-                 (aaa) =>
+                 (item) =>
                  {
-                     m_cKeyValueTempleParams.Add(aaa);
+                     m_cKeyValueTempleParams.Add(item);
                  }
                   );
                 listBoxDataTemplateKeyValueParams.ItemsSource = m_cKeyValueTempleParams;
@@ -274,7 +274,7 @@ namespace HttpOutputPlugin
                     // ModelSelect 0 shows the Params table; any other value is treated as Body,
                     // where form-data, param and url-encoded use the key/value table and every
                     // other data type uses the free-text template.
-                    if (_protocol.BussinessParam.ModelSelect == 0)
+                    if (_protocol.BussinessParam.ModelSelect == (int)MODEL_SELECT.PARAMS)
                     {
                         StackPanelKeyValueParams.Visibility = Visibility.Visible;
                         StackPanelKeyValue.Visibility = Visibility.Collapsed;
