@@ -15,7 +15,7 @@ namespace PluginUserControl.UserControls
         private FusionDataFormat _fusionDataFormat = new FusionDataFormat();
         private FusionResult _sample = CreateSample();
 
-        private int _splitType = 0;
+        private int _splitType = (int)CodeSplitType.Middle;
         private string _frontDelimiter = "";
         private string _backDelimiter = "";
         private string _middleDelimiter = "";
