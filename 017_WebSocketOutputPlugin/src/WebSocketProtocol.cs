@@ -201,8 +201,7 @@ namespace WebSocketOutputPlugin
             String strPath = Assembly.GetExecutingAssembly().Location;
             // Strips the extension from the DLL path, for example C:\p\Foo.dll becomes C:\p\Foo,
             // so the description file is C:\p\Foo.bin.
-            strPath = strPath.Substring(0, strPath.LastIndexOf('.'));
-            return strPath;
+            return strPath.Substring(0, strPath.LastIndexOf('.'));
         }
         private string GetCurrentDllFullPath()
         {
@@ -435,7 +434,6 @@ namespace WebSocketOutputPlugin
                 string wsMsg = FormatOutputStr(fusionInfo);
 
                 Thread.Sleep(_delayTime);
-                byte[] baTemplate = System.Text.Encoding.Default.GetBytes(wsMsg);
                 string strTipMessage = "";
 
                 // Clears the previous reply before sending, so a stale response from an earlier
@@ -455,7 +453,7 @@ namespace WebSocketOutputPlugin
 
                     string wsResponseMsg = m_cWebSocketManager.WSResponseMsg;
                     //结果
-                    result.UploadState = (MatchResponseValueByKey(wsResponseMsg, ref strTipMessage)) ? 0 : 3;
+                    result.UploadState = (MatchResponseValueByKey(wsResponseMsg, ref strTipMessage)) ? (int)ErrorCode.EU_NETWORK_SEND_SUCCESS : (int)ErrorCode.EU_NETWORK_PROCESS_ERROR;
                 }
                 else
                 {
@@ -466,7 +464,7 @@ namespace WebSocketOutputPlugin
 
                 CUpdatePreview updatePreview = new CUpdatePreview();
                 updatePreview.PreviewArray.Add(new CUpdatePreview.CPreviewParam("uploadResponse", strTipMessage));
-                if (result.UploadState == 0)
+                if (result.UploadState == (int)ErrorCode.EU_NETWORK_SEND_SUCCESS)
                 {
                     updatePreview.PreviewArray.Add(new CUpdatePreview.CPreviewParam("uploadStatus", "OK"));
                 }
@@ -521,8 +519,7 @@ namespace WebSocketOutputPlugin
                         paramMsg.Guid = guid;
                         paramMsg.Msg = strMsg;
                         paramMsg.RefreshStatus = refreshStatus;
-                        KeyValuePair<string, OutputMsgAsyncParams> kvp = new KeyValuePair<string, OutputMsgAsyncParams>(guid, paramMsg);
-                        _listOutput.Add(kvp);
+                        _listOutput.Add(new KeyValuePair<string, OutputMsgAsyncParams>(guid, paramMsg));
                     }
                     else
                     {
@@ -993,8 +990,7 @@ namespace WebSocketOutputPlugin
             }
             else
             {
-                string strError = GetError(nFlag);
-                updatePreview.PreviewArray.Add(new CUpdatePreview.CPreviewParam("activeStatus", string.Format("NG({0})", strError)));
+                updatePreview.PreviewArray.Add(new CUpdatePreview.CPreviewParam("activeStatus", string.Format("NG({0})", GetError(nFlag))));
 
             }
 

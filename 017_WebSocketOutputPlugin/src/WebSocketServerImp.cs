@@ -407,7 +407,7 @@ namespace WebSocketOutputPlugin
 
                     // A failure on one client throws to the catch below, so later clients are
                     // skipped and the result stays 1.
-                    result = isSendSuccess ? 0 : 1;
+                    result = isSendSuccess ? (int)WS_OUTPUT_ERROR_ID.WS_OUTPUT_OK : (int)WS_OUTPUT_ERROR_ID.WS_OUTPUT_SEND_ERROR;
                 }
                 else if (m_nWebsocketType == 1)
                 {
@@ -415,7 +415,7 @@ namespace WebSocketOutputPlugin
                     {
                         SendMsgToDebugView("[WebSocketClient] SendMessage:" + message);
                         wsc.SendWithWS(message);
-                        result = 0;
+                        result = (int)WS_OUTPUT_ERROR_ID.WS_OUTPUT_OK;
                     }
                     else
                     {
@@ -451,8 +451,7 @@ namespace WebSocketOutputPlugin
         {
             try
             {
-                WSDataType opCodeType = e.DataFrame.Opcode;
-                switch (opCodeType)
+                switch (e.DataFrame.Opcode)
                 {
 
                     // Continuation frames are ignored, so only single-frame text messages become
@@ -540,7 +539,6 @@ namespace WebSocketOutputPlugin
                     }
                 case WSDataType.Binary:
                     {
-                        var revbyte = dataFrame.FIN;
                         break;
                     }
                 case WSDataType.Close:
