@@ -433,8 +433,9 @@ namespace CodeMasterCli.UserControls
                 builder.Append("(?=^(");
 
                 // Entries become alternatives, so "ab;cd" gives "(?=^(ab|cd).*)". Empty entries
-                // are kept here, unlike in the include and exclude rules.
-                string[] array = ReplaceSpecialChar(text).Split(new char[] { ';' });
+                // are dropped, as in the include and exclude rules, since an empty alternative
+                // would accept every code.
+                string[] array = ReplaceSpecialChar(text).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < array.Length; i++)
                 {
                     if (i == 0)
@@ -465,7 +466,7 @@ namespace CodeMasterCli.UserControls
                 
                 // Works like the start rule but is anchored at the end: "ab;cd" gives
                 // "(?=.*(ab|cd)$)".
-                string[] array = ReplaceSpecialChar(text).Split(new char[] { ';' });
+                string[] array = ReplaceSpecialChar(text).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < array.Length; i++ )
                 {
                     if (i == 0)

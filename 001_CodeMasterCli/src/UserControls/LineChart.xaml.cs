@@ -215,6 +215,7 @@ namespace CodeMasterCli.UserControls
             try
             {
                 _listValue.Add(entity);
+                bool bTrimmed = _listValue.Count > _pointCountX;
 
                 while (_listValue.Count > _pointCountX)
                 {
@@ -228,7 +229,7 @@ namespace CodeMasterCli.UserControls
                 {
                     // The list was already full before this point, so the time labels shift one
                     // step left like the data.
-                    if (_myPolyline.Points.Count >= _pointCountX)
+                    if (bTrimmed)
                     {
                         MoveTimeTip();
                     }
@@ -244,7 +245,7 @@ namespace CodeMasterCli.UserControls
                 }
                 else
                 {
-                    AppendPoint(entity);
+                    AppendPoint(entity, bTrimmed);
                 }
             }
             catch (Exception ex)
@@ -272,15 +273,15 @@ namespace CodeMasterCli.UserControls
             }
         }
 
-        private void AppendPoint(PointEntity entity)
+        private void AppendPoint(PointEntity entity, bool bTrimmed)
         {
             // Count - 1 is the slot of the value just added to _listValue.
             Point point = CalcPoint(_listValue.Count - 1, entity.Value);
 
             int pointCountNow = _myPolyline.Points.Count;
-            // The chart is full: every existing point moves one step left to make room at the
+            // A point was trimmed: every existing point moves one step left to make room at the
             // right end.
-            if (pointCountNow >= _pointCountX - 1)
+            if (bTrimmed)
             {
                 for (int i = pointCountNow - 1; i >= 0; i--)
                 {

@@ -1025,7 +1025,8 @@ namespace CodeMasterCli.Windows
             codeResultsList.CutoutImg = packet.cutPath;
             codeResultsList.OverImg = packet.overPath;
 
-            string[] arrCode = packet.code.Split(new char[1] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            // The stored codes are separated by line breaks, as the export reads them.
+            string[] arrCode = packet.code.Split(new char[] { ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var item in arrCode)
             {
                 Model.CodeResult codeResult = new Model.CodeResult();

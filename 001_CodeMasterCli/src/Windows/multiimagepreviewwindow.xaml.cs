@@ -100,13 +100,16 @@ namespace CodeMasterCli.Windows
                 // A null imgSource throws here and is only logged, which leaves the window empty.
                 for (int i = 0; i < imgSource.Length; i++)
                 {
-                    if (!string.IsNullOrEmpty(imgSource[i]) && File.Exists(imgSource[i]))
+                    // Duplicate paths are skipped, so paging never shows the same file twice.
+                    if (!string.IsNullOrEmpty(imgSource[i]) && File.Exists(imgSource[i]) &&
+                        -1 == m_strImagePath.IndexOf(imgSource[i]))
                     {
-                        // Duplicate paths are skipped, so paging never shows the same file twice.
-                        if (-1 == m_strImagePath.IndexOf(imgSource[i]))
-                        {
-                            m_strImagePath.Add(imgSource[i]);
-                        }
+                        m_strImagePath.Add(imgSource[i]);
+                    }
+                    else if (_lstCodeResult.Count > m_strImagePath.Count)
+                    {
+                        // The code results of a skipped image go too, so each image keeps its own.
+                        _lstCodeResult.RemoveAt(m_strImagePath.Count);
                     }
                 }
 

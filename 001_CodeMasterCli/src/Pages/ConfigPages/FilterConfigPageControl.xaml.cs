@@ -408,6 +408,7 @@ namespace CodeMasterCli.Pages.ConfigPages
             if (-1 != nIndex)
             {
                 m_lFilterRules.RemoveAt(nIndex);
+                System.Threading.ThreadPool.QueueUserWorkItem(DoSave);
             }
             CheckedRuleCodeValidCheck(textCode.Text);
         }
@@ -583,7 +584,16 @@ namespace CodeMasterCli.Pages.ConfigPages
                 if (rule.enable)
                 {
                     ruleCount++;
-                    Regex regex = new Regex(rule.regex);
+                    // A pattern the Regex constructor rejects leaves regex null, so the rule
+                    // does not match.
+                    Regex regex = null;
+                    try
+                    {
+                        regex = new Regex(rule.regex);
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
                     if (CodeValidCheck(regex, textCode.Text))
                     {
                         ResultLabel.Content = (string)SingleInstance<LanguageResources>.GetInstance().GetResource("filterPagePass");
