@@ -231,15 +231,16 @@ namespace SerialOutputPlugin
             {
                 string comPort = (string)value;
                 com = comPort.Substring(3, comPort.Length - 3); //去掉前面的"COM"，得到com口号
+                return (double)int.Parse(com);
             }
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").Error(ex);
             }
 
-            // If the name was shorter than three characters the substring step only logs, com
-            // stays empty and int.Parse throws here.
-            return (double)int.Parse(com);
+            // A null name, one shorter than three characters or one without a number only logs,
+            // and the box keeps its value.
+            return Binding.DoNothing;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -16,16 +16,17 @@ namespace TcpOutputPlugin
             try
             {
                 string strPathValue = (string)value;
-                // A null value or a name shorter than three characters is caught and logged, but
-                // then int.Parse("") throws FormatException at the return.
+                // A null value, a name shorter than three characters or no number after them is
+                // caught and logged, and the box keeps its value.
                 strValue = strPathValue.Substring(3, strPathValue.Length - 3);
+                return (double)int.Parse(strValue);
             }
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").Error(ex);
             }
 
-            return (double)int.Parse(strValue);
+            return Binding.DoNothing;
         }
         /// <summary>
         /// Expects a double, such as a slider value, and rounds it, so 3.6 becomes "COM4".
