@@ -524,7 +524,7 @@ namespace TcpOutputPluginWithCarId
                     data = data.Replace('[', '{');
                     data = data.Replace(']', '}');
 
-                    Regex reg = new Regex("[0x[0-9,a-f]{2}]", RegexOptions.IgnoreCase);
+                    Regex reg = new Regex("{0x[0-9,a-f]{2}}", RegexOptions.IgnoreCase);
                     MatchCollection result = reg.Matches(data);
                     byte[] carId = null;
 
@@ -537,15 +537,17 @@ namespace TcpOutputPluginWithCarId
                     }
                     carId = ProcessCarId.HexStringToByteArray(part.TrimEnd(' '));
                     // Splitting on braces gives text-before, the hex tokens and text-after, e.g.
-                    // "AB{0x01}{0x03}CD" gives ["AB","0x01","0x03","CD"].
+                    // "AB{0x01}{0x03}CD" gives ["AB","0x01","0x03","CD"]. The text around the
+                    // tokens is taken from the first and last match, as either side may be empty.
                     string[] temp = data.Split(new char[] { '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
                     //有2个以上替换符才有必要重新组合
-                    if (temp.Count() > 2)
+                    if (temp.Count() > 2 && result.Count > 0)
                     {
                         List<Byte> all = new List<byte>();
-                        all.AddRange(Encoding.Default.GetBytes(temp[0]));
+                        Match last = result[result.Count - 1];
+                        all.AddRange(Encoding.Default.GetBytes(data.Substring(0, result[0].Index)));
                         all.AddRange(carId);
-                        all.AddRange(Encoding.Default.GetBytes(temp[temp.Length - 1]));
+                        all.AddRange(Encoding.Default.GetBytes(data.Substring(last.Index + last.Length)));
                         return all.ToArray();
                     }
                     else
@@ -658,15 +660,15 @@ namespace TcpOutputPluginWithCarId
         {
             try
             {
-                // Copy order matters: the working fields are refreshed, then written into the
-                // plugin params, and only then validated. A failed check therefore leaves the new
-                // values in memory but not saved to file.
-                SetParams();
-                ParamModel2PluginParams(BussinessParam, ref m_cPluginInfo.PlguinConfig.PluginParams);
+                // The edits are validated first; only valid values refresh the working fields
+                // and are written into the plugin params, so a failed check applies and saves
+                // nothing.
                 if(!CheckBussinessParamEff())
                 {
                     return false;                   
                 }
+                SetParams();
+                ParamModel2PluginParams(BussinessParam, ref m_cPluginInfo.PlguinConfig.PluginParams);
                 // The null owner keeps the instance reference already given in PluginInit.
                 SingleInstance<ProcessCarId>.GetInstance().SetProcessCarIdParam(BussinessParam, null);
                 long ret = 0;
