@@ -859,9 +859,8 @@ namespace UdpOutputPlugin
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexUdpPlugin").ErrorFormat("[err={0}] format output msg error.", ex.Message);
-                // On a format error an empty string is returned and still sent by the caller; no
-                // exception reaches the send path.
-                return "";
+                // Nothing is sent: the caller reports the failure.
+                throw;
             }
         }
 

@@ -817,8 +817,8 @@ namespace SerialOutputPlugin
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexSerialPlugin").ErrorFormat("[err={0}] format output msg error.", ex.Message);
-                // A formatting error yields an empty string, which is still sent to the port.
-                return "";
+                // Nothing is sent: the caller reports the failure.
+                throw;
             }
         }
 

@@ -716,7 +716,7 @@ namespace FocusOutputPlugin
             catch (Exception e)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexFocusPlugin").ErrorFormat("[err={0}] format output msg error.", e.Message);
-                return "";
+                throw;
             }
         }
 

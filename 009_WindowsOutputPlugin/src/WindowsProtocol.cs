@@ -374,8 +374,6 @@ namespace WindowsOutputPlugin
             try
             {
                 var fusionInfo = JsonConvert.DeserializeObject<FusionResult>(strMsg);
-                // When formatting fails this is an empty string, which is still handed to the
-                // output library.
                 var outputMsg = FormatOutputStr(fusionInfo);  // 格式化结果
                 Thread.Sleep(_delayTime);
                 lock (_lockWindows)
@@ -928,7 +926,7 @@ namespace WindowsOutputPlugin
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexWindowsPlugin")
                     .ErrorFormat("[err={0}] format output msg error.", ex.Message);
-                return "";
+                throw;
             }
         }
 

@@ -407,8 +407,8 @@ namespace PositionOutputPlugin
 
             try
             {
-                // A null or malformed message either throws here or produces an empty formatted
-                // string. In either case the failure ends up in the catch or the device result.
+                // A null or malformed message throws here or in FormatOutputStr, and the catch
+                // reports the failure without sending.
                 var fusionInfo = JsonConvert.DeserializeObject<FusionResult>(strMsg);
 
                 string formatMsg = FormatOutputStr(fusionInfo);
@@ -869,9 +869,8 @@ namespace PositionOutputPlugin
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexPositionPlugin").ErrorFormat("[err={0}] format output msg error.", ex.Message);
-                // On failure the empty string is still sent by the caller, and the device result
-                // decides the reported status.
-                return "";
+                // Nothing is sent: the caller reports the failure.
+                throw;
             }
         }
 

@@ -883,8 +883,8 @@ namespace WebSocketOutputPlugin
         /// Builds the barcode part and fills the template. With split type 0, codes are joined by
         /// the middle delimiter. With any other split type, each code gets the front and back
         /// delimiters instead. No-read uses CustomNoread, which is wrapped in front and back
-        /// delimiters when split type is nonzero. Any error yields an empty string, which is then
-        /// still sent.
+        /// delimiters when split type is nonzero. Any error is thrown on to the caller, which
+        /// sends nothing.
         /// </summary>
         private string FormatOutputStr(FusionResult fusionInfo)
         {
@@ -923,7 +923,7 @@ namespace WebSocketOutputPlugin
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexWebSocketPlugin").ErrorFormat("[err={0}] format output msg error.", ex.Message);
-                return "";
+                throw;
             }
 
         }

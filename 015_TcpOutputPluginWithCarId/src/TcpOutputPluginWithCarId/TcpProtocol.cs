@@ -1133,8 +1133,8 @@ namespace TcpOutputPluginWithCarId
             catch (Exception ex)
             {
                 SingleInstance<logger>.GetInstance().log("PriteNexTcpPlugin").ErrorFormat("[err={0}] format output msg error.", ex.Message);
-                // An empty array is still sent by the caller.
-                return new byte[0];
+                // Nothing is sent: the caller reports the failure.
+                throw;
             }
 
         }
